@@ -1,0 +1,4 @@
+/// <summary>
+/// An empty class with no state or behaviour of its own.
+/// </summary>
+public class SSIP {}

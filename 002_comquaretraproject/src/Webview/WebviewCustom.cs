@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Webview
+{
+    public class WebviewCustom : WebviewSuperStar
+    {
+        public WebviewCustom()
+        {
+        }
+    }
+}

@@ -1,0 +1,2 @@
+namespace com.quaretra.project.client.model.account {
+}
