@@ -7,6 +7,8 @@ namespace com.quaretra.project.client {
     /// </summary>
     public abstract class ICommand {
         protected static Client client;
+        protected static long? userObjectID { get { return Client.userObjectID; } }
+        protected static string accessToken { get { return Client.accessToken; } }
 
         static ICommand() {
             // Captured once; later changes to Client.instance are not seen through this field.

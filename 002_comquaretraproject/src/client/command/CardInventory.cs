@@ -5,7 +5,7 @@ namespace com.quaretra.project.client.command
 {
     using NetworkHandler = Client.NetworkHandler;
 
-    public class CardInventory : com.quaretra.project.client.command.ICommand
+    public class CardInventory : ICommand
     {
         public static NetworkHandler equip(Action<NetworkHandler> callback, long cardObjectID)
         {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using com.miladex.genjourney.network;
-using MiniJSON;
 using Newtonsoft.Json.Linq;
 using com.quaretra.project.client.model.account;
 using com.quaretra.project.client.model.type;

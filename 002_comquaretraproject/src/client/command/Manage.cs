@@ -1,8 +1,5 @@
 using System;
 using System.Collections;
-using com.miladex.genjourney.network;
-using Feat.member.common;
-using MiniJSON;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 

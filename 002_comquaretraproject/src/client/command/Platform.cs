@@ -1,10 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using com.miladex.genjourney;
-using com.miladex.genjourney.network;
-using Requests;
 using System;
-using MiniJSON;
 using Newtonsoft.Json.Linq;
 using com.quaretra.project.client.model.asset;
 

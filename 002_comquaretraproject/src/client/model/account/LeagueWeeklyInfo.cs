@@ -38,10 +38,10 @@ namespace com.quaretra.project.client.model.account
                 }
                 set
                 {
-                    // Null is stored as id 0, grade INVALID and level 0, so the getter then
+                    // Null is stored as id 0, grade EMPTY and level 0, so the getter then
                     // returns that empty card, never null.
                     LeaderCardId = value == null ? (short)0 : value.cardID;
-                    LeaderCardGrade = value == null ? CardGrade.INVALID : value.grade;
+                    LeaderCardGrade = value == null ? CardGrade.EMPTY : value.grade;
                     LeaderCardLevel = value == null ? (short)0 : value.level;
                 }
             }

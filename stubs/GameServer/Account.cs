@@ -1,0 +1,116 @@
+// Stand-in for the game's server: the Account calls (sign-in, account creation, profile changes, leaving).
+using System;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	static class Account
+	{
+		public static void Register(Server server)
+		{
+			var world = server.World;
+
+			server.Add("AccountCreateAuthentication", call => {
+				var auth = new Authentication { objectID = world.NewID(), provider = 0, userID = Guid.NewGuid().ToString("N"), localPassword = World.NewSecret() };
+				world.Auths.Add(auth.userID, auth);
+				return new { userObjectID = auth.userObjectID, auth.provider, auth.userID, auth.localPassword };
+			});
+
+			server.Add("AccountCreateAccount", call => {
+				var auth = world.CheckAuth(call.Get<int>("AuthProviderValue"), call.Get<string>("UserID"), call.Get<string>("AccessToken"));
+				if (auth.userObjectID != 0) throw new ApiException(World.AlreadyCreated, "account exists");
+				string nickname = call.Get<string>("Nickname");
+				world.CheckNickname(nickname, null);
+				var player = new Player {
+					objectID = world.NewID(), nickname = nickname, AuthObjectID = auth.objectID,
+					language = call.Get<short>("LanguageCode"), device = call.Get<short>("DeviceValue"),
+					maxCardInvenCount = 100, nicknameChanger = 1, lastHeadphoneCharge = World.Now(),
+				};
+				world.Players.Add(player.objectID, player);
+				auth.userObjectID = player.objectID;
+				return null;
+			});
+
+			server.Add("AccountLogin", call => {
+				var auth = world.CheckAuth(call.Get<int>("AuthProviderValue"), call.Get<string>("UserID"), call.Get<string>("AccessToken"));
+				var player = world.FindPlayer(auth.userObjectID);
+				if (player == null) throw new ApiException(World.UserNotFound, "no account for this sign-in");
+				player.device = call.Get<short>("Device");
+				player.lastLogin = World.Now();
+				player.AccessToken = World.NewSecret();
+				return new { user = player, player.nickname, authObjectID = auth.objectID, AccessToken = player.AccessToken };
+			});
+
+			server.Add("AccountRefreshAccessToken", call => {
+				var player = call.Player;
+				player.AccessToken = World.NewSecret();
+				call.Invoke("refreshAccessToken", player.AccessToken);
+				return null;
+			});
+
+			server.Add("AccountLeave", call => {
+				var player = call.Player;
+				var auth = world.CheckAuth(call.Get<int>("AuthProviderValue"), call.Get<string>("AuthUserID"), call.Get<string>("AuthAccessToken"));
+				if (auth.userObjectID != player.objectID) throw new ApiException(World.AuthFailed, "sign-in of another player");
+				world.Players.Remove(player.objectID);
+				world.Auths.Remove(auth.userID);
+				return null;
+			});
+
+			server.Add("AccountChangeAuthentication", call => {
+				var player = call.Player;
+				Authentication current = null;
+				foreach (var a in world.Auths.Values)
+					if (a.objectID == call.Get<long>("AuthObjectID") && a.userObjectID == player.objectID) current = a;
+				if (current == null || current.localPassword != call.Get<string>("CurrentAuthProviderAccessToken"))
+					throw new ApiException(World.AuthFailed, "current sign-in does not match");
+				string userID = call.Get<string>("NewAuthProviderUserID");
+				if (world.Auths.ContainsKey(userID) && world.Auths[userID] != current) throw new ApiException(-3006, "sign-in taken");
+				world.Auths.Remove(current.userID);
+				current.provider = call.Get<int>("NewAuthProviderValue");
+				current.userID = userID;
+				current.localPassword = call.Get<string>("NewAuthProviderAccessToken");
+				world.Auths.Add(userID, current);
+				player.device = call.Get<int>("NewDevice");
+				return new { AuthenticationRewardList = new JArray() };
+			});
+
+			server.Add("AccountChangeLanguage", call => {
+				call.Player.language = call.Get<short>("NewLanguageValue");
+				return null;
+			});
+
+			server.Add("AccountChangeProfileImage", call => {
+				call.Player.profileImage = call.Get<short>("NewArtistCode");
+				return null;
+			});
+
+			server.Add("AccountIsValidNickname", call => {
+				world.CheckNickname(call.Get<string>("NewNickname"), call.Player);
+				return null;
+			});
+
+			server.Add("AccountChangeNickname", call => {
+				var player = call.Player;
+				string nickname = call.Get<string>("NewNickname");
+				world.CheckNickname(nickname, player);
+				player.nickname = nickname;
+				return null;
+			});
+
+			server.Add("AccountGetUserData", call => {
+				var self = call.Player;
+				var player = world.FindPlayer(call.Get<long>("SearchUserObjectID"));
+				if (player == null) throw new ApiException(World.UserNotFound, "no such user");
+				return new { User = player.User() };
+			});
+
+			server.Add("AccountGetUserDataWithNickname", call => {
+				var self = call.Player;
+				var player = world.FindPlayer(call.Get<string>("SearchNickname"));
+				if (player == null) throw new ApiException(World.UserNotFound, "no such user");
+				return new { User = player.User() };
+			});
+		}
+	}
+}

@@ -1,0 +1,22 @@
+// Stand-in for the game's server: the Platform calls (server clock, asset check).
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace GameServer
+{
+	static class Platform
+	{
+		public static void Register(Server server)
+		{
+			server.Add("PlatformGetTimestamp", call => new { TimeStamp = World.Now() });
+
+			// The asset manifest: every data file the CDN serves, with its version.
+			server.Add("PlatformCheckAssetBundle", call => {
+				call.Get<int>("ClientAssetBundleVersion");
+				var context = new Dictionary<string, object>();
+				return new { version = server.AssetVersion, Context = JsonConvert.SerializeObject(context) };
+			});
+		}
+	}
+}

@@ -1,0 +1,44 @@
+// Stand-in for the Unity engine (UnityEngine): logging, player prefs, the clock and serialization attributes.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static void Log(object message) { Console.Error.WriteLine(message); }
+		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
+		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+	}
+
+	/// <summary>Key-value settings kept in memory for the life of the process.</summary>
+	public static class PlayerPrefs
+	{
+		static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+		public static int GetInt(string key, int defaultValue = 0)
+		{
+			lock (values) { return values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
+		}
+
+		public static void SetInt(string key, int value)
+		{
+			lock (values) { values[key] = value; }
+		}
+	}
+
+	public static class Time
+	{
+		static readonly Stopwatch clock = Stopwatch.StartNew();
+
+		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
+	}
+
+	public class Object { }
+
+	public class ScriptableObject : Object { }
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute { }
+}

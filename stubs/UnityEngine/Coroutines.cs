@@ -1,0 +1,108 @@
+// Stand-in for the Unity engine (UnityEngine): game objects, behaviours and the frame loop that steps coroutines.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class YieldInstruction { }
+
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal bool stopped;
+
+		internal Coroutine(IEnumerator routine) { stack.Push(routine); }
+
+		public bool IsDone { get { return stopped || stack.Count == 0; } }
+	}
+
+	/// <summary>
+	/// The engine's player loop: each Step is one frame, in which every running coroutine is
+	/// resumed once. Whatever hosts the game (the start, or a test) calls Step.
+	/// </summary>
+	public static class FrameLoop
+	{
+		static readonly List<Coroutine> running = new List<Coroutine>();
+
+		public static int frameCount { get; private set; }
+
+		internal static Coroutine Start(IEnumerator routine)
+		{
+			var co = new Coroutine(routine);
+			lock (running) { running.Add(co); }
+			return co;
+		}
+
+		internal static void Stop(Coroutine co)
+		{
+			if (co != null) co.stopped = true;
+		}
+
+		public static void Step()
+		{
+			Coroutine[] now;
+			lock (running) { now = running.ToArray(); }
+			foreach (var co in now)
+			{
+				if (!co.IsDone) Resume(co);
+				if (co.IsDone) lock (running) { running.Remove(co); }
+			}
+			frameCount++;
+		}
+
+		static void Resume(Coroutine co)
+		{
+			while (!co.stopped && co.stack.Count > 0)
+			{
+				var top = co.stack.Peek();
+				if (!top.MoveNext()) { co.stack.Pop(); continue; }
+				var y = top.Current;
+				if (y is IEnumerator inner) { co.stack.Push(inner); continue; }
+				if (y is Coroutine other && !other.IsDone) co.stack.Push(WaitFor(other));
+				return;
+			}
+		}
+
+		static IEnumerator WaitFor(Coroutine other)
+		{
+			while (!other.IsDone) yield return null;
+		}
+	}
+
+	public class Component : Object
+	{
+		public GameObject gameObject { get; internal set; }
+	}
+
+	public class Behaviour : Component { }
+
+	public class MonoBehaviour : Behaviour
+	{
+		public Coroutine StartCoroutine(IEnumerator routine) { return FrameLoop.Start(routine); }
+
+		public void StopCoroutine(Coroutine routine) { FrameLoop.Stop(routine); }
+
+		public static void DontDestroyOnLoad(Object target) { }
+	}
+
+	public class GameObject : Object
+	{
+		readonly List<Component> components = new List<Component>();
+
+		public string name;
+
+		public GameObject() : this("New Game Object") { }
+
+		public GameObject(string name) { this.name = name; }
+
+		public T AddComponent<T>() where T : Component, new()
+		{
+			var c = new T { gameObject = this };
+			components.Add(c);
+			return c;
+		}
+	}
+}

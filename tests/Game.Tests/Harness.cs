@@ -1,0 +1,51 @@
+using System;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using com.quaretra.project.client;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>One stand-in server for the whole run, on a free loopback port, with the client pointed at it.</summary>
+	static class Harness
+	{
+		static GameServer.Server server;
+
+		public static GameServer.Server Server
+		{
+			get
+			{
+				if (server == null)
+				{
+					var probe = new TcpListener(IPAddress.Loopback, 0);
+					probe.Start();
+					int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+					probe.Stop();
+					server = new GameServer.Server(port);
+				}
+				Client.endpoint = server.Endpoint;
+				return server;
+			}
+		}
+
+		/// <summary>Runs engine frames until done() holds; fails after ten seconds.</summary>
+		public static void RunUntil(Func<bool> done)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!done())
+			{
+				Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
+				UnityEngine.FrameLoop.Step();
+				Thread.Sleep(1);
+			}
+		}
+
+		static int serial;
+
+		public static string NewNickname() { return "p" + Interlocked.Increment(ref serial) + "_" + Environment.ProcessId % 1000; }
+	}
+}
