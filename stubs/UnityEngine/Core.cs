@@ -33,9 +33,18 @@ namespace UnityEngine
 		static readonly Stopwatch clock = Stopwatch.StartNew();
 
 		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
+
+		static float frameTime, lastFrameTime;
+
+		/// <summary>When the current frame began; the frame loop moves it on.</summary>
+		public static float time { get { return frameTime; } }
+
+		public static float deltaTime { get { return frameTime - lastFrameTime; } }
+
+		internal static void NextFrame() { lastFrameTime = frameTime; frameTime = realtimeSinceStartup; }
 	}
 
-	public class Object { }
+	public partial class Object { }
 
 	public class ScriptableObject : Object { }
 

@@ -44,6 +44,7 @@ namespace UnityEngine
 		public static void Step()
 		{
 			Coroutine[] now;
+			Time.NextFrame();
 			lock (running) { now = running.ToArray(); }
 			foreach (var co in now)
 			{
@@ -62,6 +63,7 @@ namespace UnityEngine
 				var y = top.Current;
 				if (y is IEnumerator inner) { co.stack.Push(inner); continue; }
 				if (y is Coroutine other && !other.IsDone) co.stack.Push(WaitFor(other));
+				if (y is WaitForSeconds wait) co.stack.Push(wait.Wait());
 				return;
 			}
 		}
@@ -72,12 +74,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class Component : Object
+	public partial class Component : Object
 	{
 		public GameObject gameObject { get; internal set; }
 	}
 
-	public class Behaviour : Component { }
+	public partial class Behaviour : Component { }
 
 	public class MonoBehaviour : Behaviour
 	{
@@ -88,7 +90,7 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target) { }
 	}
 
-	public class GameObject : Object
+	public partial class GameObject : Object
 	{
 		readonly List<Component> components = new List<Component>();
 
@@ -100,9 +102,7 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component, new()
 		{
-			var c = new T { gameObject = this };
-			components.Add(c);
-			return c;
+			return (T)AddComponent(typeof(T));
 		}
 	}
 }

@@ -1,0 +1,30 @@
+// Stand-in for the Unity engine (UnityEngine): the vector, colour and math helpers the game uses.
+using System;
+
+namespace UnityEngine
+{
+	public struct Vector2
+	{
+		public float x, y;
+
+		public Vector2(float x, float y) { this.x = x; this.y = y; }
+	}
+
+	public struct Color
+	{
+		public float r, g, b, a;
+
+		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+	}
+
+	public static class Mathf
+	{
+		public static float Abs(float f) { return Math.Abs(f); }
+
+		public static float Clamp(float value, float min, float max) { return Math.Clamp(value, min, max); }
+
+		public static float Clamp01(float value) { return Math.Clamp(value, 0f, 1f); }
+	}
+}

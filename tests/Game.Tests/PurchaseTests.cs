@@ -1,0 +1,93 @@
+using System.Text;
+using com.quaretra.project.app;
+using Newtonsoft.Json.Linq;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Buying through SSP as StoreControl does, on the stand-in store (its catalogue sells diamond_60 for 120 yen).</summary>
+	public class PurchaseTests
+	{
+		const string Sku = "diamond_60";
+
+		static void OpenAndReadPrices()
+		{
+			SSP.Open();
+			SSP.PushSku(Sku);
+			bool? except = null;
+			SSP.StartReadProductInfos(20f, e => except = e);
+			Harness.RunUntil(() => except != null);
+			Assert.False(except.Value);
+			Assert.Equal(120d, SSP.GetPrice(Sku).Amount);
+		}
+
+		static SSP.Result Buy(SSP.OnRequestToGameServerCallback request)
+		{
+			SSP.Result? result = null;
+			SSP.StartPurchase(Sku, "purchase-7", null, request, r => result = r);
+			Harness.RunUntil(() => result != null);
+			return result.Value;
+		}
+
+		[Fact]
+		public void UnpaidPurchaseIsCanceledAndSendsNoReceipt()
+		{
+			try
+			{
+				OpenAndReadPrices();
+				bool sent = false;
+				var result = Buy((sku, receipt, extraArgs, respond, transactionId, payload) => sent = true);
+
+				Assert.Equal(SSP.ResultState.Canceled, result.state);
+				Assert.False(sent);
+			}
+			finally
+			{
+				SSP.Close();
+			}
+		}
+
+		[Fact]
+		public void PaidPurchaseSendsReceiptAndSucceeds()
+		{
+			try
+			{
+				OpenAndReadPrices();
+				StandInStore.PayNextPurchase();
+				string sentSku = null, sentReceipt = null, sentTransactionId = null, sentPayload = null;
+				var result = Buy((sku, receipt, extraArgs, respond, transactionId, payload) => {
+					sentSku = sku;
+					sentReceipt = Encoding.ASCII.GetString(receipt);
+					sentTransactionId = Encoding.ASCII.GetString(transactionId);
+					sentPayload = Encoding.ASCII.GetString(payload);
+					respond(SSP.Response.Success, 0);
+				});
+
+				Assert.Equal(SSP.ResultState.Success, result.state);
+				Assert.Equal(Sku, sentSku);
+				Assert.Equal(result.purchaseData, sentReceipt);
+				Assert.StartsWith("GPA.", result.transactionId);
+				Assert.Equal(result.transactionId, sentTransactionId);
+				var purchase = JObject.Parse((string)JObject.Parse(sentPayload)["json"]);
+				Assert.Equal(result.transactionId, (string)purchase["orderId"]);
+				Assert.Equal("purchase-7", (string)purchase["developerPayload"]);
+			}
+			finally
+			{
+				SSP.Close();
+			}
+		}
+
+		[Fact]
+		public void PurchaseBeforeOpenIsUnavailable()
+		{
+			SSP.Close();
+			SSP.Result? result = null;
+			SSP.StartPurchase(Sku, "purchase-8", null, null, r => result = r);
+
+			Assert.Equal(SSP.ResultState.IapSystemExcept, result.Value.state);
+			Assert.Equal(SSP.IapSystemExceptReason.Unavailable, result.Value.iapSystemExceptReason);
+		}
+	}
+}
