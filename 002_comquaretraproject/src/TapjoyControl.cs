@@ -212,6 +212,15 @@ public static class TapjoyControl
         }
 
         /// <summary>
+        /// User cohort variable indexes: 1 is the platform (SystemControl), 2 the membership, set to
+        /// "Member" on joining (TutorialAssist) and "Regular" once the account is registered.
+        /// </summary>
+        public enum CohortVariableName
+        {
+            RegularMember = 2
+        }
+
+        /// <summary>
         /// Sets the value for a user-defined variable assigned to a user for A/B testing.
         /// The <paramref name="variableIndex"/> must be a number between 1 and 10.
         /// <example>
