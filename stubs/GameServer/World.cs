@@ -16,7 +16,7 @@ namespace GameServer
 	}
 
 	/// <summary>A player as the client's Player model reads it.</summary>
-	public sealed class Player
+	public sealed partial class Player
 	{
 		public long objectID;
 		public string nickname;
@@ -51,7 +51,7 @@ namespace GameServer
 		}
 	}
 
-	public sealed class World
+	public sealed partial class World
 	{
 		// Codes the client's LoginControl tells apart.
 		public const int AuthNotFound = -3001, AuthFailed = -3002, NicknameDuplicated = -5000, BadNickname = -5001,
