@@ -1,6 +1,5 @@
 // Stand-in for the game's server: the Platform calls (server clock, asset check).
 using System;
-using System.Collections.Generic;
 using Newtonsoft.Json;
 
 namespace GameServer
@@ -14,8 +13,7 @@ namespace GameServer
 			// The asset manifest: every data file the CDN serves, with its version.
 			server.Add("PlatformCheckAssetBundle", call => {
 				call.Get<int>("ClientAssetBundleVersion");
-				var context = new Dictionary<string, object>();
-				return new { version = server.AssetVersion, Context = JsonConvert.SerializeObject(context) };
+				return new { version = server.AssetVersion, Context = JsonConvert.SerializeObject(server.AssetManifest()) };
 			});
 		}
 	}

@@ -61,7 +61,7 @@ namespace GameServer
 		}
 	}
 
-	public sealed class Server : IDisposable
+	public sealed partial class Server : IDisposable
 	{
 		readonly HttpListener listener = new HttpListener();
 		readonly Dictionary<string, Func<Call, object>> apis = new Dictionary<string, Func<Call, object>>();
@@ -114,6 +114,8 @@ namespace GameServer
 				string path = context.Request.Url.AbsolutePath;
 				if (path.StartsWith("/api/"))
 					Reply(context, 200, "application/json", Encoding.UTF8.GetBytes(Answer(path.Substring(5), ReadForm(context.Request))));
+				else if (path.StartsWith("/cdn/"))
+					ServeCdn(context, path.Substring(5));
 				else
 					Reply(context, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
 			}

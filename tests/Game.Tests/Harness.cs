@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -13,6 +14,12 @@ namespace Game.Tests
 	/// <summary>One stand-in server for the whole run, on a free loopback port, with the client pointed at it.</summary>
 	static class Harness
 	{
+		static Harness()
+		{
+			// The game keeps its files in a folder of this run's own.
+			UnityEngine.Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		}
+
 		static GameServer.Server server;
 
 		public static GameServer.Server Server

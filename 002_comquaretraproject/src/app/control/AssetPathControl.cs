@@ -3,12 +3,10 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using UnityEngine;
-using UnityEngine.Profiling;
-using Ext.Net;
 using Ext.String;
 using Ext.Unity3D;
 using Ext.Unity3D.Cdn;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 using com.quaretra.project.app.view;
 
 namespace com.quaretra.project.app.control

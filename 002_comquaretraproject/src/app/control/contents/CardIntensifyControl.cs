@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.model.type;
 using com.quaretra.project.client.storage;
+using CardIntensifyDataFile = com.quaretra.project.client.storage.Storage<short, com.quaretra.project.client.model.asset.CardIntensifyData>;
 
 namespace com.quaretra.project.app.control.contents {
 

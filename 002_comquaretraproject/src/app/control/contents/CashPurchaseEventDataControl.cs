@@ -6,6 +6,7 @@ using com.quaretra.project.app.util;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.model.type;
 using com.quaretra.project.client.storage;
+using CashPurchaseEventDataFile = com.quaretra.project.client.storage.Storage<short, com.quaretra.project.client.model.asset.CashPurchaseEventData>;
 
 namespace com.quaretra.project.app.control.contents {
 

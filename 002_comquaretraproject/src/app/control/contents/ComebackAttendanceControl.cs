@@ -4,6 +4,7 @@ using com.quaretra.project.app.control.contents.model;
 using com.quaretra.project.app.util;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.storage;
+using ComebackAttendanceDataFile = com.quaretra.project.client.storage.Storage<short, com.quaretra.project.client.model.asset.ComebackAttendanceData>;
 
 namespace com.quaretra.project.app.control.contents {
 

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 using Ext.Unity3D;
 using Ext.Unity3D.Cdn;
-using Ext.Unity3D.Res;
 using com.quaretra.project.app.view;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.model.type;
 using com.quaretra.project.client.storage;
+using ExtraResourceDataFile = com.quaretra.project.client.storage.Storage<short, com.quaretra.project.client.model.asset.ExtraResourceData>;
 
 namespace com.quaretra.project.app.control.contents {
 
@@ -57,8 +57,8 @@ namespace com.quaretra.project.app.control.contents {
 
 			/// <summary>
 			/// Codes 1 to 4 are the background videos, and each also replaces the matching
-			/// BackgroundVideo slot: 0, 2, 3 or 4, so slot 1 is never replaced here. Code 1004 is
-			/// the auto-sync folder, and 201 to 999 are icons.
+			/// BackgroundVideo slot 1 to 4. Code 1004 is the auto-sync folder, and 201 to 999 are
+			/// icons.
 			/// </summary>
 			public Data(ExtraResourceData model) {
 				this.model = model;
@@ -68,7 +68,7 @@ namespace com.quaretra.project.app.control.contents {
 						File = AssetPathControl.VIDEO_MAIN;
 						// File must be assigned before DownloadPath is read, because IsValid, and
 						// so the path, depends on File being non-null.
-						BackgroundVideo.ReplaceUri(0, WWWFile.DownloadPath.GetFileInstalledUri(DownloadPath));
+						BackgroundVideo.ReplaceUri(1, WWWFile.DownloadPath.GetFileInstalledUri(DownloadPath));
 						break;
 
 					case 2:

@@ -6,13 +6,12 @@ using Ext.Async;
 using Ext.Collection.AntiGC;
 using Ext.Unity3D;
 using Ext.Unity3D.Cdn;
-using com.quaretra.project.app.control.system;
-using com.quaretra.project.app.model;
 using com.quaretra.project.app.util;
 using com.quaretra.project.app.view;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.model.type;
 using com.quaretra.project.client.storage;
+using GroupDataFile = com.quaretra.project.client.storage.Storage<short, com.quaretra.project.client.model.asset.GroupData>;
 
 namespace com.quaretra.project.app.control.contents {
 

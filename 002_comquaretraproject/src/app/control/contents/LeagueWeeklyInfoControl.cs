@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Ext.Unity3D;
-using com.quaretra.project.app.global;
 using com.quaretra.project.app.util;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.storage;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Ext.Collection.AntiGC;
-using Ext.Util.AntiGC;
 using Ext.Unity3D;
 using com.quaretra.project.app.util;
-using com.quaretra.project.app.global;
 using com.quaretra.project.client;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.model.type;

@@ -1,4 +1,4 @@
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 using Newtonsoft.Json.Linq;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.model.type;

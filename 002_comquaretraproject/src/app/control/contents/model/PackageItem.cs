@@ -1,4 +1,4 @@
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 
 namespace com.quaretra.project.app.control.contents.model
 {

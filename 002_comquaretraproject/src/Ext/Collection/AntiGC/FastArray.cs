@@ -1,0 +1,51 @@
+using System;
+
+namespace Ext.Collection.AntiGC
+{
+	/// <summary>
+	/// 가비지를 만들지 않는 배열 리스트. 용량만큼 한 번 잡아 두고 그 안에서 채운다. 모자라면 두 배로 늘린다.
+	/// </summary>
+	public class FastArray<T>
+	{
+		protected T[] items;
+
+		public FastArray(int capacity) : this(capacity, 0) { }
+
+		/// <summary>
+		/// count 개의 칸을 기본값으로 미리 채워 둔다. 인덱스로 바로 넣을 수 있다.
+		/// </summary>
+		public FastArray(int capacity, int count)
+		{
+			items = new T[Math.Max(capacity, count)];
+			Count = count;
+		}
+
+		public int Count { get; private set; }
+
+		public T this[int index]
+		{
+			get { if (index >= Count) throw new ArgumentOutOfRangeException("index"); return items[index]; }
+			set { if (index >= Count) throw new ArgumentOutOfRangeException("index"); items[index] = value; }
+		}
+
+		public void Add(T item)
+		{
+			if (Count == items.Length)
+				Array.Resize(ref items, Math.Max(4, items.Length * 2));
+			items[Count++] = item;
+		}
+	}
+
+	/// <summary>
+	/// 값 형식을 담는 FastArray.
+	/// </summary>
+	public class FastValueArray<T> : FastArray<T> where T : struct
+	{
+		public FastValueArray(int capacity) : base(capacity) { }
+
+		public bool Contains(T item)
+		{
+			return 0 <= Array.IndexOf(items, item, 0, Count);
+		}
+	}
+}

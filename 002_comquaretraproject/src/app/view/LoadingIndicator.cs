@@ -1,0 +1,43 @@
+using System.Collections;
+using System.Collections.Generic;
+using Ext.Async;
+using Ext.Unity3D.Cdn;
+
+namespace com.quaretra.project.app.view
+{
+	/// <summary>
+	/// 로딩 인디케이터. 로딩 중에 돌려 보여 줄 엠블럼 이미지를 가진다.
+	/// </summary>
+	public static class LoadingIndicator
+	{
+		/// <summary>
+		/// 읽어 둔 엠블럼 이미지(인덱스 순서).
+		/// </summary>
+		public static readonly List<byte[]> Emblems = new List<byte[]>();
+
+		/// <summary>
+		/// 설치된 엠블럼 이미지를 차례로 읽는다. 설치되지 않았거나 읽지 못한 것은 건너뛴다.
+		/// </summary>
+		public static IEnumerator OnLoadEmblems(CancellableSignal signal, List<EmblemInfo> emblems)
+		{
+			Emblems.Clear();
+			foreach (var emblem in emblems)
+			{
+				if (!WWWFile.DownloadPathExists(emblem.DownloadPath, null))
+					continue;
+
+				var wait = WWWFile.LoadFrom_File(WWWFile.TYPE.BINARY, emblem.imagePath, null, 0, WWWFile.ORDER.Auto, null);
+				while (!wait.Value.IsDone)
+				{
+					yield return null;
+
+					if (CancellableSignal.IsCanceled(signal))
+						yield break;
+				}
+
+				if (wait.Value.IsSucceed)
+					Emblems.Add(wait.Value.Bytes);
+			}
+		}
+	}
+}
