@@ -1,10 +1,10 @@
-// Stand-in for the Unity engine (UnityEngine): the running player's settings and folders.
+// Stand-in for the Unity engine (UnityEngine): the running player's settings and the folders it keeps its files in.
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
-	public static class Application
+	public static partial class Application
 	{
 		/// <summary>The stand-in always runs the player, never the editor.</summary>
 		public static bool isPlaying { get { return true; } }
@@ -12,16 +12,21 @@ namespace UnityEngine
 		/// <summary>The bundle identifier of the player settings.</summary>
 		public static string bundleIdentifier { get { return "com.quaretra.project"; } }
 
-		public static string persistentDataPath { get { return Folder("PersistentData"); } }
+		static string persistentDataPath_;
 
-		public static string temporaryCachePath { get { return Folder("TemporaryCache"); } }
-
-		/// <summary>The player's folders sit beside the program, made on first use as the engine does.</summary>
-		static string Folder(string name)
+		/// <summary>
+		/// The app's own data folder: "Game" in the user's local application data folder, unless the host (or a test)
+		/// sets another before the game first reads it.
+		/// </summary>
+		public static string persistentDataPath
 		{
-			string path = Path.Combine(AppContext.BaseDirectory, name);
-			Directory.CreateDirectory(path);
-			return path;
+			get { return persistentDataPath_ ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Game"); }
+			set { persistentDataPath_ = value; }
 		}
+
+		public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "Game"); } }
+
+		/// <summary>The files shipped with the app: the StreamingAssets folder beside the program.</summary>
+		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 	}
 }

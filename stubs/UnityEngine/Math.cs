@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): the vector, colour and math helpers the game uses.
+// Stand-in for the Unity engine (UnityEngine): the vectors, colours and math helpers the game uses.
 using System;
 
 namespace UnityEngine
@@ -8,6 +8,13 @@ namespace UnityEngine
 		public float x, y;
 
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
+	}
+
+	public struct Color32
+	{
+		public byte r, g, b, a;
+
+		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 	}
 
 	public struct Color
