@@ -14,7 +14,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Key-value settings kept in memory for the life of the process.</summary>
-	public static class PlayerPrefs
+	public static partial class PlayerPrefs
 	{
 		static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 

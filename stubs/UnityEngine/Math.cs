@@ -33,5 +33,9 @@ namespace UnityEngine
 		public static float Clamp(float value, float min, float max) { return Math.Clamp(value, min, max); }
 
 		public static float Clamp01(float value) { return Math.Clamp(value, 0f, 1f); }
+
+		public static int Clamp(int value, int min, int max) { return Math.Clamp(value, min, max); }
+
+		public static int Min(int a, int b) { return Math.Min(a, b); }
 	}
 }

@@ -11,5 +11,13 @@ namespace System
 		{
 			return Epoch.AddMilliseconds(ms);
 		}
+
+		/// <summary>
+		/// DateTime 을 유닉스 시간(밀리초)으로. Kind 가 Local 이면 UTC 로 바꾼 뒤에 잰다.
+		/// </summary>
+		public static long DateTimeToUnixTimeMs(this DateTime time)
+		{
+			return (long)(time.ToUniversalTime() - Epoch).TotalMilliseconds;
+		}
 	}
 }

@@ -37,6 +37,7 @@ namespace com.quaretra.project.app.control
 		/// </summary>
 		const string TAG = "Asset";
 
+		public static readonly string PATH_FOLDER_DATA = AssetPathControl.PATH_FOLDER_DATA.ToString();
 		public static readonly string PATH_FOLDER_SOUND = AssetPathControl.PATH_FOLDER_DOCUMENT + "sound/";
 		public static readonly string PATH_FOLDER_SEQ = AssetPathControl.PATH_FOLDER_DOCUMENT + "seq/";
 
@@ -100,22 +101,22 @@ namespace com.quaretra.project.app.control
 
 		/// <summary>
 		/// 컨텐츠 컨트롤을 여는 순서. 그룹은 아티스트를, 카드는 아티스트·그룹·테마를, 다이아몬드 상점은 현금 구매 이벤트를,
-		/// 출석은 추가 리소스를, 음악은 그룹을 먼저 연 뒤에 연다.
+		/// 출석은 추가 리소스를, 음악은 그룹을, 히든 게임은 음악을 먼저 연 뒤에 연다.
 		/// </summary>
 		static readonly Action[] Opens = {
 			ArtistControl.Open, GroupControl.Open, ThemeTypeControl.Open, ThemeControl.Open, CardControl.Open,
 			CardIntensifyControl.Open, IntensifyTimeDataControl.Open, CashPurchaseEventDataControl.Open, DiamondStoreControl.Open,
 			CardStoreControl.Open, CardInvenExpandStoreControl.Open, HeadphoneStoreControl.Open, RhythmPointStoreControl.Open,
-			RecommendStoreControl.Open, ExtraResourceControl.Open, AttendanceControl.Open, AttendanceConsecutiveControl.Open,
-			ComebackAttendanceControl.Open, MusicControl.Open, LeagueWeeklyInfoControl.Open, LeagueWeeklyRewardControl.Open,
-			HelpControl.Open, WordFilterControl.Open,
+			RecommendStoreControl.Open, SpecialStoreControl.Open, ExtraResourceControl.Open, AttendanceControl.Open, AttendanceConsecutiveControl.Open,
+			ComebackAttendanceControl.Open, MusicControl.Open, HiddenGameControl.Open, NpcControl.Open, NewsControl.Open, UpdateNoticeControl.Open,
+			LeagueWeeklyInfoControl.Open, LeagueWeeklyRewardControl.Open, HelpControl.Open, WordFilterControl.Open,
 		};
 
 		static readonly Action[] Closes = {
-			WordFilterControl.Close, HelpControl.Close, LeagueWeeklyRewardControl.Close, LeagueWeeklyInfoControl.Close,
+			WordFilterControl.Close, HelpControl.Close, UpdateNoticeControl.Close, NewsControl.Close, NpcControl.Close, HiddenGameControl.Close, LeagueWeeklyRewardControl.Close, LeagueWeeklyInfoControl.Close,
 			MusicControl.Close, ComebackAttendanceControl.Close, AttendanceConsecutiveControl.Close, AttendanceControl.Close,
 			ExtraResourceControl.Close, RecommendStoreControl.Close, RhythmPointStoreControl.Close, HeadphoneStoreControl.Close,
-			CardInvenExpandStoreControl.Close, CardStoreControl.Close, DiamondStoreControl.Close, CashPurchaseEventDataControl.Close,
+			SpecialStoreControl.Close, CardInvenExpandStoreControl.Close, CardStoreControl.Close, DiamondStoreControl.Close, CashPurchaseEventDataControl.Close,
 			IntensifyTimeDataControl.Close, CardIntensifyControl.Close, CardControl.Close, ThemeControl.Close, ThemeTypeControl.Close,
 			GroupControl.Close, ArtistControl.Close,
 		};

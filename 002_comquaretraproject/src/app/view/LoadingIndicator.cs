@@ -1,15 +1,36 @@
 using System.Collections;
 using System.Collections.Generic;
 using Ext.Async;
+using Ext.Event;
 using Ext.Unity3D.Cdn;
 
 namespace com.quaretra.project.app.view
 {
 	/// <summary>
 	/// 로딩 인디케이터. 로딩 중에 돌려 보여 줄 엠블럼 이미지를 가진다.
+	/// Active 와 Complete 는 짝으로 세어, 마지막 Complete 에서 꺼진다. 켜지고 꺼질 때 화면 잠금(7773)에 알린다.
 	/// </summary>
 	public static class LoadingIndicator
 	{
+		static int ActiveCount;
+
+		public static bool IsActive { get { return 0 < ActiveCount; } }
+
+		public static void Active()
+		{
+			if (1 == ++ActiveCount)
+				BroadcastTunnel<int, bool>.Notify(7773, true);
+		}
+
+		/// <summary>
+		/// 켜져 있지 않을 때는 아무것도 하지 않는다.
+		/// </summary>
+		public static void Complete()
+		{
+			if (IsActive && 0 == --ActiveCount)
+				BroadcastTunnel<int, bool>.Notify(7773, false);
+		}
+
 		/// <summary>
 		/// 읽어 둔 엠블럼 이미지(인덱스 순서).
 		/// </summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Ext.Collection.AntiGC
 {
@@ -22,6 +23,8 @@ namespace Ext.Collection.AntiGC
 
 		public int Count { get; private set; }
 
+		public int Capacity { get { return items.Length; } }
+
 		public T this[int index]
 		{
 			get { if (index >= Count) throw new ArgumentOutOfRangeException("index"); return items[index]; }
@@ -33,6 +36,18 @@ namespace Ext.Collection.AntiGC
 			if (Count == items.Length)
 				Array.Resize(ref items, Math.Max(4, items.Length * 2));
 			items[Count++] = item;
+		}
+
+		public void Sort(Comparison<T> comparison)
+		{
+			Array.Sort(items, 0, Count, Comparer<T>.Create(comparison));
+		}
+
+		public T[] ToArray()
+		{
+			var array = new T[Count];
+			Array.Copy(items, array, Count);
+			return array;
 		}
 	}
 

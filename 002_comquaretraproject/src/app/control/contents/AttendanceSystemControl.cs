@@ -7,7 +7,6 @@ using com.quaretra.project.app.control.contents.model;
 using com.quaretra.project.client;
 using com.quaretra.project.client.command;
 using com.quaretra.project.client.model.account;
-using com.quaretra.project.client.protocol;
 
 namespace com.quaretra.project.app.control.contents
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Ext.Collection.AntiGC;
 using Ext.Unity3D.Cdn;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 using com.quaretra.project.app.control.contents.model;
 using com.quaretra.project.app.util;
 using com.quaretra.project.client.model.asset;
@@ -440,9 +440,8 @@ namespace com.quaretra.project.app.control.contents {
 				this.Type = CONDITION_TYPE.ChallengeCountMinMax;
 			}
 			public override bool Test (Data data) {
-				ChallengeMissionControl.DayMissionData dayMission = GameControl.ChallengeMission;
 				// Tests the count from before this play.
-				return Contains (dayMission.BeforeCount);
+				return Contains (GameControl.ChallengeMission.BeforeCount);
 			}
 		}
 

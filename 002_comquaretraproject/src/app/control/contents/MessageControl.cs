@@ -1,5 +1,4 @@
 using Ext.Collection.AntiGC;
-using Ext.Unity3D.Extension;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -263,7 +262,7 @@ namespace com.quaretra.project.app.control.contents
 
             MessageControl.IsNewInventoryFullMessage = false;
             MessageControl.Map = new Dictionary<long, MessageControl.Data>(16);
-            foreach (var raw in client.model.account.Message.Values)
+            foreach (var raw in client.storage.Storage<long, client.model.account.Message>.Values)
             {
                 var server = new MessageControl.Data(raw);
                 MessageControl.Map.Add(server.ObjectID, server);

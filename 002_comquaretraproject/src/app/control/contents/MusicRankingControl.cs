@@ -6,8 +6,6 @@ using System.Text;
 using Ext.Async;
 using Newtonsoft.Json;
 using UnityEngine;
-using UnityEngine.UI;
-using com.quaretra.project.client.Client;
 using com.quaretra.project.client.command;
 using com.quaretra.project.client.model.account;
 using com.quaretra.project.client.model.account.based;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using com.quaretra.project.app.control.contents.model;
-using com.quaretra.project.app.control.util;
 using com.quaretra.project.client.model.account;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.model.type;

@@ -160,7 +160,7 @@ namespace com.quaretra.project.app.control.contents {
             /// Resolved through LocaleControl on every read, so it follows the current language.
             /// </summary>
             public string Description { get { return LocaleControl.GetString(model.description); } }
-            public int PaymentType { get { return model.paymentType; } }
+            public ItemCategory PaymentType { get { return (ItemCategory)model.paymentType; } }
             public short BuyCount { get { return model.buyCount; } }
             public int Price { get { return model.price; } }
             public string AnalyticsData { get { return model.analyticsData; } }

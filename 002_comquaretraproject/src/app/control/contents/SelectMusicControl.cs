@@ -4,7 +4,6 @@ using UnityEngine;
 using Ext.Unity3D.Cdn;
 using com.quaretra.project.client.model.account;
 using com.quaretra.project.client.model.type;
-using com.quaretra.project.client.net.message;
 
 namespace com.quaretra.project.app.control.contents
 {

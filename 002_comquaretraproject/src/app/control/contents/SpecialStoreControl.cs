@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using com.quaretra.project.client.loader;
 using com.quaretra.project.client.model.type;
 using Ext.Collection.AntiGC;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.storage;
 using com.quaretra.project.app.util;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 
 namespace com.quaretra.project.app.control.contents
 {

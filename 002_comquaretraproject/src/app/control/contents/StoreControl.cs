@@ -4,30 +4,13 @@ using System.Collections.Generic;
 using System.Linq;
 using com.quaretra.project.Const;
 using com.quaretra.project.client;
-using com.quaretra.project.client.Client;
 using com.quaretra.project.client.model.account;
 using com.quaretra.project.client.model.type;
 using com.quaretra.project.client.command;
-using com.quaretra.project.app.tool;
-using com.quaretra.project.app.command;
-using com.quaretra.project.app.command.based;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
 using com.quaretra.project.app.control;
-using com.quaretra.project.app.control.system;
-using com.quaretra.project.app.control.input;
-using com.quaretra.project.app.control.scene;
-using com.quaretra.project.app.control.plugin;
-using com.quaretra.project.app.control.procedure;
-using com.quaretra.project.app.control.procedure.command;
-using com.quaretra.project.app.control.procedure.usecase;
-using com.quaretra.project.app.control.procedure.condition;
-using com.quaretra.project.app.control.frame.command;
 using Ext.Async;
-using Ext.Unity.Extensions;
-using Ext.Unity.SceneManager;
-using Ext.Unity.AssetBundles;
-using Ext.Unity.ScreenControl;
 
 namespace com.quaretra.project.app.control.contents
 {
@@ -640,7 +623,7 @@ namespace com.quaretra.project.app.control.contents
 		public static void BuyRecommend(RecommendStoreControl.Data data, Action<API_RESULT, int, List<ProvideControl.Data>> callback)
 		{
 			//use during tutorial
-			if (TutorialControl.Step < TutorialStep.TUTORIAL_DECK)
+			if (TutorialControl.Step < TutorialStep.TUTORIAL_CARD_GET)
 			{
 				// Recommend items paid in rhythm points or diamonds are both charged against the
 				// diamond balance; any other payment type is charged in rhythm points.

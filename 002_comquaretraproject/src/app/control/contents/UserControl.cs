@@ -3,29 +3,22 @@ using System.Text;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 using Ext.Async;
 using Ext.Event;
 
-using com.quaretra.project.app.define;
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
 
 using com.quaretra.project.client;
-using com.quaretra.project.client.Exception;
 using com.quaretra.project.client.storage;
 using com.quaretra.project.client.command;
 
-using com.quaretra.project.client.data;
-using com.quaretra.project.client.data.helper;
 
 using com.quaretra.project.client.model;
 using com.quaretra.project.client.model.type;
-using com.quaretra.project.client.model.music;
 using com.quaretra.project.client.model.account;
-using com.quaretra.project.client.model.present;
 
 namespace com.quaretra.project.app.control.contents
 {

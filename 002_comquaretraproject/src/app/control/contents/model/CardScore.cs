@@ -1,4 +1,3 @@
-using Ext.Unity3D.Cdn.WWWFile;
 
 namespace com.quaretra.project.app.control.contents.model
 {

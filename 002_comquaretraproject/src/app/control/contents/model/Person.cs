@@ -1,7 +1,6 @@
 using com.quaretra.project.client.model.account;
 using com.quaretra.project.client.model.account.based;
-using Ext.Unity3D.Cdn.WWWFile;
-using Ext.Unity3D.Extension;
+using static Ext.Unity3D.Cdn.WWWFile;
 using System.Collections.Generic;
 
 namespace com.quaretra.project.app.control.contents.model

@@ -1,6 +1,6 @@
 using com.quaretra.project.client.model.account.based;
 using com.quaretra.project.app.control.contents.itf;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 using System;
 using System.Collections.Generic;
 
