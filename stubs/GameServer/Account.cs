@@ -24,10 +24,17 @@ namespace GameServer
 				var player = new Player {
 					objectID = world.NewID(), nickname = nickname, AuthObjectID = auth.objectID,
 					language = call.Get<short>("LanguageCode"), device = call.Get<short>("DeviceValue"),
-					maxCardInvenCount = 100, nicknameChanger = 1, lastHeadphoneCharge = World.Now(),
+					maxCardInvenCount = (int)world.Row("GameConfigData", 4)["integerValue"], tutorialStep = -1, nicknameChanger = 1,
+					lastHeadphoneCharge = World.Now(),
+					// Full rechargeable headphones (the config table says how many), and a few diamonds and rhythm points.
+					freeHeadphone = (int)world.Row("GameConfigData", 6)["integerValue"], freeDiamond = 50, freeRhythmPoint = 500,
 				};
 				world.Players.Add(player.objectID, player);
 				auth.userObjectID = player.objectID;
+				// One card of each kind, and welcome messages with a card pack and diamonds attached.
+				foreach (var kind in world.Table("CardData")) world.NewCard(player, (short)kind["code"], 0);
+				world.Send(player, Item.CardPackNormal, 1, "Stella", Message.Notice, "Welcome!", "A card pack to start with.");
+				world.Send(player, Item.FreeDiamond, 100, "Stella", Message.Event, "Opening event", "Diamonds for the opening.");
 				return null;
 			});
 
@@ -36,6 +43,9 @@ namespace GameServer
 				var player = world.FindPlayer(auth.userObjectID);
 				if (player == null) throw new ApiException(World.UserNotFound, "no account for this sign-in");
 				player.device = call.Get<short>("Device");
+				world.CheckComeback(player);
+				if (player.ComebackID != 0 && World.Today() < DateTimeOffset.FromUnixTimeMilliseconds(World.ComebackEnd(player)).UtcDateTime)
+					call.Invoke("comebackAttendanceAvailable");
 				player.lastLogin = World.Now();
 				player.AccessToken = World.NewSecret();
 				return new { user = player, player.nickname, authObjectID = auth.objectID, AccessToken = player.AccessToken };
@@ -94,6 +104,9 @@ namespace GameServer
 				var player = call.Player;
 				string nickname = call.Get<string>("NewNickname");
 				world.CheckNickname(nickname, player);
+				// A rename uses a ticket; without one it costs the config table's diamonds.
+				if (player.nicknameChanger > 0) player.nicknameChanger--;
+				else world.Charge(player, Item.Diamond, (int)world.Row("GameConfigData", 7)["integerValue"]);
 				player.nickname = nickname;
 				return null;
 			});

@@ -86,6 +86,10 @@ namespace GameServer
 
 			Account.Register(this);
 			Platform.Register(this);
+			Attendance.Register(this);
+			PostBox.Register(this);
+			CardBook.Register(this);
+			Tutorial.Register(this);
 
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
