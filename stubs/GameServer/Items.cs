@@ -61,6 +61,13 @@ namespace GameServer
 			return null;
 		}
 
+		/// <summary>A number from the GameConfigData table (its integer value, else its float value).</summary>
+		public double Config(int code)
+		{
+			var row = Row("GameConfigData", code);
+			return (double)(row["integerValue"] ?? row["floatValue"]);
+		}
+
 		/// <summary>A new card of the given kind and grade, its energy and score drawn within the grade's balance.</summary>
 		public Card NewCard(Player player, short cardID, int grade)
 		{

@@ -86,6 +86,10 @@ namespace GameServer
 
 			Account.Register(this);
 			Platform.Register(this);
+			Game.Register(this);
+			Ranking.Register(this);
+			League.Register(this);
+			Home.Register(this);
 
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
