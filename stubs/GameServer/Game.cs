@@ -65,15 +65,15 @@ namespace GameServer
 
 		public readonly Dictionary<short, int> MusicDownloads = new Dictionary<short, int>();
 
-		/// <summary>Free headphones come back one per period while the player holds fewer than the rechargeable most.</summary>
+		/// <summary>Free headphones come back one per period while the player holds fewer (paid and free) than the rechargeable most.</summary>
 		public void RechargeHeadphones(Player player)
 		{
 			long term = (long)(Config(HeadphoneRechargePeriod) * 1000), now = Now();
 			int max = (int)Config(MaxRechargeableHeadphone);
-			if (player.headphone >= max || player.lastHeadphoneCharge + term > now) return;
+			if (player.headphone + player.freeHeadphone >= max || player.lastHeadphoneCharge + term > now) return;
 			long elapsed = now - player.lastHeadphoneCharge;
 			Grant(player, Item.FreeHeadphone, (int)(elapsed / term), null);
-			player.lastHeadphoneCharge = player.headphone < max ? now - elapsed % term : now;
+			player.lastHeadphoneCharge = player.headphone + player.freeHeadphone < max ? now - elapsed % term : now;
 		}
 
 		/// <summary>The day's challenge: beat one's own best on a challengable music, for a free headphone; null once done or given up.</summary>
@@ -135,7 +135,7 @@ namespace GameServer
 				world.RechargeHeadphones(player);
 				if (player.tutorialStep >= World.ProfileSetting)
 				{
-					if (player.headphone == (int)world.Config(World.MaxRechargeableHeadphone)) player.lastHeadphoneCharge = World.Now();
+					if (player.headphone + player.freeHeadphone == (int)world.Config(World.MaxRechargeableHeadphone)) player.lastHeadphoneCharge = World.Now();
 					world.Charge(player, Item.Headphone, 1);
 				}
 				player.Session = new Session { id = world.NewID(), music = music, difficult = difficult };

@@ -103,11 +103,11 @@ namespace GameServer
 				break;
 			case Item.CardInventoryExpand: player.cardInvenExpandCount += quantity; player.maxCardInvenCount += quantity; break;
 			case Item.Diamond: player.diamond += quantity; break;
-			case Item.FreeDiamond: player.diamond += quantity; player.freeDiamond += quantity; break;
+			case Item.FreeDiamond: player.freeDiamond += quantity; break;
 			case Item.RhythmPoint: player.rhythmPoint += quantity; break;
-			case Item.FreeRhythmPoint: player.rhythmPoint += quantity; player.freeRhythmPoint += quantity; break;
+			case Item.FreeRhythmPoint: player.freeRhythmPoint += quantity; break;
 			case Item.Headphone: player.headphone += quantity; break;
-			case Item.FreeHeadphone: player.headphone += quantity; player.freeHeadphone += quantity; break;
+			case Item.FreeHeadphone: player.freeHeadphone += quantity; break;
 			case Item.NicknameChanger: player.nicknameChanger += quantity; break;
 			default: throw new ApiException(ApiException.BadParameter, "unknown item " + item);
 			}
@@ -115,8 +115,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Takes a price in diamonds, rhythm points or headphones, the free part first; refuses, taking nothing,
-		/// when the player has too few.
+		/// Takes a price in diamonds, rhythm points or headphones, the free part first, then the paid part (the
+		/// player's diamond, rhythmPoint and headphone are the paid parts, as the client's UserControl reads them);
+		/// refuses, taking nothing, when the player has too few.
 		/// </summary>
 		public void Charge(Player player, Item currency, int price)
 		{
@@ -124,24 +125,28 @@ namespace GameServer
 			{
 			case Item.Diamond:
 			case Item.FreeDiamond:
-				if (player.diamond < price) throw new ApiException(DiamondShortage, "too few diamonds");
-				player.freeDiamond -= Math.Min(player.freeDiamond, price);
-				player.diamond -= price;
+				if (player.diamond + player.freeDiamond < price) throw new ApiException(DiamondShortage, "too few diamonds");
+				Take(ref player.freeDiamond, ref player.diamond, price);
 				break;
 			case Item.RhythmPoint:
 			case Item.FreeRhythmPoint:
-				if (player.rhythmPoint < price) throw new ApiException(RhythmPointShortage, "too few rhythm points");
-				player.freeRhythmPoint -= Math.Min(player.freeRhythmPoint, price);
-				player.rhythmPoint -= price;
+				if (player.rhythmPoint + player.freeRhythmPoint < price) throw new ApiException(RhythmPointShortage, "too few rhythm points");
+				Take(ref player.freeRhythmPoint, ref player.rhythmPoint, price);
 				break;
 			case Item.Headphone:
 			case Item.FreeHeadphone:
-				if (player.headphone < price) throw new ApiException(HeadphoneShortage, "too few headphones");
-				player.freeHeadphone -= Math.Min(player.freeHeadphone, price);
-				player.headphone -= price;
+				if (player.headphone + player.freeHeadphone < price) throw new ApiException(HeadphoneShortage, "too few headphones");
+				Take(ref player.freeHeadphone, ref player.headphone, price);
 				break;
 			default: throw new ApiException(ApiException.BadParameter, "not a currency: " + currency);
 			}
+		}
+
+		static void Take(ref int free, ref int paid, int price)
+		{
+			int fromFree = Math.Min(free, price);
+			free -= fromFree;
+			paid -= price - fromFree;
 		}
 	}
 }
