@@ -86,6 +86,8 @@ namespace GameServer
 
 			Account.Register(this);
 			Platform.Register(this);
+			Store.Register(this);
+			CardInventory.Register(this);
 
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();

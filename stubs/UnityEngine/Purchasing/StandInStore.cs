@@ -106,6 +106,12 @@ namespace UnityEngine.Purchasing
 			if (listener.ProcessPurchase(new PurchaseEventArgs(paid)) == PurchaseProcessingResult.Complete) ConfirmPendingPurchase(paid);
 		}
 
+		/// <summary>Whether this store signed the purchase data: what a game server asks the store about a receipt.</summary>
+		public static bool Signed(string json, string signature)
+		{
+			return json != null && signature == Sign(json);
+		}
+
 		internal static string Sign(string json)
 		{
 			return Convert.ToBase64String(HMACSHA256.HashData(signingKey, Encoding.UTF8.GetBytes(json)));
