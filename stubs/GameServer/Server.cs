@@ -90,6 +90,8 @@ namespace GameServer
 			Ranking.Register(this);
 			League.Register(this);
 			Home.Register(this);
+			Store.Register(this);
+			CardInventory.Register(this);
 
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
