@@ -1,4 +1,6 @@
-// Stand-in for the game's server: the PostBox calls (each player's messages and the items attached to them).
+// Stand-in for the game's server: the PostBox calls (each player's messages and the items attached to them). Items
+// waiting in Player.Gifts (bought for the player by another, or a card pack that did not fit the inventory) become
+// gift messages (subject "Locale@9", or "Locale@1" for a pack that did not fit) when the box is read.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -52,8 +54,17 @@ namespace GameServer
 			return message;
 		}
 
+		/// <summary>Turns the gifts waiting for a player into messages in the box.</summary>
+		public void Deliver(Player player)
+		{
+			foreach (var gift in player.Gifts)
+				Send(player, gift.Item, gift.Quantity, gift.Sender, Message.Gift, gift.Sender == player.nickname ? "Locale@1" : "Locale@9", gift.Description);
+			player.Gifts.Clear();
+		}
+
 		public Message FindMessage(Player player, long objectID)
 		{
+			Deliver(player);
 			var message = player.Messages.Find(m => m.objectID == objectID);
 			if (message == null || message.expiredAt <= Now()) throw new ApiException(MessageNotFound, "no such message");
 			return message;
@@ -79,6 +90,7 @@ namespace GameServer
 
 			server.Add("PostBoxGetMessageList", call => {
 				var player = call.Player;
+				world.Deliver(player);
 				player.Messages.RemoveAll(m => m.expiredAt <= World.Now());
 				return new { MessageList = player.Messages };
 			});
@@ -91,6 +103,7 @@ namespace GameServer
 
 			server.Add("PostBoxTakeAttachmentAll", call => {
 				var player = call.Player;
+				world.Deliver(player);
 				var list = new List<object>();
 				foreach (var message in player.Messages)
 					if (message.provideItem.HasValue && message.expiredAt > World.Now()) list.Add(world.TakeAttachment(player, message));

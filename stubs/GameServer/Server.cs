@@ -90,6 +90,12 @@ namespace GameServer
 			PostBox.Register(this);
 			CardBook.Register(this);
 			Tutorial.Register(this);
+			Game.Register(this);
+			Ranking.Register(this);
+			League.Register(this);
+			Home.Register(this);
+			Store.Register(this);
+			CardInventory.Register(this);
 
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
