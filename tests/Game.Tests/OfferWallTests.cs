@@ -9,6 +9,8 @@ namespace Game.Tests
 		public void OfferWallOpensOncePerRequest()
 		{
 			const string placement = "OfferWallPlacement";
+			// A login requests it too: a show uses up what an earlier request got.
+			TapjoyControl.ShowPlacementContent(placement);
 			Assert.False(TapjoyControl.IsPlacementRequestSuccessed(placement));
 
 			TapjoyControl.RequestPlacementContent(placement);

@@ -596,10 +596,10 @@ namespace com.quaretra.project.app.control.contents
                 this.model = model;
 
                 // Reward
-                ProvideList = new List<ProvideControl.Data>();
+                List<RecentProvide> rewards = new List<RecentProvide>();
 
                 // Null reward entries are skipped, so ProvideList can be shorter than
-                // model.reward.
+                // model.reward. CreateList hands the rewards to the player.
                 for (int rewardIndex = 0; rewardIndex < model.reward.Length; ++rewardIndex)
                 {
                     RecentProvide raw = model.reward[rewardIndex];
@@ -609,8 +609,10 @@ namespace com.quaretra.project.app.control.contents
                         continue;
                     }
 
-                    ProvideList.Add(new ProvideControl.Data(raw));
+                    rewards.Add(raw);
                 }
+
+                ProvideList = ProvideControl.CreateList(rewards);
 
                 // Ranking
                 List<RewardRanking> sort = new List<RewardRanking>();
