@@ -53,7 +53,9 @@ namespace Game.Tests
 		{
 			GameControl.SelectedMusicCode = music;
 			GameControl.SelectedDifficult = difficult;
-			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => GameControl.StageStart(done, true)));
+			// The music selection takes a headphone once the profile step of the tutorial is done.
+			bool useHeadphone = TutorialControl.Step >= TutorialStep.PROFILE_SETTING;
+			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => GameControl.StageStart(done, useHeadphone)));
 
 			var results = GameControl.OpenResults();
 			results.IsStageClear = true;
@@ -80,6 +82,7 @@ namespace Game.Tests
 		public void FinishingASongKeepsTheRecordAndGradeAndGivesTheRewards()
 		{
 			var player = SignUpAndLogin();
+			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => TutorialControl.TutorialStepComplete(TutorialStep.PROFILE_SETTING, (result, list) => done(result))));
 			int headphones = UserControl.Headphone, rhythmPoints = UserControl.FreeRhythmPoint;
 
 			int overtaken = 0;
@@ -87,6 +90,7 @@ namespace Game.Tests
 			Assert.True(GameControl.ResultsInstance.IsNewRecord);
 			// A stage costs a headphone; each player overtaken in the week's league gives one.
 			Assert.Equal(headphones - 1 + overtaken, UserControl.Headphone);
+			Assert.Equal(player.headphone + player.freeHeadphone, UserControl.Headphone);
 			var clear = rewards.Single(r => r.Tag == "clearReward");
 			Assert.Equal(ItemCategory.FREE_RHYTHM_POINT, clear.Item);
 			Assert.True(clear.Quantity > 0);
@@ -106,12 +110,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StageCompleteWithoutAStartedStageFails()
+		public void StageNeedsAHeadphoneAndAStart()
 		{
-			SignUpAndLogin();
+			var player = SignUpAndLogin();
 			GameControl.OpenResults().TotalScore = 100000;
 			Assert.Equal(API_RESULT.Except, Wait<API_RESULT>(done => GameControl.StageComplete((result, list, count) => done(result))));
 			Assert.Null(GameControl.GetRecord(1));
+
+			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => TutorialControl.TutorialStepComplete(TutorialStep.PROFILE_SETTING, (result, list) => done(result))));
+			player.headphone = player.freeHeadphone = 0;
+			player.lastHeadphoneCharge = GameServer.World.Now();
+			int headphones = UserControl.Headphone;
+			GameControl.SelectedMusicCode = 1;
+			Assert.NotEqual(API_RESULT.Ok, Wait<API_RESULT>(done => GameControl.StageStart(done, true)));
+			Assert.Equal(headphones, UserControl.Headphone);
+			Assert.Equal(0, player.freeHeadphone);
 		}
 
 		[Fact]
@@ -125,7 +138,7 @@ namespace Game.Tests
 			var data = Wait<MusicRankingControl.Data>(done => MusicRankingControl.LoadRankData(2, true, MusicRank.Type.Full, done));
 			var ids = data.List.Select(r => r.User.ObjectID).ToList();
 			Assert.True(ids.IndexOf(second.objectID) < ids.IndexOf(first.objectID));
-			Assert.Equal(first.objectID, data.List[ids.IndexOf(first.objectID)].User.ObjectID);
+			Assert.Equal(510000, data.List[ids.IndexOf(first.objectID)].Score);
 			Assert.Equal(second.objectID, data.MyRanking.User.ObjectID);
 			Assert.Equal(530000, data.MyRanking.Score);
 

@@ -110,9 +110,11 @@ namespace com.quaretra.project.app.control
 			RecommendStoreControl.Open, SpecialStoreControl.Open, ExtraResourceControl.Open, AttendanceControl.Open, AttendanceConsecutiveControl.Open,
 			ComebackAttendanceControl.Open, MusicControl.Open, HiddenGameControl.Open, NpcControl.Open, NewsControl.Open, UpdateNoticeControl.Open,
 			LeagueWeeklyInfoControl.Open, LeagueWeeklyRewardControl.Open, HelpControl.Open, WordFilterControl.Open,
+			GameControl.Open, ResultControl.Open,
 		};
 
 		static readonly Action[] Closes = {
+			ResultControl.Close, GameControl.Close,
 			WordFilterControl.Close, HelpControl.Close, UpdateNoticeControl.Close, NewsControl.Close, NpcControl.Close, HiddenGameControl.Close, LeagueWeeklyRewardControl.Close, LeagueWeeklyInfoControl.Close,
 			MusicControl.Close, ComebackAttendanceControl.Close, AttendanceConsecutiveControl.Close, AttendanceControl.Close,
 			ExtraResourceControl.Close, RecommendStoreControl.Close, RhythmPointStoreControl.Close, HeadphoneStoreControl.Close,
