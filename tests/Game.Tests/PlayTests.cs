@@ -142,7 +142,7 @@ namespace Game.Tests
 			Assert.Equal(second.objectID, data.MyRanking.User.ObjectID);
 			Assert.Equal(530000, data.MyRanking.Score);
 
-			// The list is kept in a file of the player's, which a new session reads before asking the server.
+			// The list is also kept in a file of the player's, which reads back once the memory is emptied.
 			string file = string.Format("{0}{1}/2.json", AssetControl.PATH_FOLDER_DATA, UserControl.ObjectID);
 			Harness.RunUntil(() => File.Exists(file));
 			MusicRankingControl.Open();
@@ -153,19 +153,25 @@ namespace Game.Tests
 		[Fact]
 		public void WeeklyLeagueRanksTheClassAndGivesTheWeeksRewardOnce()
 		{
+			Harness.Server.World.EndWeek();
 			var second = SignUpAndLogin();
+			var account = Tuple.Create(LoginControl.Auth, LoginControl.AccountCode, LoginControl.LoginAccessToken);
 			Play(1, Difficult.EASY, 700000, 0);
 			var first = SignUpAndLogin();
 			Play(2, Difficult.EASY, 990000, 0);
 
-			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => LeagueControl.GetRank(done)));
+			// The overtaken player logs in again: the week's table of the class, then the headphone the overtaker left.
+			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => LoginControl.Login(account.Item1, account.Item2, account.Item3, false, (result, list) => done(result))));
 			var table = Enumerable.Range(0, LeagueControl.MaxCount).Select(LeagueControl.Find).ToList();
 			Assert.All(table, r => Assert.NotNull(r.User));
-			var ids = table.Select(r => r.User.ObjectID).ToList();
-			Assert.Equal(0, ids.IndexOf(first.objectID));
-			Assert.True(ids.IndexOf(second.objectID) > 0);
-			Assert.Same(table[0], LeagueControl.MyRanking);
-			Assert.Equal(990000, LeagueControl.MyRanking.Score);
+			Assert.Equal(new[] { first.objectID, second.objectID }, table.Take(2).Select(r => r.User.ObjectID));
+			Assert.Equal(990000, table[0].Score);
+			Assert.Same(table[1], LeagueControl.MyRanking);
+			int headphones = UserControl.FreeHeadphone;
+			var gifts = Wait<List<LeagueControl.LeagueTakeHeadphone>>(done => LeagueControl.TakeLeagueGiftAll((r, list) => done(list)));
+			Assert.Equal(first.nickname, gifts.Single().Nickname);
+			Assert.Equal(headphones + 1, UserControl.FreeHeadphone);
+			Assert.Equal(second.freeHeadphone, UserControl.FreeHeadphone);
 
 			Harness.Server.World.EndWeek();
 			int diamonds = UserControl.Diamond;
@@ -173,12 +179,12 @@ namespace Game.Tests
 			Assert.Equal(API_RESULT.Ok, reward.Item1);
 			Assert.Equal(LeagueWeeklyClass.CLASS_A, reward.Item2.LeagueClass);
 			Assert.Equal(LeagueWeeklyClass.CLASS_B, reward.Item2.UpdateClass);
-			Assert.Equal(first.objectID, reward.Item2.MyRanking.User.ObjectID);
-			Assert.Equal(100, reward.Item2.ProvideList.Single().Quantity);
-			Assert.Equal(diamonds + 100, UserControl.Diamond);
+			Assert.Equal(1, reward.Item2.MyRanking.Rank);
+			Assert.Equal(50, reward.Item2.ProvideList.Single().Quantity);
+			Assert.Equal(diamonds + 50, UserControl.Diamond);
 
 			Assert.Equal(API_RESULT.HaveReward, Wait<API_RESULT>(done => LeagueControl.GetReward((r, w) => done(r))));
-			Assert.Equal(diamonds + 100, UserControl.Diamond);
+			Assert.Equal(diamonds + 50, UserControl.Diamond);
 		}
 
 		[Fact]
