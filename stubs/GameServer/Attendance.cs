@@ -52,7 +52,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Today's attendance: the reward of today's row of the attendance table (months 0 is every month), tagged
+		/// Today's attendance: the reward of today's row of the attendance table (a row per day of each month), tagged
 		/// attendanceReward, and, when the streak reaches the month's consecutive row, that reward, tagged
 		/// attendanceConsecutiveReward.
 		/// </summary>
@@ -68,7 +68,7 @@ namespace GameServer
 			var rewards = new List<object>();
 			foreach (JObject row in Table("AttendanceData"))
 			{
-				if ((int)row["days"] != today.Day || ((int)row["months"] != 0 && (int)row["months"] != today.Month)) continue;
+				if ((int)row["days"] != today.Day || (int)row["months"] != today.Month) continue;
 				for (int i = 1; i <= 5; i++)
 					if (row["icon" + i] != null && row["quantity" + i] != null)
 						rewards.Add(Grant(player, IconItem((int)row["icon" + i]), (int)row["quantity" + i], "attendanceReward"));

@@ -47,6 +47,9 @@ namespace Game.Tests
 			{
 				Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
 				UnityEngine.FrameLoop.Step();
+				// The frame's updates that SystemControl.Update runs in the game.
+				com.quaretra.project.app.control.NetworkControl.Update();
+				com.quaretra.project.app.control.TimeControl.Update();
 				Thread.Sleep(1);
 			}
 		}

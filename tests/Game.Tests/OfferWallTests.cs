@@ -9,6 +9,8 @@ namespace Game.Tests
 		public void OfferWallOpensOncePerRequest()
 		{
 			const string placement = "OfferWallPlacement";
+			// A login requests it too: showing it uses that request up.
+			TapjoyControl.ShowPlacementContent(placement);
 			Assert.False(TapjoyControl.IsPlacementRequestSuccessed(placement));
 
 			TapjoyControl.RequestPlacementContent(placement);

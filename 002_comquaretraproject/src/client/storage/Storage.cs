@@ -43,13 +43,13 @@ namespace com.quaretra.project.client.storage
 		}
 
 		/// <summary>
-		/// Replaces the table with the given items. An item whose key is already in the table replaces the earlier one.
+		/// Replaces the table with the given items (none when items is null). An item whose key is already in the table replaces the earlier one.
 		/// </summary>
 		public static void Open(V[] items, Func<V, K> keySelector, string disposeTag)
 		{
 			Clear();
 
-			foreach(var item in items)
+			foreach(var item in items ?? new V[0])
 				Add(keySelector(item), item);
 
 			if(null == Opened)

@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using com.quaretra.project.app.control;
+using com.quaretra.project.app.control.based;
+using com.quaretra.project.app.control.contents;
+using com.quaretra.project.client;
+using com.quaretra.project.client.model.type;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The player's account through the controls, as the screens call them, on a freshly signed-up guest.</summary>
+	public class AccountTests : IDisposable
+	{
+		/// <summary>The server and the data load, with NetworkControl handing failed calls back to their callers.</summary>
+		public AccountTests()
+		{
+			Harness.Server.ToString();
+			NetworkControl.Open();
+			Harness.RunUntil(() => NetworkControl.IsDone);
+			if (AssetControl.State != AssetControl.STATE.Done)
+			{
+				AssetControl.Open();
+				Harness.RunUntil(() => AssetControl.State == AssetControl.STATE.Done);
+			}
+		}
+
+		public void Dispose()
+		{
+			NetworkControl.Close();
+		}
+
+		static T Wait<T>(Action<Action<T>> call) where T : class
+		{
+			T result = null;
+			call(r => result = r);
+			Harness.RunUntil(() => result != null);
+			return result;
+		}
+
+		static API_RESULT Run(Action<Action<API_RESULT>> call)
+		{
+			return (API_RESULT)Wait<object>(done => call(r => done(r)));
+		}
+
+		/// <summary>A new guest on this device: its sign-up.</summary>
+		static API_RESULT SignUp(string nickname)
+		{
+			LoginControl.ClearAccount();
+			return Run(done => LoginControl.SignUp(0, nickname, (short)Language.enUS, done));
+		}
+
+		static GameServer.Player SignUpAndLogin()
+		{
+			Assert.Equal(API_RESULT.Ok, SignUp(Harness.NewNickname()));
+			Assert.Equal(API_RESULT.Ok, Run(done => LoginControl.LoginAuto((result, list) => done(result))));
+			return Harness.Server.World.FindPlayer(UserControl.ObjectID);
+		}
+
+		[Fact]
+		public void GuestSignsUpAndLogsInWithCardsAndBook()
+		{
+			string nickname = Harness.NewNickname();
+			Assert.Equal(API_RESULT.Ok, SignUp(nickname));
+			Assert.Equal(API_RESULT.Ok, Run(done => LoginControl.LoginAuto((result, list) => done(result))));
+
+			var player = Harness.Server.World.FindPlayer(UserControl.ObjectID);
+			Assert.True(LoginControl.IsLogined);
+			Assert.Equal(nickname, UserControl.Nickname);
+			Assert.Equal(player.freeDiamond, UserControl.FreeDiamond);
+			Assert.Equal(player.Cards.Select(c => c.objectID).OrderBy(id => id), InventoryControl.CardMap.Keys.OrderBy(id => id));
+			// The login registers the inventory's cards in the book, on the server and in the control.
+			Assert.Equal(player.Cards.Select(c => c.cardID).Distinct().Count(), player.CardBook.Count);
+			Assert.Equal(player.CardBook.Count, CardBookControl.MyInfo.Count);
+		}
+
+		[Fact]
+		public void NicknameTheServerRejectsFailsTheSignUp()
+		{
+			Assert.Equal(API_RESULT.BadNickname, SignUp("a nickname far too long"));
+			string taken = Harness.NewNickname();
+			Assert.Equal(API_RESULT.Ok, SignUp(taken));
+			Assert.Equal(API_RESULT.Duplicated, SignUp(taken));
+		}
+
+		[Fact]
+		public void NicknameLanguageAndProfileImageChange()
+		{
+			var player = SignUpAndLogin();
+			string first = Harness.NewNickname(), second = Harness.NewNickname();
+			int diamonds = UserControl.Diamond;
+
+			// The first rename uses the free ticket, the next one costs diamonds.
+			Assert.Equal(API_RESULT.Ok, Run(done => UserControl.ChangeNickname(first, done)));
+			Assert.Equal(diamonds, UserControl.Diamond);
+			Assert.Equal(API_RESULT.Ok, Run(done => UserControl.ChangeNickname(second, done)));
+			Assert.Equal(diamonds - UserControl.NicknameChangeDiamondCost, UserControl.Diamond);
+			Assert.Equal(API_RESULT.Ok, Run(done => UserControl.ChangeLanguage((short)Language.jaJP, done)));
+			Assert.Equal(API_RESULT.Ok, Run(done => UserControl.ChangeProfileImage(ArtistControl.Find(2), done)));
+
+			Assert.Equal(second, UserControl.Nickname);
+			Assert.Equal(Language.jaJP, UserControl.Language);
+			Assert.Equal((short)Language.jaJP, LocaleControl.LanguageCode);
+			Assert.Equal(2, UserControl.ProfileArtistCode);
+			Assert.Equal((second, (int)Language.jaJP, (short?)2), (player.nickname, player.language, player.profileImage));
+			Assert.Equal((0, UserControl.Diamond), (player.nicknameChanger, player.diamond + player.freeDiamond));
+		}
+
+		[Fact]
+		public void GuestLeavesTheGameOnlyWithItsOwnToken()
+		{
+			var player = SignUpAndLogin();
+
+			Assert.Equal(API_RESULT.AuthFailed, Run(done => UserControl.Leave(false, "not the token", done)));
+			Assert.True(UserControl.IsOpened);
+
+			Assert.Equal(API_RESULT.Ok, Run(done => UserControl.Leave(false, LoginControl.LoginAccessToken, done)));
+			Assert.False(UserControl.IsOpened);
+			Assert.False(LoginControl.IsAccountExists);
+			Assert.Null(Harness.Server.World.FindPlayer(player.objectID));
+		}
+
+		/// <summary>The player's balance of what a reward icon stands for (201 diamonds, 202 rhythm points, 203 headphones).</summary>
+		static int Balance(short? icon)
+		{
+			return icon == 201 ? UserControl.Diamond : icon == 202 ? UserControl.RhythmPoint : UserControl.Headphone;
+		}
+
+		[Fact]
+		public void DailyAttendanceGrantsTheDaysRewardOnce()
+		{
+			var player = SignUpAndLogin();
+			Assert.Equal(API_RESULT.Ok, Run(done => AttendanceSystemControl.GetAttendanceInfo(done)));
+			Assert.False(AttendanceSystemControl.IsTakeReward);
+			var reward = AttendanceControl.Find((short)TimeControl.CurrentTime.Day).Item[0];
+			int before = Balance(reward.Icon);
+
+			var list = Wait<List<ProvideControl.Data>>(done => AttendanceSystemControl.CheckAttendance((result, l) => done(l ?? new List<ProvideControl.Data>()), "attendanceReward"));
+
+			Assert.Equal(reward.Quantity, list.Single().Quantity);
+			Assert.Equal(before + reward.Quantity, Balance(reward.Icon));
+			Assert.Equal(UserControl.Diamond, player.diamond + player.freeDiamond);
+			Assert.Equal(API_RESULT.Ok, Run(done => AttendanceSystemControl.GetAttendanceInfo(done)));
+			Assert.True(AttendanceSystemControl.IsTakeReward);
+			Assert.Equal(API_RESULT.AlreadyTakeReward, Run(done => AttendanceSystemControl.CheckAttendance((result, l) => done(result))));
+		}
+
+		[Fact]
+		public void MessagesLoadAndTheirAttachmentsReachThePlayer()
+		{
+			var player = SignUpAndLogin();
+			Assert.Equal(API_RESULT.Ok, Run(done => MessageControl.GetMessageList(true, done)));
+			var diamondMessage = MessageControl.Map.Values.Single(m => m.ProvideItem == ItemCategory.FREE_DIAMOND);
+			int diamonds = UserControl.Diamond, cards = InventoryControl.CardMap.Count;
+
+			Assert.Equal(API_RESULT.Ok, Run(done => MessageControl.TakeAttachment(false, diamondMessage.ObjectID, (result, list) => done(result))));
+			Assert.Equal(diamonds + diamondMessage.Quantity, UserControl.Diamond);
+			// Taken once only: the message keeps no attachment.
+			Assert.Equal(API_RESULT.Except, Run(done => MessageControl.TakeAttachment(false, diamondMessage.ObjectID, (result, list) => done(result))));
+
+			// The rest: the welcome card pack, whose card goes to the inventory and the book.
+			Assert.Equal(API_RESULT.Ok, Run(done => MessageControl.TakeAttachmentAll((result, list) => done(result))));
+			Assert.Equal(cards + 1, InventoryControl.CardMap.Count);
+			Assert.Equal(player.Cards.Count, InventoryControl.CardMap.Count);
+
+			Assert.Equal(API_RESULT.Ok, Run(done => MessageControl.Delete(diamondMessage.ObjectID, done)));
+			Assert.Equal(API_RESULT.Ok, Run(done => MessageControl.GetMessageList(true, done)));
+			Assert.Null(MessageControl.Find(diamondMessage.ObjectID));
+			Assert.Equal(1, MessageControl.DisplayList.Count);
+			Assert.False(MessageControl.HasReceipt());
+		}
+
+		[Fact]
+		public void TutorialStepIsRecordedOnceWithItsReward()
+		{
+			var player = SignUpAndLogin();
+			int cards = InventoryControl.CardMap.Count;
+			Assert.False(TutorialControl.IsCompleted);
+
+			var list = Wait<List<ProvideControl.Data>>(done => TutorialControl.TutorialStepComplete(TutorialStep.TUTORIAL_NORMAL_CARD_PACK30, (result, l) => done(l)));
+
+			Assert.Equal(30, list.Single().Cards.Count);
+			Assert.True(TutorialControl.IsCompleted);
+			Assert.Equal((int)TutorialStep.TUTORIAL_NORMAL_CARD_PACK30, player.tutorialStep);
+			Assert.Equal(cards + 30, InventoryControl.CardMap.Count);
+			Assert.Equal(API_RESULT.AlreadyCompleted, Run(done => TutorialControl.TutorialStepComplete(TutorialStep.TUTORIAL_NORMAL_CARD_PACK30, (result, l) => done(result))));
+		}
+	}
+}
