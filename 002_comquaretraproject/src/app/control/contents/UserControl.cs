@@ -15,7 +15,6 @@ using com.quaretra.project.client;
 using com.quaretra.project.client.storage;
 using com.quaretra.project.client.command;
 
-
 using com.quaretra.project.client.model;
 using com.quaretra.project.client.model.type;
 using com.quaretra.project.client.model.account;
