@@ -68,6 +68,16 @@ namespace com.quaretra.project.client.storage
 				Map.Add(key, List.AddLast(new KeyValuePair<K, V>(key, value)));
 		}
 
+		public static void Remove(K key)
+		{
+			LinkedListNode<KeyValuePair<K, V>> node;
+			if(Map.TryGetValue(key, out node))
+			{
+				List.Remove(node);
+				Map.Remove(key);
+			}
+		}
+
 		public static V Find(K key)
 		{
 			LinkedListNode<KeyValuePair<K, V>> node;

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using Ext.Collection.AntiGC;
 using Ext.Event;
 using com.quaretra.project.app.control.based;
+using com.quaretra.project.client;
 using com.quaretra.project.client.command;
 using com.quaretra.project.client.model.account;
+using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.model.type;
 using com.quaretra.project.client.storage;
 using DownloadPath = Ext.Unity3D.Cdn.WWWFile.DownloadPath;
@@ -47,6 +49,27 @@ namespace com.quaretra.project.app.control.contents
 
 			public long ObjectID { get { return null != Raw ? Raw.objectID : 0L; } }
 			public bool IsRCard { get { return CardGrade.R == Grade; } }
+			public bool IsEquip { get { return null != Raw && Raw.isEquip; } }
+
+			/// <summary>
+			/// 팔면 받는 리듬 포인트. 등급의 판매 표(CardSellData)에서.
+			/// </summary>
+			public int SellPrice { get { return Storage<short, CardSellData>.Find((short)Grade).price; } }
+
+			/// <summary>
+			/// 강화 표(CardIntensifyControl)의 등급·레벨 코드.
+			/// </summary>
+			public short IntensifyCode { get { return CardIntensifyControl.GetCode(Grade, Level); } }
+
+			/// <summary>
+			/// 서버가 돌려준 카드로 바꾼다(강화한 뒤).
+			/// </summary>
+			public void Refresh(Card raw)
+			{
+				Raw = raw;
+				Grade = raw.grade;
+				Level = raw.level;
+			}
 
 			public void ExtractSmallImagePath(List<DownloadPath> paths)
 			{
@@ -134,6 +157,121 @@ namespace com.quaretra.project.app.control.contents
 			}
 			BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.get", (object[])null);
 			BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.count", (object[])null);
+		}
+
+		/// <summary>
+		/// 카드를 장착한다. 서버처럼 그 아티스트의 다른 카드는 내려놓는다. isEnterImmediately 는 화면의 일이다.
+		/// </summary>
+		public static void Equip(bool isEnterImmediately, CardItem cardItem, Action<API_RESULT> callback)
+		{
+			CardInventory.equip((handle) => {
+				if (handle.isSucceed)
+				{
+					foreach (var other in CardMap.Values)
+					{
+						if (other.IsEquip && other.Card.ArtistCode == cardItem.Card.ArtistCode)
+							other.Raw.isEquip = false;
+					}
+					cardItem.Raw.isEquip = true;
+					BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.equip", (object[])null);
+				}
+				if (null != callback)
+					callback(ToResult(handle));
+			}, cardItem.ObjectID);
+		}
+
+		public static void Unequip(CardItem cardItem, Action<API_RESULT> callback)
+		{
+			CardInventory.unequip((handle) => {
+				if (handle.isSucceed)
+				{
+					cardItem.Raw.isEquip = false;
+					BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.unequip", (object[])null);
+				}
+				if (null != callback)
+					callback(ToResult(handle));
+			}, cardItem.ObjectID);
+		}
+
+		/// <summary>
+		/// 카드를 팔고 판매 가격만큼 리듬 포인트를 받는다.
+		/// </summary>
+		public static void Sell(CardItem cardItem, Action<API_RESULT> callback)
+		{
+			CardInventory.sell((handle) => {
+				if (handle.isSucceed)
+				{
+					RemoveCard(cardItem.ObjectID);
+					UserControl.PaidRhythmPoint += cardItem.SellPrice;
+					BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.sell", (object[])null);
+					BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.count", (object[])null);
+				}
+				if (null != callback)
+					callback(ToResult(handle));
+			}, cardItem.ObjectID);
+		}
+
+		/// <summary>
+		/// 재료 카드로 카드를 강화한다. 서버가 시도한(ABORT 가 아닌) 재료는 없어지고, 그 가격(prices, 할인율 priceRate 로 나눈 값)만큼
+		/// 리듬 포인트가 줄며, 카드는 서버가 돌려준 레벨과 점수가 된다.
+		/// </summary>
+		public static void Intensify(CardItem cardItem, List<CardItem> materials, List<int> prices, short priceRate, Action<API_RESULT, CardIntensifyResult[]> callback)
+		{
+			CardInventory.intensify((handle, intensify) => {
+				if (handle.isSucceed)
+				{
+					for (int i = 0; i < intensify.result.Length; ++i)
+					{
+						if (CardIntensifyResult.ABORT == intensify.result[i])
+							continue;
+						RemoveCard(materials[i].ObjectID);
+						if (i < prices.Count)
+							UserControl.DecreaseRhythmPoint(prices[i] / priceRate);
+					}
+					Storage<long, Card>.Add(intensify.card.objectID, intensify.card);
+					cardItem.Refresh(intensify.card);
+					BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.count", (object[])null);
+				}
+				if (null != callback)
+					callback(ToResult(handle), handle.isSucceed ? intensify.result : null);
+			}, cardItem.ObjectID, priceRate, materials.ConvertAll(material => material.ObjectID).ToArray());
+		}
+
+		/// <summary>
+		/// 지금 걸린 강화 할인율(IntensifyTimeData 의 rate). 없으면 1.
+		/// </summary>
+		public static short GetIntensifyPriceRate()
+		{
+			var now = TimeControl.CurrentTime;
+			for (int i = 0; i < IntensifyTimeDataControl.DisplayList.Count; ++i)
+			{
+				if (IntensifyTimeDataControl.DisplayList[i].DisplayTerm.Contains(now))
+					return IntensifyTimeDataControl.DisplayList[i].Asset.rate;
+			}
+			return 1;
+		}
+
+		static void RemoveCard(long objectID)
+		{
+			Storage<long, Card>.Remove(objectID);
+			CardMap.Remove(objectID);
+		}
+
+		/// <summary>
+		/// 서버의 카드 오류 코드를 부른 쪽이 가려 보는 결과로.
+		/// </summary>
+		static API_RESULT ToResult(Client.NetworkHandler handle)
+		{
+			if (handle.isSucceed)
+				return API_RESULT.Ok;
+			switch (handle.code)
+			{
+			case -7001:	return API_RESULT.NullCardItem;
+			case -7003:	return API_RESULT.EquipSlotExcess;
+			case -7004:	return API_RESULT.MissMatchPrice;
+			case -6004:	return API_RESULT.NotEnoughGold;
+			default:	return API_RESULT.Except;
+			}
 		}
 
 		/// <summary>
