@@ -9,7 +9,7 @@ namespace Game.Tests
 		public void OfferWallOpensOncePerRequest()
 		{
 			const string placement = "OfferWallPlacement";
-			// A login requests it too: a show uses up what an earlier request got.
+			// A login requests it too: showing it uses that request up.
 			TapjoyControl.ShowPlacementContent(placement);
 			Assert.False(TapjoyControl.IsPlacementRequestSuccessed(placement));
 
