@@ -36,7 +36,7 @@ namespace GameServer
 	public sealed partial class World
 	{
 		// Codes the client's store tells apart.
-		public const int DiamondShortage = -6001, RhythmPointShortage = -6004, HeadphoneShortage = -6002;
+		public const int DiamondShortage = -6001, RhythmPointShortage = -6004, HeadphoneShortage = -6003;
 
 		readonly Random random = new Random();
 		readonly Dictionary<string, JArray> tables = new Dictionary<string, JArray>();

@@ -11,53 +11,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The player's account through the controls, as the screens call them, on a freshly signed-up guest.</summary>
-	public class AccountTests : IDisposable
+	public class AccountTests : ControlTests
 	{
-		/// <summary>The server and the data load, with NetworkControl handing failed calls back to their callers.</summary>
-		public AccountTests()
-		{
-			Harness.Server.ToString();
-			NetworkControl.Open();
-			Harness.RunUntil(() => NetworkControl.IsDone);
-			if (AssetControl.State != AssetControl.STATE.Done)
-			{
-				AssetControl.Open();
-				Harness.RunUntil(() => AssetControl.State == AssetControl.STATE.Done);
-			}
-		}
-
-		public void Dispose()
-		{
-			NetworkControl.Close();
-		}
-
-		static T Wait<T>(Action<Action<T>> call) where T : class
-		{
-			T result = null;
-			call(r => result = r);
-			Harness.RunUntil(() => result != null);
-			return result;
-		}
-
-		static API_RESULT Run(Action<Action<API_RESULT>> call)
-		{
-			return (API_RESULT)Wait<object>(done => call(r => done(r)));
-		}
-
-		/// <summary>A new guest on this device: its sign-up.</summary>
-		static API_RESULT SignUp(string nickname)
-		{
-			LoginControl.ClearAccount();
-			return Run(done => LoginControl.SignUp(0, nickname, (short)Language.enUS, done));
-		}
-
-		static GameServer.Player SignUpAndLogin()
-		{
-			Assert.Equal(API_RESULT.Ok, SignUp(Harness.NewNickname()));
-			Assert.Equal(API_RESULT.Ok, Run(done => LoginControl.LoginAuto((result, list) => done(result))));
-			return Harness.Server.World.FindPlayer(UserControl.ObjectID);
-		}
-
 		[Fact]
 		public void GuestSignsUpAndLogsInWithCardsAndBook()
 		{

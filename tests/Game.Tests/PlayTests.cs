@@ -12,42 +12,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Playing for results through the controls, with scores the test makes up (the play screen comes later).</summary>
-	public class PlayTests : IDisposable
+	public class PlayTests : ControlTests
 	{
-		public PlayTests()
-		{
-			Harness.Server.ToString();
-			NetworkControl.Open();
-			Harness.RunUntil(() => NetworkControl.IsDone);
-			if (AssetControl.State != AssetControl.STATE.Done)
-			{
-				AssetControl.Open();
-				Harness.RunUntil(() => AssetControl.State == AssetControl.STATE.Done);
-			}
-		}
-
-		public void Dispose()
-		{
-			NetworkControl.Close();
-		}
-
-		static T Wait<T>(Action<Action<T>> call)
-		{
-			bool done = false;
-			T result = default(T);
-			call(r => { result = r; done = true; });
-			Harness.RunUntil(() => done);
-			return result;
-		}
-
-		static GameServer.Player SignUpAndLogin()
-		{
-			LoginControl.ClearAccount();
-			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => LoginControl.SignUp(0, Harness.NewNickname(), (short)Language.enUS, done)));
-			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => LoginControl.LoginAuto((result, list) => done(result))));
-			return Harness.Server.World.FindPlayer(UserControl.ObjectID);
-		}
-
 		/// <summary>A stage of the selected music and difficulty, as the play screen ends it: the results, the client's record, then StageComplete.</summary>
 		static List<ProvideControl.Data> Play(short music, Difficult difficult, int score, int miss, int good = 20, int perfect = 100, int sPerfect = 80, Action<int> overtaken = null)
 		{

@@ -12,43 +12,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The stores and the card operations through the controls, as the screens call them, on a freshly signed-up guest.</summary>
-	public class StoreTests : IDisposable
+	public class StoreTests : ControlTests
 	{
-		public StoreTests()
-		{
-			Harness.Server.ToString();
-			NetworkControl.Open();
-			Harness.RunUntil(() => NetworkControl.IsDone);
-			if (AssetControl.State != AssetControl.STATE.Done)
-			{
-				AssetControl.Open();
-				Harness.RunUntil(() => AssetControl.State == AssetControl.STATE.Done);
-			}
-		}
-
-		public void Dispose()
-		{
-			NetworkControl.Close();
-		}
-
-		static T Wait<T>(Action<Action<T>> call) where T : struct
-		{
-			T? result = null;
-			call(r => result = r);
-			Harness.RunUntil(() => result != null);
-			return result.Value;
-		}
-
-		static API_RESULT Run(Action<Action<API_RESULT>> call) { return Wait(call); }
-
-		static GameServer.Player SignUpAndLogin()
-		{
-			LoginControl.ClearAccount();
-			Assert.Equal(API_RESULT.Ok, Run(done => LoginControl.SignUp(0, Harness.NewNickname(), (short)Language.enUS, done)));
-			Assert.Equal(API_RESULT.Ok, Run(done => LoginControl.LoginAuto((result, list) => done(result))));
-			return Harness.Server.World.FindPlayer(UserControl.ObjectID);
-		}
-
 		[Fact]
 		public void CardPackBoughtWithDiamondsCostsItsPriceAndAddsItsCards()
 		{
