@@ -22,12 +22,12 @@ namespace GameServer
 				string nickname = call.Get<string>("Nickname");
 				world.CheckNickname(nickname, null);
 				var player = new Player {
-					objectID = world.NewID(), nickname = nickname, AuthObjectID = auth.objectID,
+					objectID = world.NewID(), nickname = nickname,
 					language = call.Get<short>("LanguageCode"), device = call.Get<short>("DeviceValue"),
-					maxCardInvenCount = (int)world.Row("GameConfigData", 4)["integerValue"], tutorialStep = -1, nicknameChanger = 1,
+					maxCardInvenCount = (int)world.Config(World.InitMaxCardInventory), tutorialStep = -1, nicknameChanger = 1,
 					lastHeadphoneCharge = World.Now(),
 					// Full rechargeable headphones (the config table says how many), and a few diamonds and rhythm points.
-					freeHeadphone = (int)world.Row("GameConfigData", 6)["integerValue"], freeDiamond = 50, freeRhythmPoint = 500,
+					freeHeadphone = (int)world.Config(World.MaxRechargeableHeadphone), freeDiamond = 50, freeRhythmPoint = 500,
 				};
 				world.Players.Add(player.objectID, player);
 				auth.userObjectID = player.objectID;
@@ -44,8 +44,7 @@ namespace GameServer
 				if (player == null) throw new ApiException(World.UserNotFound, "no account for this sign-in");
 				player.device = call.Get<short>("Device");
 				world.CheckComeback(player);
-				if (player.ComebackID != 0 && World.Today() < DateTimeOffset.FromUnixTimeMilliseconds(World.ComebackEnd(player)).UtcDateTime)
-					call.Invoke("comebackAttendanceAvailable");
+				if (World.ComebackDay(player) >= 0) call.Invoke("comebackAttendanceAvailable");
 				player.lastLogin = World.Now();
 				player.AccessToken = World.NewSecret();
 				return new { user = player, player.nickname, authObjectID = auth.objectID, AccessToken = player.AccessToken };
@@ -69,13 +68,14 @@ namespace GameServer
 
 			server.Add("AccountChangeAuthentication", call => {
 				var player = call.Player;
+				long authObjectID = call.Get<long>("AuthObjectID");
 				Authentication current = null;
 				foreach (var a in world.Auths.Values)
-					if (a.objectID == call.Get<long>("AuthObjectID") && a.userObjectID == player.objectID) current = a;
+					if (a.objectID == authObjectID && a.userObjectID == player.objectID) current = a;
 				if (current == null || current.localPassword != call.Get<string>("CurrentAuthProviderAccessToken"))
 					throw new ApiException(World.AuthFailed, "current sign-in does not match");
 				string userID = call.Get<string>("NewAuthProviderUserID");
-				if (world.Auths.ContainsKey(userID) && world.Auths[userID] != current) throw new ApiException(-3006, "sign-in taken");
+				if (world.Auths.ContainsKey(userID) && world.Auths[userID] != current) throw new ApiException(World.AuthTaken, "sign-in taken");
 				world.Auths.Remove(current.userID);
 				current.provider = call.Get<int>("NewAuthProviderValue");
 				current.userID = userID;
@@ -106,20 +106,20 @@ namespace GameServer
 				world.CheckNickname(nickname, player);
 				// A rename uses a ticket; without one it costs the config table's diamonds.
 				if (player.nicknameChanger > 0) player.nicknameChanger--;
-				else world.Charge(player, Item.Diamond, (int)world.Row("GameConfigData", 7)["integerValue"]);
+				else world.Charge(player, Item.Diamond, (int)world.Config(World.NicknameChangeDiamondCost));
 				player.nickname = nickname;
 				return null;
 			});
 
 			server.Add("AccountGetUserData", call => {
-				var self = call.Player;
+				_ = call.Player;
 				var player = world.FindPlayer(call.Get<long>("SearchUserObjectID"));
 				if (player == null) throw new ApiException(World.UserNotFound, "no such user");
 				return new { User = player.User() };
 			});
 
 			server.Add("AccountGetUserDataWithNickname", call => {
-				var self = call.Player;
+				_ = call.Player;
 				var player = world.FindPlayer(call.Get<string>("SearchNickname"));
 				if (player == null) throw new ApiException(World.UserNotFound, "no such user");
 				return new { User = player.User() };

@@ -90,6 +90,13 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>The day of the player's comeback week (0 for its first), or -1 outside one.</summary>
+		public static int ComebackDay(Player player)
+		{
+			int day = (Today() - player.ComebackStart).Days;
+			return player.ComebackID != 0 && day < player.ComebackTaken.Length ? day : -1;
+		}
+
 		public static long ComebackEnd(Player player)
 		{
 			return new DateTimeOffset(player.ComebackStart.AddDays(player.ComebackTaken.Length), TimeSpan.Zero).ToUnixTimeMilliseconds();
@@ -116,8 +123,8 @@ namespace GameServer
 			// The day of the comeback week's reward is the number of days since it started.
 			server.Add("AttendanceComebackAttendanceGetAndTake", call => {
 				var player = call.Player;
-				int day = (World.Today() - player.ComebackStart).Days;
-				if (player.ComebackID == 0 || day >= player.ComebackTaken.Length) throw new ApiException(World.NoComeback, "no comeback week");
+				int day = World.ComebackDay(player);
+				if (day < 0) throw new ApiException(World.NoComeback, "no comeback week");
 				var take = new List<object>();
 				if (!player.ComebackTaken[day])
 				{

@@ -19,11 +19,6 @@ namespace GameServer
 		public readonly Dictionary<short, CardBookEntry> CardBook = new Dictionary<short, CardBookEntry>();
 	}
 
-	public sealed partial class World
-	{
-		public const int CardNotFound = -10001;
-	}
-
 	static class CardBook
 	{
 		public static void Register(Server server)
@@ -31,7 +26,7 @@ namespace GameServer
 			var world = server.World;
 
 			server.Add("CardBookGetList", call => {
-				call.Player.ToString();
+				_ = call.Player;
 				var target = world.FindPlayer(call.Get<long>("TargetUserObject"));
 				if (target == null) throw new ApiException(World.UserNotFound, "no such user");
 				return new { CardBookList = target.CardBook.Values };
@@ -41,8 +36,7 @@ namespace GameServer
 			server.Add("CardBookRegist", call => {
 				var player = call.Player;
 				var ids = JsonConvert.DeserializeObject<List<long>>(call.Get<string>("CardObjectIDList"));
-				var cards = ids.ConvertAll(id => player.Cards.Find(card => card.objectID == id));
-				if (cards.Contains(null)) throw new ApiException(World.CardNotFound, "not the player's card");
+				var cards = ids.ConvertAll(id => CardInventory.Find(player, id));
 				foreach (var card in cards)
 				{
 					CardBookEntry entry;

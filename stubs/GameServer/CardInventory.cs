@@ -5,7 +5,6 @@
 // divided by the price rate of IntensifyTimeData in force (1 when none) and paid in rhythm points; a success raises the
 // level by one and the score by the grade's CardBalanceData point. Upgrading a card at its grade's top level with one
 // like it raises the grade, back to level 1 with new stats.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -17,6 +16,15 @@ namespace GameServer
 	{
 		[JsonIgnore]
 		public long LeaderCardObjectID;
+
+		/// <summary>Makes a card the leader that stands for the player (null for none).</summary>
+		public void Lead(Card card)
+		{
+			LeaderCardObjectID = card == null ? 0 : card.objectID;
+			LeaderCardId = card == null ? (short)0 : card.cardID;
+			LeaderCardGrade = card == null ? -1 : card.grade;
+			LeaderCardLevel = card == null ? (short)0 : card.level;
+		}
 	}
 
 	static class CardInventory
@@ -41,7 +49,7 @@ namespace GameServer
 
 			server.Add("CardInventoryMultiEquip", call => {
 				var player = call.Player;
-				var cards = Array<long>(call, "CardObjectID").Select(id => Find(player, id)).ToList();
+				var cards = call.Array<long>("CardObjectID").Select(id => Find(player, id)).ToList();
 				if (cards.Select(card => Artist(world, card)).Distinct().Count() < cards.Count)
 					throw new ApiException(EquipSlotExcess, "two cards of one artist");
 				foreach (var card in cards) Equip(world, player, card);
@@ -52,7 +60,7 @@ namespace GameServer
 				var player = call.Player;
 				var card = Find(player, call.Get<long>("CardObjectID"));
 				card.isEquip = false;
-				if (player.LeaderCardObjectID == card.objectID) Lead(player, null);
+				if (player.LeaderCardObjectID == card.objectID) player.Lead(null);
 				return null;
 			});
 
@@ -69,7 +77,7 @@ namespace GameServer
 				var player = call.Player;
 				var card = Find(player, call.Get<long>("RequestCardObjectID"));
 				int step = call.Get<int>("Step");
-				var materials = Materials(player, card, Array<long>(call, "TargetCardObjectIDList"));
+				var materials = Materials(player, card, call.Array<long>("TargetCardObjectIDList"));
 				int rate = PriceRate(world, call), max = MaxLevel(world, card);
 				if (card.level >= max) throw new ApiException(IntensifyRefused, "top level");
 				var tries = materials.Select(material => Try(world, card, material, rate)).ToList();
@@ -81,7 +89,7 @@ namespace GameServer
 					if (card.level >= max) { results.Add(Abort); continue; }
 					paid += tries[i].price;
 					player.Cards.Remove(materials[i]);
-					bool success = Random.Shared.NextDouble() * 100 < tries[i].chance;
+					bool success = world.Succeeds(tries[i].chance);
 					if (success)
 					{
 						card.level++;
@@ -90,7 +98,7 @@ namespace GameServer
 					results.Add(success ? Success : Failed);
 				}
 				world.Charge(player, Item.RhythmPoint, paid);
-				Tutorial(player, step);
+				Tutorial.Pass(player, step);
 				return Intensified(player, card, results);
 			});
 
@@ -105,32 +113,17 @@ namespace GameServer
 				var t = Try(world, card, material, rate);
 				world.Charge(player, Item.RhythmPoint, t.price);
 				player.Cards.Remove(material);
-				bool success = Random.Shared.NextDouble() * 100 < t.chance;
+				bool success = world.Succeeds(t.chance);
 				if (success)
 				{
-					var balance = world.Row("CardBalanceData", ++card.grade);
-					card.level = 1;
-					card.energy = (short)Random.Shared.Next((int)balance["minEnergy"], (int)balance["maxEnergy"] + 1);
-					card.score = (short)Random.Shared.Next((int)balance["minScore"], (int)balance["maxScore"] + 1);
+					card.grade++;
+					world.Draw(card);
 				}
 				return Intensified(player, card, new List<int> { success ? Success : Failed });
 			});
 		}
 
-		/// <summary>A JSON array sent as one string (e.g. "[5,9]").</summary>
-		internal static T[] Array<T>(Call call, string key)
-		{
-			try { return JsonConvert.DeserializeObject<T[]>(call.Get<string>(key)) ?? new T[0]; }
-			catch (JsonException) { throw new ApiException(ApiException.BadParameter, "bad " + key); }
-		}
-
-		/// <summary>Records a tutorial step that a call completes (-1 for none).</summary>
-		internal static void Tutorial(Player player, int step)
-		{
-			if (step > player.tutorialStep) player.tutorialStep = step;
-		}
-
-		static Card Find(Player player, long objectID)
+		internal static Card Find(Player player, long objectID)
 		{
 			var card = player.Cards.Find(c => c.objectID == objectID);
 			if (card == null) throw new ApiException(CardNotFound, "no such card");
@@ -146,15 +139,7 @@ namespace GameServer
 			foreach (var other in player.Cards)
 				if (other.isEquip && Artist(world, other) == artist) other.isEquip = false;
 			card.isEquip = true;
-			Lead(player, card);
-		}
-
-		static void Lead(Player player, Card card)
-		{
-			player.LeaderCardObjectID = card == null ? 0 : card.objectID;
-			player.LeaderCardId = card == null ? (short)0 : card.cardID;
-			player.LeaderCardGrade = card == null ? -1 : card.grade;
-			player.LeaderCardLevel = card == null ? (short)0 : card.level;
+			player.Lead(card);
 		}
 
 		/// <summary>The materials: at least one, each the player's own, unequipped and other than the card.</summary>
@@ -178,7 +163,7 @@ namespace GameServer
 
 		static int MaxLevel(World world, Card card)
 		{
-			return (int)world.Row("GameConfigData", card.grade == GradeR ? 10102 : 10101)["integerValue"];
+			return (int)world.Config(card.grade == GradeR ? World.MaxRCardLevel : World.MaxCardLevel);
 		}
 
 		/// <summary>The chance in percent and the price of trying a material on a card.</summary>
@@ -192,7 +177,7 @@ namespace GameServer
 
 		static object Intensified(Player player, Card card, List<int> results)
 		{
-			if (player.LeaderCardObjectID == card.objectID) Lead(player, card);
+			if (player.LeaderCardObjectID == card.objectID) player.Lead(card);
 			return new { intensifyResult = results, card, provide = (object)null };
 		}
 	}

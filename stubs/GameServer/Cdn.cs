@@ -17,7 +17,7 @@ namespace GameServer
 			"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=");
 
 		/// <summary>The folder the CDN serves; the data tables are its *.json files.</summary>
-		public string CdnFolder = Path.Combine(AppContext.BaseDirectory, "cdn");
+		public string CdnFolder = World.DataFolder;
 
 		public string CdnUrl { get { return "http://127.0.0.1:" + Port + "/cdn/"; } }
 
@@ -35,7 +35,7 @@ namespace GameServer
 		}
 
 		/// <summary>The tables the CDN ships with.</summary>
-		static readonly string[] AssetNames = Array.ConvertAll(Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "cdn"), "*.json"), Path.GetFileNameWithoutExtension);
+		static readonly string[] AssetNames = Array.ConvertAll(Directory.GetFiles(World.DataFolder, "*.json"), Path.GetFileNameWithoutExtension);
 
 		void ServeCdn(HttpListenerContext context, string name)
 		{

@@ -56,14 +56,8 @@ namespace GameServer
 	{
 		public const int NoSession = -7001;
 		public const long DayMs = 24 * 60 * 60 * 1000L;
-
-		// GameConfigData codes, as the client's GameConfig names them.
-		public const int HeadphoneRechargePeriod = 3, MaxRechargeableHeadphone = 6, JudgementScoreGood = 15002, JudgementScorePerfect = 15003,
-			JudgementScoreSPerfect = 15004, RPBonus = 15401, RPBonusRevision = 15402, RPBonusEasy = 15403, AdRewardRate = 30004;
 		// TutorialStep.PROFILE_SETTING: plays before it is done cost nothing, as the client's music selection lets them.
 		public const int ProfileSetting = 1;
-
-		public readonly Dictionary<short, int> MusicDownloads = new Dictionary<short, int>();
 
 		/// <summary>Free headphones come back one per period while the player holds fewer (paid and free) than the rechargeable most.</summary>
 		public void RechargeHeadphones(Player player)
@@ -166,10 +160,7 @@ namespace GameServer
 				else record.HardScoreGrade = Math.Max(record.HardScoreGrade, grade);
 
 				// The leader card the client chose for the result stands for the player in rankings.
-				var card = player.Cards.Find(c => c.objectID == leaderCard);
-				player.LeaderCardId = card != null ? card.cardID : (short)0;
-				player.LeaderCardGrade = card != null ? card.grade : -1;
-				player.LeaderCardLevel = card != null ? card.level : (short)0;
+				player.Lead(player.Cards.Find(c => c.objectID == leaderCard));
 
 				session.reward = world.ClearReward(score, session.difficult, good, perfect, sPerfect);
 				var rewards = new List<object> { world.Grant(player, Item.FreeRhythmPoint, session.reward, "clearReward") };
@@ -196,12 +187,9 @@ namespace GameServer
 				return null;
 			});
 
+			// A download log, which nothing here reads.
 			server.Add("GameCreateMusicDownloadLog", call => {
-				var self = call.Player;
-				short music = (short)call.Get<int>("MusicID");
-				int count;
-				world.MusicDownloads.TryGetValue(music, out count);
-				world.MusicDownloads[music] = count + 1;
+				_ = call.Player;
 				return null;
 			});
 

@@ -38,18 +38,24 @@ namespace GameServer
 		// Codes the client's store tells apart.
 		public const int DiamondShortage = -6001, RhythmPointShortage = -6004, HeadphoneShortage = -6003;
 
-		readonly Random random = new Random();
-		readonly Dictionary<string, JArray> tables = new Dictionary<string, JArray>();
+		// GameConfigData codes, as the client's GameConfig names them.
+		public const int HeadphoneRechargePeriod = 3, InitMaxCardInventory = 4, MaxRechargeableHeadphone = 6, NicknameChangeDiamondCost = 7,
+			LeagueWeeklyMaxMemberCount = 17, MaxCardLevel = 10101, MaxRCardLevel = 10102, NicknameMinimumLength = 10201,
+			NicknameMaximumLength = 10202, JudgementScoreGood = 15002, JudgementScorePerfect = 15003, JudgementScoreSPerfect = 15004,
+			RPBonus = 15401, RPBonusRevision = 15402, RPBonusEasy = 15403, AdRewardRate = 30004;
 
 		/// <summary>The folder of the data tables the CDN serves; the rules read the same rows.</summary>
-		public string TableFolder = Path.Combine(AppContext.BaseDirectory, "cdn");
+		public static readonly string DataFolder = Path.Combine(AppContext.BaseDirectory, "cdn");
+
+		readonly Random random = new Random();
+		readonly Dictionary<string, JArray> tables = new Dictionary<string, JArray>();
 
 		/// <summary>The rows of a data table (e.g. "CardStoreData").</summary>
 		public JArray Table(string name)
 		{
 			JArray rows;
 			if (!tables.TryGetValue(name, out rows))
-				tables[name] = rows = JArray.Parse(File.ReadAllText(Path.Combine(TableFolder, name + ".json")));
+				tables[name] = rows = JArray.Parse(File.ReadAllText(Path.Combine(DataFolder, name + ".json")));
 			return rows;
 		}
 
@@ -68,18 +74,26 @@ namespace GameServer
 			return (double)(row["integerValue"] ?? row["floatValue"]);
 		}
 
-		/// <summary>A new card of the given kind and grade, its energy and score drawn within the grade's balance.</summary>
+		/// <summary>A new card of the given kind and grade at level 1.</summary>
 		public Card NewCard(Player player, short cardID, int grade)
 		{
-			var balance = Row("CardBalanceData", grade);
-			var card = new Card {
-				objectID = NewID(), cardID = cardID, grade = grade, level = 1,
-				energy = (short)random.Next((int)balance["minEnergy"], (int)balance["maxEnergy"] + 1),
-				score = (short)random.Next((int)balance["minScore"], (int)balance["maxScore"] + 1),
-			};
+			var card = new Card { objectID = NewID(), cardID = cardID, grade = grade };
+			Draw(card);
 			player.Cards.Add(card);
 			return card;
 		}
+
+		/// <summary>Puts a card back to level 1, its energy and score drawn within its grade's balance.</summary>
+		public void Draw(Card card)
+		{
+			var balance = Row("CardBalanceData", card.grade);
+			card.level = 1;
+			card.energy = (short)random.Next((int)balance["minEnergy"], (int)balance["maxEnergy"] + 1);
+			card.score = (short)random.Next((int)balance["minScore"], (int)balance["maxScore"] + 1);
+		}
+
+		/// <summary>Whether a try with the given chance in percent succeeds.</summary>
+		public bool Succeeds(double chance) { return random.NextDouble() * 100 < chance; }
 
 		/// <summary>
 		/// Gives a player an item and returns what the client's RecentProvide reads: tag, item, quantity and Context,
@@ -123,27 +137,16 @@ namespace GameServer
 		{
 			switch (currency)
 			{
-			case Item.Diamond:
-			case Item.FreeDiamond:
-				if (player.diamond + player.freeDiamond < price) throw new ApiException(DiamondShortage, "too few diamonds");
-				Take(ref player.freeDiamond, ref player.diamond, price);
-				break;
-			case Item.RhythmPoint:
-			case Item.FreeRhythmPoint:
-				if (player.rhythmPoint + player.freeRhythmPoint < price) throw new ApiException(RhythmPointShortage, "too few rhythm points");
-				Take(ref player.freeRhythmPoint, ref player.rhythmPoint, price);
-				break;
-			case Item.Headphone:
-			case Item.FreeHeadphone:
-				if (player.headphone + player.freeHeadphone < price) throw new ApiException(HeadphoneShortage, "too few headphones");
-				Take(ref player.freeHeadphone, ref player.headphone, price);
-				break;
+			case Item.Diamond: Take(ref player.freeDiamond, ref player.diamond, price, DiamondShortage); break;
+			case Item.RhythmPoint: Take(ref player.freeRhythmPoint, ref player.rhythmPoint, price, RhythmPointShortage); break;
+			case Item.Headphone: Take(ref player.freeHeadphone, ref player.headphone, price, HeadphoneShortage); break;
 			default: throw new ApiException(ApiException.BadParameter, "not a currency: " + currency);
 			}
 		}
 
-		static void Take(ref int free, ref int paid, int price)
+		static void Take(ref int free, ref int paid, int price, int shortage)
 		{
+			if (free + paid < price) throw new ApiException(shortage, "too few to pay " + price);
 			int fromFree = Math.Min(free, price);
 			free -= fromFree;
 			paid -= price - fromFree;

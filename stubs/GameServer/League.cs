@@ -64,7 +64,6 @@ namespace GameServer
 	{
 		// Codes the client's LeagueControl tells apart.
 		public const int NotRewardTime = -11001, RewardPeriodOver = -11002, HaveReward = -11003;
-		public const int LeagueWeeklyMaxMemberCount = 17;
 
 		Dictionary<long, LeagueEntry> week = new Dictionary<long, LeagueEntry>();
 		public Dictionary<long, LeagueResult> ClosedWeek;
@@ -108,9 +107,7 @@ namespace GameServer
 					ClosedWeek[player.objectID] = new LeagueResult { LeagueClass = player.LeagueClass, UpdateClass = updateClass, Rank = i, RankInfo = rankInfo };
 					player.LeagueClass = updateClass;
 					// The leader card stands for one week.
-					player.LeaderCardId = 0;
-					player.LeaderCardGrade = -1;
-					player.LeaderCardLevel = 0;
+					player.Lead(null);
 				}
 			}
 			week = new Dictionary<long, LeagueEntry>();
@@ -182,7 +179,7 @@ namespace GameServer
 			server.Add("LeagueWeeklyGetReward", call => {
 				var player = call.Player;
 				world.CheckWeek();
-				LeagueResult result = null;
+				LeagueResult result;
 				if (world.ClosedWeek == null) throw new ApiException(World.NotRewardTime, "no week has ended");
 				if (!world.ClosedWeek.TryGetValue(player.objectID, out result)) throw new ApiException(World.RewardPeriodOver, "not in the last week");
 				if (result.Taken) throw new ApiException(World.HaveReward, "reward taken");

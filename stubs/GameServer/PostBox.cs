@@ -11,7 +11,7 @@ namespace GameServer
 	public sealed class Message
 	{
 		// MessageType and MessageStatus, as the client numbers them.
-		public const int Cheer = 0, Notice = 1, Event = 2, Gift = 3;
+		public const int Notice = 1, Event = 2, Gift = 3;
 		public const int Unconfirmed = 0, Opened = 1;
 
 		public long objectID;
@@ -29,18 +29,12 @@ namespace GameServer
 	{
 		[JsonIgnore]
 		public readonly List<Message> Messages = new List<Message>();
-		/// <summary>The notices already pulled into this player's box.</summary>
-		[JsonIgnore]
-		public readonly HashSet<long> PulledNotices = new HashSet<long>();
 	}
 
 	public sealed partial class World
 	{
 		public const int MessageNotFound = -9001, NoAttachment = -9002;
 		static readonly TimeSpan MessageLife = TimeSpan.FromDays(30);
-
-		/// <summary>Notices for every player; PullNoticeMessage copies the new ones into a player's box.</summary>
-		public readonly List<Message> Notices = new List<Message>();
 
 		/// <summary>Puts a message, with an item attached unless item is null, into a player's box for 30 days.</summary>
 		public Message Send(Player player, Item? item, int quantity, string sender, int type, string subject, string description)
@@ -116,16 +110,9 @@ namespace GameServer
 				return null;
 			});
 
+			// Nothing here sends a notice to every player, so there is none to pull into the box.
 			server.Add("PostBoxPullNoticeMessage", call => {
-				var player = call.Player;
-				foreach (var notice in world.Notices)
-				{
-					if (notice.expiredAt > World.Now() && player.PulledNotices.Add(notice.objectID))
-						player.Messages.Add(new Message {
-							objectID = world.NewID(), provideItem = notice.provideItem, quantity = notice.quantity, sender = notice.sender,
-							type = notice.type, subject = notice.subject, description = notice.description, expiredAt = notice.expiredAt,
-						});
-				}
+				_ = call.Player;
 				return null;
 			});
 		}

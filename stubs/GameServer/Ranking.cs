@@ -14,7 +14,7 @@ namespace GameServer
 			var world = server.World;
 
 			server.Add("RankingGetWorldRecord", call => {
-				var self = call.Player;
+				_ = call.Player;
 				short music = (short)call.Get<int>("MusicID");
 				int type = call.Get<int>("GetRankType");
 				var list = new JArray();

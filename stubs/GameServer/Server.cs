@@ -43,6 +43,13 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>A JSON array sent as one string (e.g. "[5,9]").</summary>
+		public T[] Array<T>(string key)
+		{
+			try { return JsonConvert.DeserializeObject<T[]>(Get<string>(key)) ?? new T[0]; }
+			catch (JsonException) { throw new ApiException(ApiException.BadParameter, "bad " + key); }
+		}
+
 		/// <summary>The calling player, checked against UserObjectID and AccessToken.</summary>
 		public Player Player
 		{
@@ -69,19 +76,14 @@ namespace GameServer
 
 		public readonly World World = new World();
 		public readonly int Port;
-		public int AssetVersion = 1;
-
-		/// <summary>Settings shared with the client's SystemBridgeCS stand-in; the AES key is stored under 3549345.</summary>
-		public static JObject Settings()
-		{
-			return JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SystemBridge.json")));
-		}
 
 		public Server(int port)
 		{
 			Port = port;
+			// The settings shared with the client's SystemBridgeCS stand-in hold the AES key under 3549345.
+			var settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SystemBridge.json")));
 			key = new byte[16];
-			var text = Encoding.UTF8.GetBytes((string)Settings()["3549345"]);
+			var text = Encoding.UTF8.GetBytes((string)settings["3549345"]);
 			Array.Copy(text, key, Math.Min(text.Length, key.Length));
 
 			Account.Register(this);
@@ -158,11 +160,13 @@ namespace GameServer
 			return form;
 		}
 
-		/// <summary>Runs one API call and returns the response envelope.</summary>
+		/// <summary>
+		/// Runs one API call and returns the response envelope: Code 0 with the result (an empty object for none),
+		/// or the failure's code with no result. The result is written out under the lock, as it may hold live state.
+		/// </summary>
 		string Answer(string name, Dictionary<string, string> form)
 		{
-			int code = 0;
-			object result = null;
+			string inner;
 			Call call = null;
 			try
 			{
@@ -177,14 +181,12 @@ namespace GameServer
 				call = new Call(World, request["Data"] as JObject);
 				Func<Call, object> api;
 				if (!apis.TryGetValue(name, out api)) throw new ApiException(ApiException.UnknownApi, "unknown api " + name);
-				lock (World) { result = api(call); }
+				lock (World) inner = JsonConvert.SerializeObject(new { Code = 0, Result = api(call) ?? new object() });
 			}
 			catch (ApiException e)
 			{
-				code = e.Code;
-				result = null;
+				inner = JsonConvert.SerializeObject(new { Code = e.Code, Result = (object)null });
 			}
-			var inner = JsonConvert.SerializeObject(new { Code = code, Result = result ?? new object() });
 			var envelope = new JObject { ["Param"] = Encrypt(inner) };
 			if (call != null && call.Invokes.Count > 0) envelope["invoke"] = JArray.FromObject(call.Invokes);
 			return envelope.ToString(Formatting.None);

@@ -101,7 +101,7 @@ namespace GameServer
 				var item = (Item)(int)row["paymentType"];
 				Charge(call, player, item == Item.RhythmPoint || item == Item.Diamond ? Item.Diamond : Item.RhythmPoint, (int)row["price"]);
 				player.RecommendBuyCounts[code] = bought + 1;
-				CardInventory.Tutorial(player, step);
+				Tutorial.Pass(player, step);
 				return new { BuyRecommendItemList = Provide(call, player, item, Quantity(row), "recommend") };
 			});
 
@@ -150,7 +150,7 @@ namespace GameServer
 			server.Add("StoreIsAvailablePopupStore", call => {
 				var player = call.Player;
 				var answer = new JObject();
-				foreach (short code in CardInventory.Array<short>(call, "PopupStoreCodeList"))
+				foreach (short code in call.Array<short>("PopupStoreCodeList"))
 				{
 					var row = world.Row("SpecialStoreData", code);
 					answer[code.ToString()] = row != null && World.InTerm(row, "sellStartAt", "sellEndAt") && !player.PopupStoresBought.Contains(code);

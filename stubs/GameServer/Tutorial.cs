@@ -1,5 +1,5 @@
-// Stand-in for the game's server: the tutorial step call of the Game calls. The steps go forward only; the last one
-// (99) gives the starter pack of 30 normal cards.
+// Stand-in for the game's server: the tutorial step call of the Game calls, and the steps that a store or card call
+// completes. The steps go forward only; the last one (99) gives the starter pack of 30 normal cards.
 using System.Collections.Generic;
 
 namespace GameServer
@@ -11,6 +11,12 @@ namespace GameServer
 
 	static class Tutorial
 	{
+		/// <summary>Records a step that another call completes (-1 for none).</summary>
+		public static void Pass(Player player, int step)
+		{
+			if (step > player.tutorialStep) player.tutorialStep = step;
+		}
+
 		public static void Register(Server server)
 		{
 			var world = server.World;

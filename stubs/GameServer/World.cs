@@ -41,8 +41,6 @@ namespace GameServer
 
 		[Newtonsoft.Json.JsonIgnore]
 		public string AccessToken;
-		[Newtonsoft.Json.JsonIgnore]
-		public long AuthObjectID;
 
 		/// <summary>The public part, as the client's User model reads it.</summary>
 		public object User()
@@ -54,9 +52,8 @@ namespace GameServer
 	public sealed partial class World
 	{
 		// Codes the client's LoginControl tells apart.
-		public const int AuthNotFound = -3001, AuthFailed = -3002, NicknameDuplicated = -5000, BadNickname = -5001,
+		public const int AuthNotFound = -3001, AuthFailed = -3002, AuthTaken = -3006, NicknameDuplicated = -5000, BadNickname = -5001,
 			UserNotFound = -5002, AlreadyCreated = -5007;
-		public const int NicknameMaxLength = 12;
 
 		public readonly Dictionary<string, Authentication> Auths = new Dictionary<string, Authentication>();
 		public readonly Dictionary<long, Player> Players = new Dictionary<long, Player>();
@@ -94,10 +91,11 @@ namespace GameServer
 			return auth;
 		}
 
-		/// <summary>A nickname must be 1 to 12 characters, not blank, and not taken by another player.</summary>
+		/// <summary>A nickname must have the config table's least to most characters, not be blank, and not be taken by another player.</summary>
 		public void CheckNickname(string nickname, Player self)
 		{
-			if (string.IsNullOrWhiteSpace(nickname) || nickname.Length > NicknameMaxLength || nickname.Trim() != nickname)
+			if (string.IsNullOrWhiteSpace(nickname) || nickname.Length < Config(NicknameMinimumLength) || nickname.Length > Config(NicknameMaximumLength)
+				|| nickname.Trim() != nickname)
 				throw new ApiException(BadNickname, "bad nickname");
 			var other = FindPlayer(nickname);
 			if (other != null && other != self) throw new ApiException(NicknameDuplicated, "nickname taken");

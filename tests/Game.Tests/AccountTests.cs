@@ -31,6 +31,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void CardBookOfAnUnknownPlayerFails()
+		{
+			SignUpAndLogin();
+			Assert.Equal(API_RESULT.Except, Run(done => CardBookControl.GetList(false, -1, (result, info) => done(result))));
+		}
+
+		[Fact]
 		public void NicknameTheServerRejectsFailsTheSignUp()
 		{
 			Assert.Equal(API_RESULT.BadNickname, SignUp("a nickname far too long"));
