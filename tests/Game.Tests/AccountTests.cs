@@ -95,6 +95,8 @@ namespace Game.Tests
 			var player = SignUpAndLogin();
 			Assert.Equal(API_RESULT.Ok, Run(done => AttendanceSystemControl.GetAttendanceInfo(done)));
 			Assert.False(AttendanceSystemControl.IsTakeReward);
+			// Today's rows, as the attendance screen takes them when it opens.
+			AttendanceControl.Update();
 			var reward = AttendanceControl.Find((short)TimeControl.CurrentTime.Day).Item[0];
 			int before = Balance(reward.Icon);
 

@@ -15,6 +15,7 @@ namespace Game.Tests
 	{
 		protected ControlTests()
 		{
+			Harness.WaitOutDayEnd();
 			Harness.Server.ToString();
 			NetworkControl.Open();
 			Harness.RunUntil(() => NetworkControl.IsDone);

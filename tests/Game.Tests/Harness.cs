@@ -54,6 +54,17 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// Waits out the last half minute of a UTC day, so that a test runs within one day, week and month of the
+		/// server's clock (attendance days, the day's challenge, the league week).
+		/// </summary>
+		public static void WaitOutDayEnd()
+		{
+			var now = DateTime.UtcNow;
+			var left = now.Date.AddDays(1) - now;
+			if (left < TimeSpan.FromSeconds(30)) Thread.Sleep(left + TimeSpan.FromSeconds(1));
+		}
+
 		static int serial;
 
 		public static string NewNickname() { return "p" + Interlocked.Increment(ref serial) + "_" + Environment.ProcessId % 1000; }
