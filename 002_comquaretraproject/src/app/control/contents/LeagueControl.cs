@@ -596,10 +596,10 @@ namespace com.quaretra.project.app.control.contents
                 this.model = model;
 
                 // Reward
-                List<RecentProvide> rewards = new List<RecentProvide>();
+                ProvideList = new List<ProvideControl.Data>();
 
                 // Null reward entries are skipped, so ProvideList can be shorter than
-                // model.reward. CreateList hands the rewards to the player.
+                // model.reward.
                 for (int rewardIndex = 0; rewardIndex < model.reward.Length; ++rewardIndex)
                 {
                     RecentProvide raw = model.reward[rewardIndex];
@@ -609,10 +609,8 @@ namespace com.quaretra.project.app.control.contents
                         continue;
                     }
 
-                    rewards.Add(raw);
+                    ProvideList.Add(new ProvideControl.Data(raw));
                 }
-
-                ProvideList = ProvideControl.CreateList(rewards);
 
                 // Ranking
                 List<RewardRanking> sort = new List<RewardRanking>();

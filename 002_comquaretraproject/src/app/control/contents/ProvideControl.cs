@@ -5,7 +5,7 @@ using com.quaretra.project.client.model.type;
 namespace com.quaretra.project.app.control.contents
 {
 	/// <summary>
-	/// 서버가 준 보상. CreateList 는 받은 보상(RecentProvide)을 Data 로 바꾸면서, 열려 있는 계정에 더한다:
+	/// 서버가 준 보상. 받은 보상(RecentProvide)으로 만든 Data 는 열려 있는 계정에 더해진다:
 	/// 재화는 UserControl 에, 카드 팩에서 나온 카드는 인벤토리에. 계정이 열릴 때(UserControl.Open) 열린다.
 	/// </summary>
 	public static class ProvideControl
@@ -14,15 +14,17 @@ namespace com.quaretra.project.app.control.contents
 		{
 			public Data(RecentProvide raw)
 			{
-				Raw = raw;
+				this.raw = raw;
 				// 카드 팩이면 나온 카드들, 그 밖의 보상이면 빈 목록.
 				Cards = raw.context.ToObject<List<Card>>();
+				if (IsOpened)
+					Provide(this);
 			}
 
-			public RecentProvide Raw { get; private set; }
-			public string Tag { get { return Raw.tag; } }
-			public ItemCategory Item { get { return Raw.item; } }
-			public int Quantity { get { return Raw.quantity; } }
+			readonly RecentProvide raw;
+			public string Tag { get { return raw.tag; } }
+			public ItemCategory Item { get { return raw.item; } }
+			public int Quantity { get { return raw.quantity; } }
 			public List<Card> Cards { get; private set; }
 		}
 
@@ -44,18 +46,7 @@ namespace com.quaretra.project.app.control.contents
 		/// </summary>
 		public static List<Data> CreateList(List<RecentProvide> list)
 		{
-			var result = new List<Data>();
-			if (null != list)
-			{
-				foreach (var raw in list)
-				{
-					var data = new Data(raw);
-					if (IsOpened)
-						Provide(data);
-					result.Add(data);
-				}
-			}
-			return result;
+			return (null != list) ? list.ConvertAll(raw => new Data(raw)) : new List<Data>();
 		}
 
 		static void Provide(Data data)
