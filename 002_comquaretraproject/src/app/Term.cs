@@ -3,19 +3,19 @@ using System;
 namespace com.quaretra.project.app
 {
 	/// <summary>
-	/// 시작과 끝이 있는 기간. 끝이 없으면 EndAt 은 DateTime.MaxValue, 시작이 없으면 StartAt 은 DateTime.MinValue.
+	/// 시작과 끝이 있는 기간. 끝이 없으면 EndAt 은 DateTime.MaxValue, 시작이 없으면 시작은 DateTime.MinValue.
 	/// default(Term) 은 기간이 아니다(IsValid 가 false, 어떤 시각도 포함하지 않는다).
 	/// </summary>
 	public struct Term
 	{
 		public Term(DateTime startAt, DateTime endAt) : this()
 		{
-			StartAt = startAt;
+			this.startAt = startAt;
 			EndAt = endAt;
 			IsValid = true;
 		}
 
-		public DateTime StartAt { get; private set; }
+		readonly DateTime startAt;
 		public DateTime EndAt { get; private set; }
 		public bool IsValid { get; private set; }
 
@@ -24,7 +24,7 @@ namespace com.quaretra.project.app
 		/// </summary>
 		public bool Contains(DateTime time)
 		{
-			return IsValid && StartAt <= time && time < EndAt;
+			return IsValid && startAt <= time && time < EndAt;
 		}
 	}
 }

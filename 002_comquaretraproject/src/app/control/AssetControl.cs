@@ -24,10 +24,6 @@ namespace com.quaretra.project.app.control
 		public enum STATE
 		{
 			None,
-			Network,
-			OpenStorage,
-			OpenContents,
-			Download,
 			Done,
 			Except,
 		}
@@ -38,8 +34,8 @@ namespace com.quaretra.project.app.control
 		const string TAG = "Asset";
 
 		public static readonly string PATH_FOLDER_DATA = AssetPathControl.PATH_FOLDER_DATA.ToString();
-		public static readonly string PATH_FOLDER_SOUND = AssetPathControl.PATH_FOLDER_DOCUMENT + "sound/";
-		public static readonly string PATH_FOLDER_SEQ = AssetPathControl.PATH_FOLDER_DOCUMENT + "seq/";
+		static readonly string PATH_FOLDER_SOUND = AssetPathControl.PATH_FOLDER_DOCUMENT + "sound/";
+		static readonly string PATH_FOLDER_SEQ = AssetPathControl.PATH_FOLDER_DOCUMENT + "seq/";
 
 		public static bool IsOpened { get; private set; }
 		public static STATE State { get; private set; }
@@ -147,15 +143,10 @@ namespace com.quaretra.project.app.control
 				CancellableSignal.Cancel(Signal);
 				foreach (var close in Closes)
 					close();
-				CloseAssetStorages();
+				DisposeMap.DisposeAllByTag(TAG);
 				DownloadPaths.Clear();
 			}
 			State = STATE.None;
-		}
-
-		public static void CloseAssetStorages()
-		{
-			DisposeMap.DisposeAllByTag(TAG);
 		}
 
 		/// <summary>
@@ -184,7 +175,6 @@ namespace com.quaretra.project.app.control
 		static IEnumerator OnOpen(CancellableSignal signal)
 		{
 			// 에셋 목록. 요청이 실패하면 Client 의 예외 핸들러로 가고, 그쪽에서 다시 보낸 요청이 성공하면 여기로 온다.
-			State = STATE.Network;
 			AssetContext bundle = null;
 			Platform.checkAssetBundle((handle, context) => { bundle = context; return null != context; });
 			while (null == bundle)
@@ -195,7 +185,6 @@ namespace com.quaretra.project.app.control
 			}
 
 			// 바뀐 파일은 내려받고, 나머지는 설치된 파일을 읽는다. 모두 읽은 뒤에야 테이블을 연다.
-			State = STATE.OpenStorage;
 			var tables = new List<Table>();
 			var loads = new List<WWWFile.Result>();
 			foreach (var table in Tables)
@@ -224,7 +213,6 @@ namespace com.quaretra.project.app.control
 				for (int i = 0; i < loads.Count; ++i)
 					tables[i].Open(Encoding.UTF8.GetString(loads[i].Value.Bytes));
 
-				State = STATE.OpenContents;
 				foreach (var open in Opens)
 					open();
 			}
@@ -236,7 +224,6 @@ namespace com.quaretra.project.app.control
 			}
 
 			// 컨트롤들이 등록한 파일 가운데 설치되지 않은 것을 내려받는다.
-			State = STATE.Download;
 			var downloads = new List<WWWFile.Result>();
 			foreach (var path in DownloadPaths)
 			{

@@ -10,14 +10,9 @@ namespace com.quaretra.project.app.control
 		{
 			Entry,
 			Title,
-			Lobby,
-			SelectMusic,
 			IngameLoading,
 			Ingame,
 			Result,
-			Inventory,
-			CardBook,
-			Help,
 		}
 
 		public static SCENE_TYPE SceneId { get; private set; }

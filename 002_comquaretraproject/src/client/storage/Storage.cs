@@ -89,7 +89,7 @@ namespace com.quaretra.project.client.storage
 			return Map.ContainsKey(key);
 		}
 
-		public static void Clear()
+		static void Clear()
 		{
 			List.Clear();
 			Map.Clear();

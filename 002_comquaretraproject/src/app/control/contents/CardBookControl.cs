@@ -10,7 +10,7 @@ namespace com.quaretra.project.app.control.contents
 {
 	/// <summary>
 	/// 카드북. 카드 종류마다 얻은 가장 높은 등급을 그룹별로 가진다. 내 카드북(MyInfo)에 없는 카드나 더 높은 등급의
-	/// 카드를 얻으면 서버에 등록한다.
+	/// 카드를 얻으면 서버에 등록한다. isNewMark (카드북 화면의 새 표시)는 화면과 함께 들어온다.
 	/// </summary>
 	public static class CardBookControl
 	{
@@ -83,12 +83,7 @@ namespace com.quaretra.project.app.control.contents
 		public static Info MyInfo { get; private set; }
 
 		/// <summary>
-		/// 새로 등록된 카드가 있어 카드북에 새 표시를 할지.
-		/// </summary>
-		public static bool IsNewMark { get; private set; }
-
-		/// <summary>
-		/// 카드북 목록을 받는다. 내 것(isMine)이면 MyInfo 가 된다. 다른 플레이어의 카드북이 비었으면 Empty.
+		/// 카드북 목록을 받는다. 내 것(isMine)이면 MyInfo 가 된다.
 		/// </summary>
 		public static void GetList(bool isMine, long userObjectID, Action<API_RESULT, Info> callback)
 		{
@@ -99,7 +94,7 @@ namespace com.quaretra.project.app.control.contents
 					if (isMine)
 						MyInfo = info;
 					if (null != callback)
-						callback((isMine || 0 < list.Count) ? API_RESULT.Ok : API_RESULT.Empty, info);
+						callback(API_RESULT.Ok, info);
 				}
 				else if (null != callback)
 				{
@@ -116,7 +111,7 @@ namespace com.quaretra.project.app.control.contents
 			var cards = new List<Card>();
 			foreach (var item in cardItemMap.Values)
 				cards.Add(item.Raw);
-			Regist(cards, callback, isNewMark);
+			Regist(cards, callback);
 		}
 
 		/// <summary>
@@ -130,10 +125,10 @@ namespace com.quaretra.project.app.control.contents
 				if (string.IsNullOrEmpty(tag) || tag == data.Tag)
 					cards.AddRange(data.Cards);
 			}
-			Regist(cards, callback, isNewMark);
+			Regist(cards, callback);
 		}
 
-		static void Regist(List<Card> cards, Action<API_RESULT> callback, bool isNewMark)
+		static void Regist(List<Card> cards, Action<API_RESULT> callback)
 		{
 			var info = MyInfo ?? (MyInfo = new Info(new List<CardBookInfo>()));
 			var registered = cards.FindAll(card => info.IsNew(card.cardID, card.grade));
@@ -151,8 +146,6 @@ namespace com.quaretra.project.app.control.contents
 				{
 					foreach (var card in registered)
 						info.Regist(card.cardID, card.grade);
-					if (isNewMark)
-						IsNewMark = true;
 				}
 				if (null != callback)
 					callback(handle.isSucceed ? API_RESULT.Ok : API_RESULT.Except);

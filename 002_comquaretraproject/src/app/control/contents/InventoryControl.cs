@@ -82,15 +82,9 @@ namespace com.quaretra.project.app.control.contents
 			public GroupItem(GroupControl.Data group)
 			{
 				Group = group;
-				CardItemList = new List<CardItem>();
 			}
 
 			public GroupControl.Data Group { get; private set; }
-
-			/// <summary>
-			/// 이 그룹의 가진 카드.
-			/// </summary>
-			public List<CardItem> CardItemList { get; private set; }
 		}
 
 		public static bool IsOpened { get; private set; }
@@ -279,25 +273,19 @@ namespace com.quaretra.project.app.control.contents
 		/// </summary>
 		public static void UpdateDisplayGroupList()
 		{
-			var groups = new Dictionary<short, GroupItem>();
+			var groups = new HashSet<short>();
 			if (IsOpened)
 			{
 				foreach (var cardItem in CardMap.Values)
-				{
-					GroupItem groupItem;
-					if (!groups.TryGetValue(cardItem.Card.GroupCode, out groupItem))
-						groups.Add(cardItem.Card.GroupCode, groupItem = new GroupItem(cardItem.Card.Group));
-					groupItem.CardItemList.Add(cardItem);
-				}
+					groups.Add(cardItem.Card.GroupCode);
 			}
 
 			GroupControl.UpdateDisplayList();
 			DisplayGroupList = new FastArray<GroupItem>(groups.Count);
 			for (int i = 0; i < GroupControl.DisplayList.Count; ++i)
 			{
-				GroupItem groupItem;
-				if (groups.TryGetValue(GroupControl.DisplayList[i].Code, out groupItem))
-					DisplayGroupList.Add(groupItem);
+				if (groups.Contains(GroupControl.DisplayList[i].Code))
+					DisplayGroupList.Add(new GroupItem(GroupControl.DisplayList[i]));
 			}
 		}
 	}
