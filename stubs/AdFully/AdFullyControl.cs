@@ -4,11 +4,5 @@ public class AdFullyControl
 {
 	public static readonly AdFullyControl Instance = new AdFullyControl();
 
-	/// <summary>Whether initialize() has readied the service.</summary>
-	public bool IsInitialized { get; private set; }
-
-	public void initialize()
-	{
-		IsInitialized = true;
-	}
+	public void initialize() { }
 }

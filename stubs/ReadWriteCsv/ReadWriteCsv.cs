@@ -1,5 +1,5 @@
-// Stand-in for the ReadWriteCsv library (CsvFileReader, CsvFileWriter, CsvRow): comma-separated rows, where a field
-// holding a comma, a quote or a line break is quoted and its quotes doubled.
+// Stand-in for the ReadWriteCsv library (CsvFileReader, CsvFileWriter, CsvRow): comma-separated rows, one a line,
+// where a field holding a comma or a quote is quoted and its quotes doubled.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -23,18 +23,8 @@ namespace ReadWriteCsv
 			row.Clear();
 			var field = new StringBuilder();
 			bool quoted = false;
-			for (int i = 0; ; ++i)
+			for (int i = 0; i < line.Length; ++i)
 			{
-				if (i == line.Length)
-				{
-					if (!quoted) break;
-					string next = ReadLine();
-					if (null == next) break;
-					field.Append('\n');
-					line = next;
-					i = -1;
-					continue;
-				}
 				char c = line[i];
 				if (quoted && '"' == c && i + 1 < line.Length && '"' == line[i + 1]) { field.Append('"'); ++i; }
 				else if ('"' == c) quoted = !quoted;
@@ -56,7 +46,7 @@ namespace ReadWriteCsv
 			{
 				string field = row[i] ?? string.Empty;
 				if (0 < i) Write(',');
-				if (0 <= field.IndexOfAny(new[] { ',', '"', '\n' })) Write('"' + field.Replace("\"", "\"\"") + '"');
+				if (0 <= field.IndexOfAny(new[] { ',', '"' })) Write('"' + field.Replace("\"", "\"\"") + '"');
 				else Write(field);
 			}
 			WriteLine();

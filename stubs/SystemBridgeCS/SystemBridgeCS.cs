@@ -8,18 +8,7 @@ public static class SystemBridgeCS
 {
 	public delegate int CopysCallback(int key, IntPtr buffer, int bufferSize);
 
-	static JObject settings;
-	static CopysCallback copys;
-
-	static JObject Settings
-	{
-		get
-		{
-			if (settings == null)
-				settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SystemBridge.json")));
-			return settings;
-		}
-	}
+	static readonly JObject Settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SystemBridge.json")));
 
 	public static string CopyStringManaged(int key, int length)
 	{
@@ -32,5 +21,6 @@ public static class SystemBridgeCS
 
 	public static int BundleVersionCode { get { return (int)Settings["BundleVersionCode"]; } }
 
-	public static void sysb_regist_copys(CopysCallback callback) { copys = callback; }
+	/// <summary>The native side's copy function is not needed: the strings come from the settings file.</summary>
+	public static void sysb_regist_copys(CopysCallback callback) { }
 }

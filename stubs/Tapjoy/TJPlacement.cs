@@ -30,20 +30,14 @@ namespace TapjoyUnity
 		public static event OnVideoCompleteHandler OnVideoComplete;
 		public static event OnVideoErrorHandler OnVideoError;
 
-		readonly string name;
 		bool contentReady;
 
-		TJPlacement(string name) { this.name = name; }
+		TJPlacement() { }
 
-		public static TJPlacement CreatePlacement(string placementName)
-		{
-			Tapjoy.Record("CreatePlacement", placementName);
-			return new TJPlacement(placementName);
-		}
+		public static TJPlacement CreatePlacement(string placementName) { return new TJPlacement(); }
 
 		public void RequestContent()
 		{
-			Tapjoy.Record("RequestContent", name);
 			contentReady = true;
 			if (OnRequestSuccess != null) OnRequestSuccess(this);
 			if (OnContentReady != null) OnContentReady(this);
@@ -56,7 +50,6 @@ namespace TapjoyUnity
 		public void ShowContent()
 		{
 			if (!contentReady) return;
-			Tapjoy.Record("ShowContent", name);
 			contentReady = false;
 			if (OnContentShow != null) OnContentShow(this);
 			if (OnContentDismiss != null) OnContentDismiss(this);

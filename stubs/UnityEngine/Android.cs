@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public class AndroidJavaObject
 	{
-		public AndroidJavaObject(string className, params object[] args) { throw NoAndroid(); }
-
 		public T Call<T>(string methodName, params object[] args) { throw NoAndroid(); }
 
 		protected static Exception NoAndroid() { return new PlatformNotSupportedException("AndroidJavaObject: not an Android player"); }
@@ -15,7 +13,7 @@ namespace UnityEngine
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		public AndroidJavaClass(string className) : base(className) { }
+		public AndroidJavaClass(string className) { throw NoAndroid(); }
 
 		public T GetStatic<T>(string fieldName) { throw NoAndroid(); }
 

@@ -52,7 +52,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Resumes the coroutine once the game clock has moved on by the given seconds.</summary>
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		readonly float seconds;
 

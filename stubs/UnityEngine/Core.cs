@@ -1,6 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): logging, player prefs, the clock and serialization attributes.
+// Stand-in for the Unity engine (UnityEngine): logging, the clock and serialization.
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 
 namespace UnityEngine
@@ -11,22 +10,6 @@ namespace UnityEngine
 		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
 		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-	}
-
-	/// <summary>Key-value settings kept in memory for the life of the process.</summary>
-	public static partial class PlayerPrefs
-	{
-		static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
-		public static int GetInt(string key, int defaultValue = 0)
-		{
-			lock (values) { return values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-		}
-
-		public static void SetInt(string key, int value)
-		{
-			lock (values) { values[key] = value; }
-		}
 	}
 
 	public static class Time
@@ -44,8 +27,6 @@ namespace UnityEngine
 
 		internal static void NextFrame() { lastFrameTime = frameTime; frameTime = realtimeSinceStartup; }
 	}
-
-	public partial class Object { }
 
 	public class ScriptableObject : Object { }
 

@@ -5,18 +5,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class YieldInstruction { }
+	public sealed class WaitForEndOfFrame { }
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool stopped;
 
 		internal Coroutine(IEnumerator routine) { stack.Push(routine); }
 
-		public bool IsDone { get { return stopped || stack.Count == 0; } }
+		internal bool IsDone { get { return stopped || stack.Count == 0; } }
 	}
 
 	/// <summary>
@@ -26,8 +24,6 @@ namespace UnityEngine
 	public static class FrameLoop
 	{
 		static readonly List<Coroutine> running = new List<Coroutine>();
-
-		public static int frameCount { get; private set; }
 
 		internal static Coroutine Start(IEnumerator routine)
 		{
@@ -51,7 +47,6 @@ namespace UnityEngine
 				if (!co.IsDone) Resume(co);
 				if (co.IsDone) lock (running) { running.Remove(co); }
 			}
-			frameCount++;
 		}
 
 		static void Resume(Coroutine co)
@@ -96,7 +91,7 @@ namespace UnityEngine
 
 		public string name;
 
-		public GameObject() : this("New Game Object") { }
+		public GameObject() { }
 
 		public GameObject(string name) { this.name = name; }
 

@@ -10,11 +10,10 @@ namespace UnityEngine
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 	}
 
+	/// <summary>Only the screens, which are not built, read a colour's bytes; nothing is drawn.</summary>
 	public struct Color32
 	{
-		public byte r, g, b, a;
-
-		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+		public Color32(byte r, byte g, byte b, byte a) { }
 	}
 
 	public struct Color

@@ -1,8 +1,22 @@
-// Stand-in for the Unity engine (UnityEngine): the string and float settings of PlayerPrefs, in memory.
+// Stand-in for the Unity engine (UnityEngine): PlayerPrefs, key-value settings kept in memory for the life of the process.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
-	public static partial class PlayerPrefs
+	public static class PlayerPrefs
 	{
+		static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+		public static int GetInt(string key, int defaultValue = 0)
+		{
+			lock (values) { return values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
+		}
+
+		public static void SetInt(string key, int value)
+		{
+			lock (values) { values[key] = value; }
+		}
+
 		public static string GetString(string key, string defaultValue = "")
 		{
 			lock (values) { return values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Resources, the assets built into the app, read from the Resources
-// folder beside the program (a text asset "Data/build" is the file Resources/Data/build.json or .txt).
+// folder beside the program (the text asset "Data/build" is the file Resources/Data/build.json).
 using System;
 using System.IO;
 
@@ -15,12 +15,8 @@ namespace UnityEngine
 		/// <summary>The asset at path, or null when the app has none.</summary>
 		public static T Load<T>(string path) where T : TextAsset, new()
 		{
-			foreach (var ext in new[] { ".json", ".txt", ".bytes" })
-			{
-				var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
-				if (File.Exists(file)) return new T { text = File.ReadAllText(file) };
-			}
-			return null;
+			var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+			return File.Exists(file) ? new T { text = File.ReadAllText(file) } : null;
 		}
 	}
 }

@@ -12,14 +12,12 @@ namespace UnityEngine.Purchasing.Security
 		string transactionID { get; }
 	}
 
-	public enum GooglePurchaseState { Purchased }
-
 	public class GooglePlayReceipt : IPurchaseReceipt
 	{
 		public string productID { get; internal set; }
 		public DateTime purchaseDate { get; internal set; }
 		public string transactionID { get; internal set; }
-		public GooglePurchaseState purchaseState { get; internal set; }
+		public int purchaseState { get; internal set; }
 		public string purchaseToken { get; internal set; }
 	}
 
@@ -52,7 +50,7 @@ namespace UnityEngine.Purchasing.Security
 					productID = p.GetProperty("productId").GetString(),
 					purchaseDate = DateTimeOffset.FromUnixTimeMilliseconds(p.GetProperty("purchaseTime").GetInt64()).UtcDateTime,
 					transactionID = p.GetProperty("orderId").GetString(),
-					purchaseState = (GooglePurchaseState)p.GetProperty("purchaseState").GetInt32(),
+					purchaseState = p.GetProperty("purchaseState").GetInt32(),
 					purchaseToken = p.GetProperty("purchaseToken").GetString(),
 				} };
 			}
