@@ -3,7 +3,7 @@
 // pausing and resuming a sound change nothing.
 public class MiniAudioCS
 {
-	public int Handle { get; private set; }
+	public int Handle { get; }
 
 	public static void Pause(int handle) { }
 

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public partial class Object
+	public class Object
 	{
 		/// <summary>Every component that has been added to a game object; there are no scenes to unload.</summary>
 		static readonly List<Object> loaded = new List<Object>();

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace UnityEngine.Purchasing
@@ -21,7 +20,6 @@ namespace UnityEngine.Purchasing
 		};
 
 		static readonly byte[] signingKey = RandomNumberGenerator.GetBytes(32);
-		static readonly JsonSerializerOptions plain = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
 		/// <summary>Paid purchases not yet confirmed; the store hands them over again at the next initialization.</summary>
 		static readonly List<Product> pending = new List<Product>();
@@ -85,12 +83,12 @@ namespace UnityEngine.Purchasing
 				purchaseState = 0,
 				developerPayload = payload ?? string.Empty,
 				purchaseToken = Guid.NewGuid().ToString("N"),
-			}, plain);
-			string googlePayload = JsonSerializer.Serialize(new { json, signature = Sign(json) }, plain);
+			});
+			string googlePayload = JsonSerializer.Serialize(new { json, signature = Sign(json) });
 			var paid = new Product(product.definition) {
 				availableToPurchase = true,
 				transactionID = orderId,
-				receipt = JsonSerializer.Serialize(new { Store = "GooglePlay", TransactionID = orderId, Payload = googlePayload }, plain),
+				receipt = JsonSerializer.Serialize(new { Store = "GooglePlay", TransactionID = orderId, Payload = googlePayload }),
 			};
 			pending.Add(paid);
 			Deliver(paid);
