@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public partial class Object
+	public class Object
 	{
 		/// <summary>Every component that has been added to a game object; there are no scenes to unload.</summary>
 		static readonly List<Object> loaded = new List<Object>();
@@ -52,7 +52,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Resumes the coroutine once the game clock has moved on by the given seconds.</summary>
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		readonly float seconds;
 
