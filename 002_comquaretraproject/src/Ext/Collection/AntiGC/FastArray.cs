@@ -38,6 +38,27 @@ namespace Ext.Collection.AntiGC
 			items[Count++] = item;
 		}
 
+		/// <summary>
+		/// 개수를 count 로 맞춘다. 늘어난 칸은 기본값이다.
+		/// </summary>
+		public void Resize(int count)
+		{
+			if (count > items.Length)
+				Array.Resize(ref items, count);
+			else if (count < Count)
+				Array.Clear(items, count, Count - count);
+			Count = count;
+		}
+
+		/// <summary>
+		/// 비운다. 용량은 그대로 두고, 담았던 참조는 놓아 준다.
+		/// </summary>
+		public void Clear()
+		{
+			Array.Clear(items, 0, Count);
+			Count = 0;
+		}
+
 		public void Sort(Comparison<T> comparison)
 		{
 			Array.Sort(items, 0, Count, Comparer<T>.Create(comparison));
