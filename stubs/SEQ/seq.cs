@@ -1,4 +1,5 @@
-// Stand-in for the native sequencer library's C# bridge (SEQ): its monotonic platform clock.
+// Stand-in for the native sequencer library's C# bridge (SEQ): the library's start and end, and its monotonic
+// platform clock, which TimeControl and the sequencers run on.
 using System.Diagnostics;
 
 namespace SEQ
@@ -11,6 +12,17 @@ namespace SEQ
 		public static double seq_platform_time_ms()
 		{
 			return clock.Elapsed.TotalMilliseconds;
+		}
+
+		/// <summary>Starts the library. The native one sizes its pools from the three counts; this one keeps no pools,
+		/// so contexts and sequencers can be made at any time, and it always succeeds (0).</summary>
+		public static int seq_open(int contextCount, int sequencerCount, int threadCount)
+		{
+			return 0;
+		}
+
+		public static void seq_close()
+		{
 		}
 	}
 }
