@@ -132,7 +132,15 @@ public class MiniAudioCS
 		{
 			return -1;
 		}
-		var voice = new Voice { Sound = this, UniqueKey = ++lastUniqueKey, Loop = loop, Volume = volume, Sec = secOffset, ClockSec = clock.Elapsed.TotalSeconds };
+		var voice = new Voice
+		{
+			Sound = this,
+			UniqueKey = ++lastUniqueKey,
+			Loop = loop,
+			Volume = volume,
+			Sec = secOffset,
+			ClockSec = clock.Elapsed.TotalSeconds,
+		};
 		int handle = voices.FindIndex(v => v == null || v.IsEnded);
 		if (handle < 0)
 		{

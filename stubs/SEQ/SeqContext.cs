@@ -7,6 +7,7 @@
 // 11 and 21 as long-note starts, 12-19 and 22-29 as their following points, and the event of object id 1 as the
 // start of the music.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text.Json;
@@ -119,10 +120,14 @@ namespace SEQ
 				order[i] = i;
 			}
 			// Sorted by tick, file order among equal ticks.
-			Array.Sort(order, (l, r) => chart.events[l].tick != chart.events[r].tick ? chart.events[l].tick.CompareTo(chart.events[r].tick) : l.CompareTo(r));
+			Array.Sort(order, (l, r) =>
+			{
+				int byTick = chart.events[l].tick.CompareTo(chart.events[r].tick);
+				return byTick != 0 ? byTick : l.CompareTo(r);
+			});
 
 			events = (SEQEvent*)NativeMemory.AllocZeroed((nuint)Math.Max(1, order.Length), (nuint)sizeof(SEQEvent));
-			var inChannel = new System.Collections.Generic.Dictionary<int, int>();
+			var inChannel = new Dictionary<int, int>();
 			for (int id = 0; id < order.Length; id++)
 			{
 				ChartEvent e = chart.events[order[id]];
