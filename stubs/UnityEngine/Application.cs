@@ -1,9 +1,12 @@
-// Stand-in for the Unity engine (UnityEngine): the running player's settings and the folders it keeps its files in.
+// Stand-in for the Unity engine (UnityEngine): the running player's settings, the folders it keeps its files in,
+// its network state, URLs it opens and its quitting.
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
 	public static partial class Application
 	{
 		/// <summary>The stand-in always runs the player, never the editor.</summary>
@@ -28,5 +31,25 @@ namespace UnityEngine
 
 		/// <summary>The files shipped with the app: the StreamingAssets folder beside the program.</summary>
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
+
+		public static int targetFrameRate { get; set; } = -1;
+
+		/// <summary>On Wi-Fi unless the host (or a test) says otherwise.</summary>
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+		/// <summary>The last URL the game opened in the browser; nothing is opened.</summary>
+		public static string openedURL { get; private set; }
+
+		public static void OpenURL(string url) { openedURL = url; }
+
+		/// <summary>Raised when the player quits; the host ends its loop then.</summary>
+		public static event Action quitting;
+
+		/// <summary>Sends OnApplicationQuit to the active behaviours, then tells the host through quitting.</summary>
+		public static void Quit()
+		{
+			FrameLoop.ApplicationQuit();
+			quitting?.Invoke();
+		}
 	}
 }

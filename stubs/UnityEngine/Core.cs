@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): logging, the clock and serialization.
+// Stand-in for the Unity engine (UnityEngine): logging, the clock and the attributes of serialized fields and classes.
 using System;
 using System.Diagnostics;
 
@@ -7,9 +7,11 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Error.WriteLine(message); }
+		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
 		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
 	}
 
 	public static class Time
@@ -25,6 +27,11 @@ namespace UnityEngine
 
 		public static float deltaTime { get { return frameTime - lastFrameTime; } }
 
+		/// <summary>The game runs at time scale 1, so the unscaled clock is the same.</summary>
+		public static float unscaledTime { get { return frameTime; } }
+
+		public static float unscaledDeltaTime { get { return deltaTime; } }
+
 		internal static void NextFrame() { lastFrameTime = frameTime; frameTime = realtimeSinceStartup; }
 	}
 
@@ -32,4 +39,16 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName) { }
+	}
 }

@@ -1,34 +1,52 @@
-// Stand-in for the Unity engine (UnityEngine): game objects, behaviours and the frame loop that steps coroutines.
+// Stand-in for the Unity engine (UnityEngine): the player loop (FrameLoop) that runs a frame: the scene load asked
+// for, Start and Update, the coroutines, LateUpdate, the end of the frame and the objects destroyed in it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
-	public sealed class WaitForEndOfFrame { }
+	public class YieldInstruction { }
 
-	public sealed class Coroutine
+	/// <summary>Resumes the coroutine once the game clock has moved on by the given seconds.</summary>
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal readonly float seconds;
+
+		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+	}
+
+	/// <summary>Resumes the coroutine at the end of the frame, after LateUpdate.</summary>
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		internal bool stopped;
+		internal readonly MonoBehaviour owner;
+		internal bool stopped, endOfFrame;
+		internal Func<bool> waitUntil;
 
-		internal Coroutine(IEnumerator routine) { stack.Push(routine); }
+		internal Coroutine(IEnumerator routine, MonoBehaviour owner) { stack.Push(routine); this.owner = owner; }
 
 		internal bool IsDone { get { return stopped || stack.Count == 0; } }
 	}
 
 	/// <summary>
-	/// The engine's player loop: each Step is one frame, in which every running coroutine is
-	/// resumed once. Whatever hosts the game (the start, or a test) calls Step.
+	/// The engine's player loop: each Step is one frame. Whatever hosts the game (the player stand-in, or a test)
+	/// calls Step, and sends the application's pause with ApplicationPause; Input takes the touches and keys it gives.
 	/// </summary>
 	public static class FrameLoop
 	{
 		static readonly List<Coroutine> running = new List<Coroutine>();
+		static readonly List<Object> doomed = new List<Object>();
 
-		internal static Coroutine Start(IEnumerator routine)
+		/// <summary>Runs the routine at once up to its first yield, as the engine does, then once a frame.</summary>
+		internal static Coroutine Start(IEnumerator routine, MonoBehaviour owner)
 		{
-			var co = new Coroutine(routine);
-			lock (running) { running.Add(co); }
+			var co = new Coroutine(routine, owner);
+			Resume(co);
+			if (!co.IsDone) lock (running) { running.Add(co); }
 			return co;
 		}
 
@@ -37,67 +55,99 @@ namespace UnityEngine
 			if (co != null) co.stopped = true;
 		}
 
+		internal static void DestroyLater(Object obj) { lock (doomed) { doomed.Add(obj); } }
+
 		public static void Step()
 		{
-			Coroutine[] now;
 			Time.NextFrame();
+			Input.NextFrame();
+			SceneManagement.SceneManager.LoadPending();
+			var objects = GameObject.Live();
+			foreach (var b in Behaviours(objects).Where(b => !b.started).ToArray())
+			{
+				b.started = true;
+				b.Send("Start");
+			}
+			foreach (var b in Behaviours(objects).Where(b => b.started)) b.Send("Update");
+			RunCoroutines(false);
+			foreach (var b in Behaviours(objects).Where(b => b.started)) b.Send("LateUpdate");
+			RunCoroutines(true);
+			Object[] now;
+			lock (doomed) { now = doomed.ToArray(); doomed.Clear(); }
+			foreach (var obj in now) Object.DestroyNow(obj);
+		}
+
+		/// <summary>Sends OnApplicationPause(paused) to every active behaviour, as the player does when the app goes to the background and back.</summary>
+		public static void ApplicationPause(bool paused)
+		{
+			foreach (var b in Behaviours(GameObject.Live()).ToArray()) b.Send("OnApplicationPause", paused);
+		}
+
+		internal static void ApplicationQuit()
+		{
+			foreach (var b in Behaviours(GameObject.Live()).ToArray()) b.Send("OnApplicationQuit");
+		}
+
+		/// <summary>The enabled behaviours of the active objects, each still there when it is reached.</summary>
+		static IEnumerable<MonoBehaviour> Behaviours(GameObject[] objects)
+		{
+			foreach (var g in objects)
+			{
+				if (!g.activeInHierarchy) continue;
+				foreach (var b in g.components.OfType<MonoBehaviour>().ToArray())
+				{
+					if (b.enabled && b.awoken && !b.destroyed && g.activeInHierarchy) yield return b;
+				}
+			}
+		}
+
+		static void RunCoroutines(bool endOfFrame)
+		{
+			Coroutine[] now;
 			lock (running) { now = running.ToArray(); }
 			foreach (var co in now)
 			{
-				if (!co.IsDone) Resume(co);
-				if (co.IsDone) lock (running) { running.Remove(co); }
+				if (co.owner != null && !co.owner) co.stopped = true;
+				if (!co.IsDone && co.endOfFrame == endOfFrame && (co.waitUntil == null || co.waitUntil()))
+				{
+					co.waitUntil = null;
+					co.endOfFrame = false;
+					Resume(co);
+				}
+				if (co.IsDone)
+				{
+					lock (running) { running.Remove(co); }
+					co.owner?.coroutines.Remove(co);
+				}
 			}
 		}
 
 		static void Resume(Coroutine co)
 		{
-			while (!co.stopped && co.stack.Count > 0)
+			try
 			{
-				var top = co.stack.Peek();
-				if (!top.MoveNext()) { co.stack.Pop(); continue; }
-				var y = top.Current;
-				if (y is IEnumerator inner) { co.stack.Push(inner); continue; }
-				if (y is Coroutine other && !other.IsDone) co.stack.Push(WaitFor(other));
-				if (y is WaitForSeconds wait) co.stack.Push(wait.Wait());
-				return;
+				while (!co.stopped && co.stack.Count > 0)
+				{
+					var top = co.stack.Peek();
+					if (!top.MoveNext()) { co.stack.Pop(); continue; }
+					var y = top.Current;
+					if (y is IEnumerator inner) { co.stack.Push(inner); continue; }
+					if (y is Coroutine other && !other.IsDone) co.waitUntil = () => other.IsDone;
+					if (y is WaitForSeconds wait)
+					{
+						float end = Time.time + wait.seconds;
+						co.waitUntil = () => Time.time >= end;
+					}
+					if (y is WaitForEndOfFrame) co.endOfFrame = true;
+					if (y is WWW www) co.waitUntil = () => www.isDone;
+					return;
+				}
 			}
-		}
-
-		static IEnumerator WaitFor(Coroutine other)
-		{
-			while (!other.IsDone) yield return null;
-		}
-	}
-
-	public partial class Component : Object
-	{
-		public GameObject gameObject { get; internal set; }
-	}
-
-	public partial class Behaviour : Component { }
-
-	public class MonoBehaviour : Behaviour
-	{
-		public Coroutine StartCoroutine(IEnumerator routine) { return FrameLoop.Start(routine); }
-
-		public void StopCoroutine(Coroutine routine) { FrameLoop.Stop(routine); }
-
-		public static void DontDestroyOnLoad(Object target) { }
-	}
-
-	public partial class GameObject : Object
-	{
-		readonly List<Component> components = new List<Component>();
-
-		public string name;
-
-		public GameObject() { }
-
-		public GameObject(string name) { this.name = name; }
-
-		public T AddComponent<T>() where T : Component, new()
-		{
-			return (T)AddComponent(typeof(T));
+			catch (Exception e)
+			{
+				co.stopped = true;
+				Debug.LogException(e);
+			}
 		}
 	}
 }
