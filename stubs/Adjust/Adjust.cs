@@ -11,8 +11,6 @@ namespace com.adjust.sdk
 	public class AdjustEvent
 	{
 		public AdjustEvent(string eventToken) { }
-
-		public void setRevenue(double amount, string currency) { }
 	}
 
 	/// <summary>Named by IAdjust only.</summary>

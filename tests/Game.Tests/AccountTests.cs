@@ -34,7 +34,7 @@ namespace Game.Tests
 		public void CardBookOfAnUnknownPlayerFails()
 		{
 			SignUpAndLogin();
-			Assert.Equal(API_RESULT.Except, Run(done => CardBookControl.GetList(false, -1, (result, info) => done(result))));
+			Assert.Equal((API_RESULT.Except, GameServer.World.UserNotFound), Refused(done => CardBookControl.GetList(false, -1, (result, info) => done(result))));
 		}
 
 		[Fact]
@@ -121,7 +121,7 @@ namespace Game.Tests
 			Assert.Equal(API_RESULT.Ok, Run(done => MessageControl.TakeAttachment(false, diamondMessage.ObjectID, (result, list) => done(result))));
 			Assert.Equal(diamonds + diamondMessage.Quantity, UserControl.Diamond);
 			// Taken once only: the message keeps no attachment.
-			Assert.Equal(API_RESULT.Except, Run(done => MessageControl.TakeAttachment(false, diamondMessage.ObjectID, (result, list) => done(result))));
+			Assert.Equal((API_RESULT.Except, GameServer.World.NoAttachment), Refused(done => MessageControl.TakeAttachment(false, diamondMessage.ObjectID, (result, list) => done(result))));
 
 			// The rest: the welcome card pack, whose card goes to the inventory and the book.
 			Assert.Equal(API_RESULT.Ok, Run(done => MessageControl.TakeAttachmentAll((result, list) => done(result))));

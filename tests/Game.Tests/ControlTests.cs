@@ -2,6 +2,7 @@ using System;
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
+using com.quaretra.project.client;
 using com.quaretra.project.client.model.type;
 using Xunit;
 
@@ -42,6 +43,16 @@ namespace Game.Tests
 		}
 
 		protected static API_RESULT Run(Action<Action<API_RESULT>> call) { return Wait(call); }
+
+		/// <summary>Runs a call that the server refuses: the control's result and the server's code.</summary>
+		protected static (API_RESULT, int) Refused(Action<Action<API_RESULT>> call)
+		{
+			int code = 0;
+			Action<Client.NetworkHandler> refusal = handle => code = handle.code;
+			Client.registExceptionHandler(refusal);
+			try { return (Run(call), code); }
+			finally { Client.unregistExceptionHandler(refusal); }
+		}
 
 		/// <summary>A new guest on this device: its sign-up.</summary>
 		protected static API_RESULT SignUp(string nickname)

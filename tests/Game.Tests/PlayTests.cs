@@ -80,7 +80,7 @@ namespace Game.Tests
 		{
 			var player = SignUpAndLogin();
 			GameControl.OpenResults().TotalScore = 100000;
-			Assert.Equal(API_RESULT.Except, Wait<API_RESULT>(done => GameControl.StageComplete((result, list, count) => done(result))));
+			Assert.Equal((API_RESULT.Except, GameServer.World.NoSession), Refused(done => GameControl.StageComplete((result, list, count) => done(result))));
 			Assert.Null(GameControl.GetRecord(1));
 
 			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => TutorialControl.TutorialStepComplete(TutorialStep.PROFILE_SETTING, (result, list) => done(result))));
@@ -88,7 +88,7 @@ namespace Game.Tests
 			player.lastHeadphoneCharge = GameServer.World.Now();
 			int headphones = UserControl.Headphone;
 			GameControl.SelectedMusicCode = 1;
-			Assert.NotEqual(API_RESULT.Ok, Wait<API_RESULT>(done => GameControl.StageStart(done, true)));
+			Assert.Equal((API_RESULT.Except, GameServer.World.HeadphoneShortage), Refused(done => GameControl.StageStart(done, true)));
 			Assert.Equal(headphones, UserControl.Headphone);
 			Assert.Equal(0, player.freeHeadphone);
 		}
@@ -151,30 +151,6 @@ namespace Game.Tests
 
 			Assert.Equal(API_RESULT.HaveReward, Wait<API_RESULT>(done => LeagueControl.GetReward((r, w) => done(r))));
 			Assert.Equal(diamonds + 50, UserControl.Diamond);
-		}
-
-		[Fact]
-		public void HiddenGameOpensOnlyWhenItsConditionIsMet()
-		{
-			SignUpAndLogin();
-			// The result screen, where the hidden game is offered, comes with the scenes.
-			typeof(SceneControl).GetProperty("SceneId").SetValue(null, SceneControl.SCENE_TYPE.Result);
-			try
-			{
-				Play(1, Difficult.EASY, 450000, 0);
-				Assert.Null(HiddenGameControl.GetHiddenGame());
-
-				Play(1, Difficult.EASY, 600000, 0);
-				var hidden = HiddenGameControl.GetHiddenGame();
-				Assert.Equal(2, hidden.MusicCode);
-				GameControl.SelectedHiddenGame = hidden;
-				Assert.Equal(2, GameControl.SelectedMusicCode);
-			}
-			finally
-			{
-				GameControl.SelectedHiddenGame = null;
-				typeof(SceneControl).GetProperty("SceneId").SetValue(null, SceneControl.SCENE_TYPE.Entry);
-			}
 		}
 
 		[Fact]

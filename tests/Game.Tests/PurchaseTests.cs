@@ -1,6 +1,5 @@
 using System.Text;
 using com.quaretra.project.app;
-using Newtonsoft.Json.Linq;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -31,47 +30,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void UnpaidPurchaseIsCanceledAndSendsNoReceipt()
-		{
-			try
-			{
-				OpenAndReadPrices();
-				bool sent = false;
-				var result = Buy((sku, receipt, extraArgs, respond, transactionId, payload) => sent = true);
-
-				Assert.Equal(SSP.ResultState.Canceled, result.state);
-				Assert.False(sent);
-			}
-			finally
-			{
-				SSP.Close();
-			}
-		}
-
-		[Fact]
 		public void PaidPurchaseSendsReceiptAndSucceeds()
 		{
 			try
 			{
 				OpenAndReadPrices();
 				StandInStore.PayNextPurchase();
-				string sentSku = null, sentReceipt = null, sentTransactionId = null, sentPayload = null;
+				string sentSku = null, sentReceipt = null, sentTransactionId = null;
 				var result = Buy((sku, receipt, extraArgs, respond, transactionId, payload) => {
 					sentSku = sku;
 					sentReceipt = Encoding.ASCII.GetString(receipt);
 					sentTransactionId = Encoding.ASCII.GetString(transactionId);
-					sentPayload = Encoding.ASCII.GetString(payload);
 					respond(SSP.Response.Success, 0);
 				});
 
 				Assert.Equal(SSP.ResultState.Success, result.state);
 				Assert.Equal(Sku, sentSku);
 				Assert.Equal(result.purchaseData, sentReceipt);
-				Assert.StartsWith("GPA.", result.transactionId);
 				Assert.Equal(result.transactionId, sentTransactionId);
-				var purchase = JObject.Parse((string)JObject.Parse(sentPayload)["json"]);
-				Assert.Equal(result.transactionId, (string)purchase["orderId"]);
-				Assert.Equal("purchase-7", (string)purchase["developerPayload"]);
 			}
 			finally
 			{

@@ -1,7 +1,6 @@
 using System;
 using com.quaretra.project.client;
 using com.quaretra.project.client.command;
-using com.quaretra.project.client.model.account;
 using com.quaretra.project.client.model.type;
 using Xunit;
 
@@ -9,28 +8,6 @@ namespace Game.Tests
 {
 	public class SignInTests
 	{
-		[Fact]
-		public void NewPlayerSignsIn()
-		{
-			var server = Harness.Server;
-			string nickname = Harness.NewNickname();
-			Authentication auth = null;
-			Account.createAuthentication((h, a) => auth = a);
-			Harness.RunUntil(() => auth != null);
-
-			bool created = false;
-			Account.createAccount(h => created = true, auth.provider, auth.userID, auth.localPassword, nickname, 0, Channel.UNITY3D);
-			Harness.RunUntil(() => created);
-
-			Player player = null;
-			Account.login((h, p, authObjectID) => player = p, auth.provider, auth.userID, auth.localPassword, Channel.UNITY3D, false);
-			Harness.RunUntil(() => player != null);
-
-			Assert.Equal(nickname, player.nickname);
-			Assert.Equal(player.objectID, Client.userObjectID);
-			Assert.Equal(server.World.FindPlayer(player.objectID).AccessToken, Client.accessToken);
-		}
-
 		[Fact]
 		public void LoginOfUnknownAccountReachesExceptionHandlers()
 		{

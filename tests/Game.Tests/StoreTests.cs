@@ -128,7 +128,8 @@ namespace Game.Tests
 			int points = UserControl.RhythmPoint;
 			Assert.Equal(API_RESULT.Ok, Run(done => InventoryControl.Equip(false, equipped, done)));
 
-			Assert.Equal(API_RESULT.Except, Run(done => InventoryControl.Sell(equipped, done)));
+			// -7002: the server refuses to sell an equipped card.
+			Assert.Equal((API_RESULT.Except, -7002), Refused(done => InventoryControl.Sell(equipped, done)));
 			Assert.Equal(API_RESULT.Ok, Run(done => InventoryControl.Sell(sold, done)));
 
 			Assert.Equal(100, sold.SellPrice);

@@ -1,7 +1,8 @@
 // Stand-in for the app store behind Unity IAP (UnityEngine.Purchasing): a billing stand-in. It sells
 // the products of its catalogue, but every purchase ends unpaid (the buyer cancels it) unless a
-// test has called PayNextPurchase. A paid purchase gets a receipt in the Google Play form, signed
-// with a key only this store holds, and stays pending until the game confirms it.
+// test has called PayNextPurchase for it, on the store open now. A paid purchase gets a receipt in
+// the Google Play form, signed with a key only this store holds. A store opened anew starts with
+// nothing pending from an earlier one.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -21,15 +22,13 @@ namespace UnityEngine.Purchasing
 
 		static readonly byte[] signingKey = RandomNumberGenerator.GetBytes(32);
 
-		/// <summary>Paid purchases not yet confirmed; the store hands them over again at the next initialization.</summary>
-		static readonly List<Product> pending = new List<Product>();
 		static bool payNext;
 
 		readonly IStoreListener listener;
 
 		public ProductCollection products { get; private set; }
 
-		/// <summary>Only tests call this: the next purchase is paid instead of cancelled.</summary>
+		/// <summary>Only tests call this: the next purchase begun on the store open now is paid instead of cancelled, and only that one.</summary>
 		public static void PayNextPurchase() { payNext = true; }
 
 		StandInStore(IStoreListener listener, List<ProductDefinition> definitions)
@@ -54,25 +53,26 @@ namespace UnityEngine.Purchasing
 
 		internal static void Initialize(IStoreListener listener, List<ProductDefinition> definitions)
 		{
+			payNext = false;
 			var store = new StandInStore(listener, definitions);
 			listener.OnInitialized(store, store);
-			foreach (var product in pending.ToArray()) store.Deliver(product);
 		}
 
 		public void InitiatePurchase(string productId, string payload)
 		{
+			bool paid = payNext;
+			payNext = false;
 			var product = Array.Find(products.all, p => p.definition.id == productId);
 			if (product == null || !product.availableToPurchase)
 			{
 				listener.OnPurchaseFailed(product ?? new Product(new ProductDefinition(productId, ProductType.Consumable)), PurchaseFailureReason.ProductUnavailable);
 				return;
 			}
-			if (!payNext)
+			if (!paid)
 			{
 				listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled);
 				return;
 			}
-			payNext = false;
 
 			string orderId = "GPA." + Guid.NewGuid().ToString("N");
 			string json = JsonSerializer.Serialize(new {
@@ -85,24 +85,15 @@ namespace UnityEngine.Purchasing
 				purchaseToken = Guid.NewGuid().ToString("N"),
 			});
 			string googlePayload = JsonSerializer.Serialize(new { json, signature = Sign(json) });
-			var paid = new Product(product.definition) {
+			listener.ProcessPurchase(new PurchaseEventArgs(new Product(product.definition) {
 				availableToPurchase = true,
 				transactionID = orderId,
 				receipt = JsonSerializer.Serialize(new { Store = "GooglePlay", TransactionID = orderId, Payload = googlePayload }),
-			};
-			pending.Add(paid);
-			Deliver(paid);
+			}));
 		}
 
-		public void ConfirmPendingPurchase(Product product)
-		{
-			pending.RemoveAll(p => p.transactionID == product.transactionID);
-		}
-
-		void Deliver(Product paid)
-		{
-			if (listener.ProcessPurchase(new PurchaseEventArgs(paid)) == PurchaseProcessingResult.Complete) ConfirmPendingPurchase(paid);
-		}
+		/// <summary>Nothing is kept pending: the store hands no purchase over again.</summary>
+		public void ConfirmPendingPurchase(Product product) { }
 
 		/// <summary>Whether this store signed the purchase data: what a game server asks the store about a receipt.</summary>
 		public static bool Signed(string json, string signature)

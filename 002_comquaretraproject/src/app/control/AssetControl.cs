@@ -174,14 +174,20 @@ namespace com.quaretra.project.app.control
 
 		static IEnumerator OnOpen(CancellableSignal signal)
 		{
-			// 에셋 목록. 요청이 실패하면 Client 의 예외 핸들러로 가고, 그쪽에서 다시 보낸 요청이 성공하면 여기로 온다.
+			// 에셋 목록. 요청이 실패하면 NetworkControl 이 실패를 이 콜백에 돌려주고(context 는 null), Except 로 끝난다.
 			AssetContext bundle = null;
-			Platform.checkAssetBundle((handle, context) => { bundle = context; return null != context; });
-			while (null == bundle)
+			bool answered = false;
+			Platform.checkAssetBundle((handle, context) => { bundle = context; answered = true; return null != context; });
+			while (!answered)
 			{
 				yield return null;
 				if (CancellableSignal.IsCanceled(signal))
 					yield break;
+			}
+			if (null == bundle)
+			{
+				State = STATE.Except;
+				yield break;
 			}
 
 			// 바뀐 파일은 내려받고, 나머지는 설치된 파일을 읽는다. 모두 읽은 뒤에야 테이블을 연다.
