@@ -33,8 +33,8 @@ namespace GameServer
 				auth.userObjectID = player.objectID;
 				// One card of each kind, and welcome messages with a card pack and diamonds attached.
 				foreach (var kind in world.Table("CardData")) world.NewCard(player, (short)kind["code"], 0);
-				world.Send(player, Item.CardPackNormal, 1, "Stella", Message.Notice, "Welcome!", "A card pack to start with.");
-				world.Send(player, Item.FreeDiamond, 100, "Stella", Message.Event, "Opening event", "Diamonds for the opening.");
+				world.Send(player, Item.CardPackNormal, 1, World.Operator, Message.Notice, "Welcome!", "A card pack to start with.");
+				world.Send(player, Item.FreeDiamond, 100, World.Operator, Message.Event, "Opening event", "Diamonds for the opening.");
 				return null;
 			});
 
@@ -46,6 +46,7 @@ namespace GameServer
 				world.CheckComeback(player);
 				if (World.ComebackDay(player) >= 0) call.Invoke("comebackAttendanceAvailable");
 				player.lastLogin = World.Now();
+				world.Logins.Add((DateTime.UtcNow, player.objectID));
 				player.AccessToken = World.NewSecret();
 				return new { user = player, player.nickname, authObjectID = auth.objectID, AccessToken = player.AccessToken };
 			});

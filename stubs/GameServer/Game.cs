@@ -133,6 +133,7 @@ namespace GameServer
 					world.Charge(player, Item.Headphone, 1);
 				}
 				player.Session = new Session { id = world.NewID(), music = music, difficult = difficult };
+				world.Plays.Add((DateTime.UtcNow, player.objectID, music));
 				return new { musicID = player.Session.id, challenge = world.DayChallenge(player) };
 			});
 

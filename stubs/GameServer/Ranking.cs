@@ -1,4 +1,5 @@
-// Stand-in for the game's server: the Ranking call, each music's world records from the players' high scores.
+// Stand-in for the game's server: the Ranking call, each music's world records from the high scores of the players who
+// played it (a record that only marks its unlock mission done is no score).
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -18,7 +19,7 @@ namespace GameServer
 				short music = (short)call.Get<int>("MusicID");
 				int type = call.Get<int>("GetRankType");
 				var list = new JArray();
-				foreach (var player in world.Players.Values.Where(p => p.Records.ContainsKey(music))
+				foreach (var player in world.Players.Values.Where(p => p.Records.ContainsKey(music) && p.Records[music].updatedAt != 0)
 					.OrderByDescending(p => p.Records[music].highscore).ThenByDescending(p => p.Records[music].updatedAt).ThenByDescending(p => p.objectID)
 					.Take(type == Full ? FullCount : type == Summary ? 1 : 0))
 				{

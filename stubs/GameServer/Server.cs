@@ -1,6 +1,7 @@
 // Stand-in for the game's server: answers the client's API calls over HTTP on 127.0.0.1, in the client's wire
 // protocol (form field "param" holding the AES-encrypted request; a JSON envelope whose "Param" holds the
-// encrypted {Code, Result}). Players live in memory.
+// encrypted {Code, Result}). Players live in memory. The admin calls (KPI, Manage) send no player; while the server is
+// in maintenance, every other call is answered with the client's maintenance code, unless its address is let through.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -72,6 +73,7 @@ namespace GameServer
 	{
 		readonly HttpListener listener = new HttpListener();
 		readonly Dictionary<string, Func<Call, object>> apis = new Dictionary<string, Func<Call, object>>();
+		readonly HashSet<string> admin = new HashSet<string>();
 		readonly byte[] key;
 
 		public readonly World World = new World();
@@ -98,6 +100,8 @@ namespace GameServer
 			Home.Register(this);
 			Store.Register(this);
 			CardInventory.Register(this);
+			KPI.Register(this);
+			Manage.Register(this);
 
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();
@@ -107,6 +111,9 @@ namespace GameServer
 		public string Endpoint { get { return "http://127.0.0.1:" + Port + "/api"; } }
 
 		public void Add(string name, Func<Call, object> api) { apis[name] = api; }
+
+		/// <summary>An admin call: answered in maintenance too.</summary>
+		public void AddAdmin(string name, Func<Call, object> api) { Add(name, api); admin.Add(name); }
 
 		void Listen()
 		{
@@ -125,7 +132,7 @@ namespace GameServer
 			{
 				string path = context.Request.Url.AbsolutePath;
 				if (path.StartsWith("/api/"))
-					Reply(context, 200, "application/json", Encoding.UTF8.GetBytes(Answer(path.Substring(5), ReadForm(context.Request))));
+					Reply(context, 200, "application/json", Encoding.UTF8.GetBytes(Answer(path.Substring(5), ReadForm(context.Request), context.Request.RemoteEndPoint.Address.ToString())));
 				else if (path.StartsWith("/cdn/"))
 					ServeCdn(context, path.Substring(5));
 				else
@@ -163,8 +170,9 @@ namespace GameServer
 		/// <summary>
 		/// Runs one API call and returns the response envelope: Code 0 with the result (an empty object for none),
 		/// or the failure's code with no result. The result is written out under the lock, as it may hold live state.
+		/// In maintenance, a call that is no admin call and comes from an address not let through is refused.
 		/// </summary>
-		string Answer(string name, Dictionary<string, string> form)
+		string Answer(string name, Dictionary<string, string> form, string address)
 		{
 			string inner;
 			Call call = null;
@@ -181,7 +189,12 @@ namespace GameServer
 				call = new Call(World, request["Data"] as JObject);
 				Func<Call, object> api;
 				if (!apis.TryGetValue(name, out api)) throw new ApiException(ApiException.UnknownApi, "unknown api " + name);
-				lock (World) inner = JsonConvert.SerializeObject(new { Code = 0, Result = api(call) ?? new object() });
+				lock (World)
+				{
+					if (World.Maintenance && !admin.Contains(name) && !World.MaintenanceAddresses.Contains(address))
+						throw new ApiException(World.InMaintenance, "in maintenance");
+					inner = JsonConvert.SerializeObject(new { Code = 0, Result = api(call) ?? new object() });
+				}
 			}
 			catch (ApiException e)
 			{

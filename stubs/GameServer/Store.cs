@@ -263,6 +263,7 @@ namespace GameServer
 				|| !long.TryParse((string)purchase["developerPayload"], out paidFor) || !player.Purchases.TryGetValue(paidFor, out paid) || paid != begun)
 				throw new ApiException(World.InvalidReceipt, "receipt of another purchase");
 			call.World.Orders.Add(order);
+			call.World.Sales.Add((DateTime.UtcNow, player.objectID, row));
 			player.Purchases.Remove(id);
 			player.Purchases.Remove(paidFor);
 			return row;

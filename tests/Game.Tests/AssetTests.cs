@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.contents;
+using com.quaretra.project.client.command;
 using com.quaretra.project.client.model.type;
 using Xunit;
 
@@ -47,6 +48,27 @@ namespace Game.Tests
 			Assert.Equal(5, ConfigControl.GetSafe(0, GameConfig.MAX_CARD_LEVEL));
 			Assert.Equal(2, CardStoreControl.DisplayList.Count);
 			Assert.Equal(new short[] { 1, 2 }, new[] { CardStoreControl.DisplayList[0].Code, CardStoreControl.DisplayList[1].Code });
+		}
+
+		[Fact]
+		public void AssetCheckTheServerRefusesEndsInExcept()
+		{
+			Harness.Server.ToString();
+			NetworkControl.Open();
+			try
+			{
+				Harness.RunUntil(() => NetworkControl.IsDone);
+				bool set = false;
+				Manage.setMaintenanceState(handle => set = handle.isSucceed, true);
+				Harness.RunUntil(() => set);
+
+				Assert.Equal(AssetControl.STATE.Except, Load());
+			}
+			finally
+			{
+				Harness.Server.World.Maintenance = false;
+				NetworkControl.Close();
+			}
 		}
 
 		[Fact]
