@@ -25,6 +25,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal readonly MonoBehaviour owner;
 		internal bool stopped, endOfFrame;
+		internal int frame;
 		internal Func<bool> waitUntil;
 
 		internal Coroutine(IEnumerator routine, MonoBehaviour owner) { stack.Push(routine); this.owner = owner; }
@@ -40,6 +41,7 @@ namespace UnityEngine
 	{
 		static readonly List<Coroutine> running = new List<Coroutine>();
 		static readonly List<Object> doomed = new List<Object>();
+		static int frame;
 
 		/// <summary>Runs the routine at once up to its first yield, as the engine does, then once a frame.</summary>
 		internal static Coroutine Start(IEnumerator routine, MonoBehaviour owner)
@@ -59,6 +61,7 @@ namespace UnityEngine
 
 		public static void Step()
 		{
+			frame++;
 			Time.NextFrame();
 			Input.NextFrame();
 			SceneManagement.SceneManager.LoadPending();
@@ -108,7 +111,8 @@ namespace UnityEngine
 			foreach (var co in now)
 			{
 				if (co.owner != null && !co.owner) co.stopped = true;
-				if (!co.IsDone && co.endOfFrame == endOfFrame && (co.waitUntil == null || co.waitUntil()))
+				// what yielded in this frame (but for its end) goes on in the next
+				if (!co.IsDone && co.endOfFrame == endOfFrame && (endOfFrame || co.frame < frame) && (co.waitUntil == null || co.waitUntil()))
 				{
 					co.waitUntil = null;
 					co.endOfFrame = false;
@@ -140,6 +144,7 @@ namespace UnityEngine
 					}
 					if (y is WaitForEndOfFrame) co.endOfFrame = true;
 					if (y is WWW www) co.waitUntil = () => www.isDone;
+					co.frame = frame;
 					return;
 				}
 			}

@@ -16,6 +16,36 @@ namespace UnityEngine
 		Texture2D() { }
 
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+
+		/// <summary>Takes a PNG or JPEG image's size from its header (nothing is decoded); false for other data.</summary>
+		public bool LoadImage(byte[] data)
+		{
+			if (data == null || data.Length < 24) return false;
+			if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+			{
+				width = Int(data, 16, 4);
+				height = Int(data, 20, 4);
+				return true;
+			}
+			for (int i = 2; data[0] == 0xFF && data[1] == 0xD8 && i + 9 < data.Length; i += 2 + Int(data, i + 2, 2))
+			{
+				if (data[i] != 0xFF) return false;
+				if (data[i + 1] >= 0xC0 && data[i + 1] <= 0xC3)
+				{
+					height = Int(data, i + 5, 2);
+					width = Int(data, i + 7, 2);
+					return true;
+				}
+			}
+			return false;
+		}
+
+		static int Int(byte[] b, int at, int n)
+		{
+			int v = 0;
+			for (int i = 0; i < n; i++) v = v << 8 | b[at + i];
+			return v;
+		}
 	}
 
 	public class Sprite : Object { }

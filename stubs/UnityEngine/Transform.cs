@@ -144,6 +144,18 @@ namespace UnityEngine
 
 		public Vector2 sizeDelta { get; set; }
 
+		public enum Axis { Horizontal, Vertical }
+
+		/// <summary>Makes the rectangle that size along the axis, the anchors kept.</summary>
+		public void SetSizeWithCurrentAnchors(Axis axis, float size)
+		{
+			var pr = ParentRect;
+			var s = sizeDelta;
+			if (axis == Axis.Horizontal) s.x = size - pr.width * (anchorMax.x - anchorMin.x);
+			else s.y = size - pr.height * (anchorMax.y - anchorMin.y);
+			sizeDelta = s;
+		}
+
 		Rect ParentRect { get { return parent is RectTransform p ? p.rect : new Rect(); } }
 
 		public Rect rect
