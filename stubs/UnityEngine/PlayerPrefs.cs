@@ -47,6 +47,11 @@ namespace UnityEngine
 			lock (values) { values.Remove(key); }
 		}
 
+		public static void DeleteAll()
+		{
+			lock (values) { values.Clear(); }
+		}
+
 		/// <summary>Nothing to write: the settings live only in memory.</summary>
 		public static void Save() { }
 	}
