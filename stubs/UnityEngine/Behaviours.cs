@@ -244,17 +244,17 @@ namespace UnityEngine
 			}
 		}
 
-		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
 
 		/// <summary>Calls the message method the behaviour's class declares (public or private, or in a base class), if any.</summary>
 		internal object Send(string message, params object[] args)
 		{
 			if (!(this is MonoBehaviour)) return null;
-			var m = Message(GetType(), message);
+			var m = Message(GetType(), message, args.Length);
 			if (m == null) return null;
 			try
 			{
-				var r = m.Invoke(this, m.GetParameters().Length == 0 ? null : args);
+				var r = m.Invoke(this, args);
 				if (r is IEnumerator routine) return ((MonoBehaviour)this).StartCoroutine(routine);
 				return r;
 			}
@@ -265,22 +265,22 @@ namespace UnityEngine
 			}
 		}
 
-		internal static MethodInfo Message(Type type, string message)
+		static MethodInfo Message(Type type, string message, int argc)
 		{
 			lock (messages)
 			{
-				if (messages.TryGetValue((type, message), out var m)) return m;
+				if (messages.TryGetValue((type, message, argc), out var m)) return m;
 				for (var t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				{
 					m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(x => x.Name == message && x.GetParameters().Length <= 1);
+						.FirstOrDefault(x => x.Name == message && x.GetParameters().Length == argc);
 				}
-				return messages[(type, message)] = m;
+				return messages[(type, message, argc)] = m;
 			}
 		}
 	}
 
-	public class MonoBehaviour : Behaviour
+	public partial class MonoBehaviour : Behaviour
 	{
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
