@@ -68,7 +68,12 @@ namespace UnityEngine
 
 	public class Collider2D : Behaviour { }
 
-	public class BoxCollider2D : Collider2D { }
+	public class BoxCollider2D : Collider2D
+	{
+		public Vector2 size { get; set; }
+
+		public Vector2 offset { get; set; }
+	}
 
 	public class TextMesh : Component
 	{
