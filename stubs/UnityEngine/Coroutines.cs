@@ -65,15 +65,16 @@ namespace UnityEngine
 			Time.NextFrame();
 			Input.NextFrame();
 			SceneManagement.SceneManager.LoadPending();
-			var objects = GameObject.Live();
-			foreach (var b in Behaviours(objects).Where(b => !b.started).ToArray())
+			var all = Behaviours().ToList();
+			foreach (var b in all)
 			{
+				if (b.started || !Running(b)) continue;
 				b.started = true;
 				b.Send("Start");
 			}
-			foreach (var b in Behaviours(objects).Where(b => b.started)) b.Send("Update");
+			foreach (var b in all) if (b.started && Running(b)) b.Send("Update");
 			RunCoroutines(false);
-			foreach (var b in Behaviours(objects).Where(b => b.started)) b.Send("LateUpdate");
+			foreach (var b in all) if (b.started && Running(b)) b.Send("LateUpdate");
 			RunCoroutines(true);
 			Object[] now;
 			lock (doomed) { now = doomed.ToArray(); doomed.Clear(); }
@@ -83,26 +84,22 @@ namespace UnityEngine
 		/// <summary>Sends OnApplicationPause(paused) to every active behaviour, as the player does when the app goes to the background and back.</summary>
 		public static void ApplicationPause(bool paused)
 		{
-			foreach (var b in Behaviours(GameObject.Live()).ToArray()) b.Send("OnApplicationPause", paused);
+			foreach (var b in Behaviours().Where(Running).ToArray()) b.Send("OnApplicationPause", paused);
 		}
 
 		internal static void ApplicationQuit()
 		{
-			foreach (var b in Behaviours(GameObject.Live()).ToArray()) b.Send("OnApplicationQuit");
+			foreach (var b in Behaviours().Where(Running).ToArray()) b.Send("OnApplicationQuit");
 		}
 
-		/// <summary>The enabled behaviours of the active objects, each still there when it is reached.</summary>
-		static IEnumerable<MonoBehaviour> Behaviours(GameObject[] objects)
+		/// <summary>The behaviours of the active objects.</summary>
+		static IEnumerable<MonoBehaviour> Behaviours()
 		{
-			foreach (var g in objects)
-			{
-				if (!g.activeInHierarchy) continue;
-				foreach (var b in g.components.OfType<MonoBehaviour>().ToArray())
-				{
-					if (b.enabled && b.awoken && !b.destroyed && g.activeInHierarchy) yield return b;
-				}
-			}
+			return GameObject.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray());
 		}
+
+		/// <summary>Still there, enabled and active when its turn comes.</summary>
+		static bool Running(MonoBehaviour b) { return !b.destroyed && b.awoken && b.enabled && b.gameObject.activeInHierarchy; }
 
 		static void RunCoroutines(bool endOfFrame)
 		{
