@@ -117,9 +117,17 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-		/// <summary>Creates the component the way the engine does, through its constructor even when that is private.</summary>
+		/// <summary>
+		/// Creates the component the way the engine does, through its constructor even when that is private, after the
+		/// components it requires ([RequireComponent]) that the object lacks (a Graphic required is an Image).
+		/// </summary>
 		public Component AddComponent(Type componentType)
 		{
+			foreach (var r in RequireComponent.Of(componentType))
+			{
+				var need = r.IsAbstract && r.IsAssignableFrom(typeof(UI.Image)) ? typeof(UI.Image) : r;
+				if (GetComponent(r) == null && !need.IsAbstract) AddComponent(need);
+			}
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			c.gameObject = this;
 			components.Add(c);

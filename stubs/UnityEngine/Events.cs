@@ -42,6 +42,8 @@ namespace UnityEngine.EventSystems
 {
 	public class UIBehaviour : MonoBehaviour
 	{
+		protected virtual void Awake() { }
+
 		public virtual bool IsActive() { return isActiveAndEnabled; }
 	}
 

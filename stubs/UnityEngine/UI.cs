@@ -164,7 +164,7 @@ namespace UnityEngine.UI
 
 	/// <summary>
 	/// A text field: setting text keeps it within characterLimit, shows it in textComponent (masked for a password)
-	/// and tells onValueChanged; a host ends an edit by calling onEndEdit with the text.
+	/// and tells onValueChanged. A host types into it with Enter, which ends the edit (onEndEdit).
 	/// </summary>
 	public class InputField : Selectable
 	{
@@ -189,6 +189,26 @@ namespace UnityEngine.UI
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+
+		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+
+		/// <summary>Asked for each character typed (not for text set by code); '\0' drops it.</summary>
+		public OnValidateInput onValidateInput { get; set; }
+
+		/// <summary>
+		/// Host side: the player types these characters at the end of the field, each checked by onValidateInput and
+		/// kept within characterLimit, and leaves the field, which tells onEndEdit the text.
+		/// </summary>
+		public void Enter(string typed)
+		{
+			foreach (var ch in typed)
+			{
+				if (characterLimit > 0 && value.Length >= characterLimit) break;
+				var c = onValidateInput != null ? onValidateInput(value, value.Length, ch) : ch;
+				if (c != '\0') text = value + c;
+			}
+			onEndEdit.Invoke(value);
+		}
 
 		public string text
 		{
