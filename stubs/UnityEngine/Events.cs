@@ -2,6 +2,8 @@
 // event system's pointer data and handler interfaces, through which a host taps a UI object.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -9,32 +11,61 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+	/// <summary>
+	/// An event's listeners: those added in code, and before them the persistent calls that a prefab wires (a
+	/// placeholder's "field.event=Method" line), which Instantiate copies and RemoveAllListeners leaves.
+	/// </summary>
 	public abstract class UnityEventBase
 	{
 		internal readonly List<Delegate> listeners = new List<Delegate>();
+		internal readonly List<PersistentCall> persistent = new List<PersistentCall>();
 
 		public void RemoveAllListeners() { listeners.Clear(); }
+
+		/// <summary>Calls the persistent methods: with the event's value where the method takes that, else with the wired object.</summary>
+		protected void CallPersistent(object value)
+		{
+			foreach (var call in persistent.ToArray())
+			{
+				if (!call.target) continue;
+				var ps = call.method.GetParameters();
+				try
+				{
+					call.method.Invoke(call.target, ps.Length == 0 ? null : new[] { ps[0].ParameterType.IsInstanceOfType(value) ? value : call.argument });
+				}
+				catch (TargetInvocationException e)
+				{
+					ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				}
+			}
+		}
+	}
+
+	internal sealed class PersistentCall
+	{
+		public Object target, argument;
+		public MethodInfo method;
 	}
 
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { listeners.Add(call); }
 		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-		public void Invoke() { foreach (UnityAction l in listeners.ToArray()) l(); }
+		public void Invoke() { CallPersistent(null); foreach (UnityAction l in listeners.ToArray()) l(); }
 	}
 
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
 		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> l in listeners.ToArray()) l(arg0); }
+		public void Invoke(T0 arg0) { CallPersistent(arg0); foreach (UnityAction<T0> l in listeners.ToArray()) l(arg0); }
 	}
 
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1> call) { listeners.Add(call); }
 		public void RemoveListener(UnityAction<T0, T1> call) { listeners.Remove(call); }
-		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> l in listeners.ToArray()) l(arg0, arg1); }
+		public void Invoke(T0 arg0, T1 arg1) { CallPersistent(arg0); foreach (UnityAction<T0, T1> l in listeners.ToArray()) l(arg0, arg1); }
 	}
 }
 
