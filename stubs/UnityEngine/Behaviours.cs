@@ -50,8 +50,12 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Prefabs.Clone(original, parent, worldPositionStays); }
 
-		/// <summary>Destroys the object at the end of the frame, as the engine does.</summary>
-		public static void Destroy(Object obj) { if (obj) FrameLoop.DestroyLater(obj); }
+		/// <summary>Destroys the object at the end of the frame, as the engine does; a prefab's template is no scene object and stays.</summary>
+		public static void Destroy(Object obj)
+		{
+			if (((obj as GameObject) ?? (obj as Component)?.gameObject)?.isAsset == true) Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+			else if (obj) FrameLoop.DestroyLater(obj);
+		}
 
 		public static void DestroyImmediate(Object obj) { if (obj) DestroyNow(obj); }
 
