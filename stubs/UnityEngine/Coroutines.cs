@@ -87,6 +87,20 @@ namespace UnityEngine
 			foreach (var b in Behaviours().Where(Running).ToArray()) b.Send("OnApplicationPause", paused);
 		}
 
+		/// <summary>
+		/// Host side: the player's end, after Application.Quit. Every object goes (OnDisable, OnDestroy), inactive and
+		/// kept ones too; the coroutines, the objects to destroy, a scene load asked for and the input given are dropped,
+		/// so that another game can start in the same process.
+		/// </summary>
+		public static void Shutdown()
+		{
+			foreach (var go in GameObject.Live()) if (go.transform.parent == null) Object.DestroyNow(go);
+			lock (running) { foreach (var co in running) co.stopped = true; running.Clear(); }
+			lock (doomed) { doomed.Clear(); }
+			SceneManagement.SceneManager.Reset();
+			Input.Reset();
+		}
+
 		internal static void ApplicationQuit()
 		{
 			foreach (var b in Behaviours().Where(Running).ToArray()) b.Send("OnApplicationQuit");

@@ -40,6 +40,17 @@ namespace UnityEngine
 		/// <summary>Host side: the key goes down in the next frame (the back key of Android players is Escape).</summary>
 		public static void PressKey(KeyCode key) { lock (nextKeys) { nextKeys.Add(key); } }
 
+		internal static void Reset()
+		{
+			lock (nextKeys)
+			{
+				keysDown.Clear();
+				nextKeys.Clear();
+				touches = new Touch[0];
+				nextTouches = null;
+			}
+		}
+
 		internal static void NextFrame()
 		{
 			lock (nextKeys)

@@ -35,6 +35,12 @@ namespace UnityEngine.SceneManagement
 
 		public static Scene GetActiveScene() { return active; }
 
+		internal static void Reset()
+		{
+			pending = null;
+			active = default;
+		}
+
 		internal static void LoadPending()
 		{
 			if (pending == null) return;
