@@ -57,8 +57,6 @@ namespace UnityEngine
 			else if (obj) FrameLoop.DestroyLater(obj);
 		}
 
-		public static void DestroyImmediate(Object obj) { if (obj) DestroyNow(obj); }
-
 		internal static void DestroyNow(Object obj)
 		{
 			if (!obj) return;
@@ -152,8 +150,6 @@ namespace UnityEngine
 
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-
 		/// <summary>The object's own components and those of its children, depth first.</summary>
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -196,12 +192,6 @@ namespace UnityEngine
 		public Transform transform { get { return gameObject.transform; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 	}
@@ -311,7 +301,7 @@ namespace UnityEngine
 
 		public void StopCoroutine(Coroutine routine) { FrameLoop.Stop(routine); }
 
-		public void StopAllCoroutines()
+		internal void StopAllCoroutines()
 		{
 			foreach (var co in coroutines.ToArray()) FrameLoop.Stop(co);
 			coroutines.Clear();

@@ -49,18 +49,13 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		readonly Type required;
 
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
+		public RequireComponent(Type requiredComponent) { required = requiredComponent; }
 
 		internal static IEnumerable<Type> Of(Type script)
 		{
-			return script.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>()
-				.SelectMany(r => new[] { r.m_Type0, r.m_Type1, r.m_Type2 }).Where(t => t != null);
+			return script.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>().Select(r => r.required);
 		}
 	}
 

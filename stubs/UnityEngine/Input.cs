@@ -11,11 +11,10 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+	public enum KeyCode { None = 0, Escape = 27 }
 
 	public static class Input
 	{
@@ -59,7 +58,7 @@ namespace UnityEngine
 				keysDown.UnionWith(nextKeys);
 				nextKeys.Clear();
 				var now = nextTouches ?? touches.Where(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
-					.Select(t => { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; return t; }).ToArray();
+					.Select(t => { t.phase = TouchPhase.Stationary; return t; }).ToArray();
 				nextTouches = null;
 				touches = multiTouchEnabled ? now : now.Take(1).ToArray();
 			}

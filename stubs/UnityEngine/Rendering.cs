@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the assets and components that draw (sprites, textures, materials,
 // canvases, text meshes, colliders) keeping what is set on them, and the legacy Animation player, whose clip ends
-// after its length (at once when it has none). Nothing is drawn.
+// after its length (at once when it has none, as a blank clip). Nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -88,104 +88,44 @@ namespace UnityEngine
 		public int lineCount { get { return text.Split('\n').Length; } }
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1 }
 
 	public class AnimationClip : Object
 	{
 		/// <summary>A blank clip lasts no time.</summary>
-		public float length { get; set; }
-
-		public WrapMode wrapMode { get; set; }
+		public float length { get; internal set; }
 	}
 
-	[System.Serializable]
-	public class AnimationState
+	/// <summary>The legacy animation player: Play plays the default clip, until its length has passed.</summary>
+	public class Animation : Behaviour
 	{
-		internal float startTime;
-
-		public AnimationClip clip { get; internal set; }
-
-		public string name { get; internal set; }
-
-		public bool enabled { get; set; }
-
-		public float length { get { return clip ? clip.length : 0f; } }
-
-		public WrapMode wrapMode { get; set; }
-
-		/// <summary>Where the clip is: game time since it was played, within its length.</summary>
-		public float time
-		{
-			get { return Mathf.Min(Time.time - startTime, length); }
-			set { startTime = Time.time - value; }
-		}
-
-		public float normalizedTime
-		{
-			get { return length > 0 ? time / length : 1f; }
-			set { time = value * length; }
-		}
-
-		internal bool Playing { get { return enabled && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || Time.time - startTime < length); } }
-	}
-
-	/// <summary>The legacy animation player: plays one clip at a time; a clip plays until its length has passed (a looping one until stopped).</summary>
-	public class Animation : Behaviour, System.Collections.IEnumerable
-	{
-		List<AnimationState> states = new List<AnimationState>();
+		readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+		AnimationClip playing;
+		float startTime;
 
 		public AnimationClip clip { get; set; }
 
 		public WrapMode wrapMode { get; set; }
 
-		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
+		public void AddClip(AnimationClip clip, string newName) { clips[newName] = clip; }
 
-		public void AddClip(AnimationClip clip, string newName)
+		public AnimationClip GetClip(string name) { return clips.TryGetValue(name, out var c) ? c : null; }
+
+		public bool Play()
 		{
-			states.RemoveAll(s => s.name == newName);
-			states.Add(new AnimationState { clip = clip, name = newName });
+			playing = clip;
+			startTime = Time.time;
+			return clip;
 		}
 
-		public AnimationClip GetClip(string name) { return this[name]?.clip; }
+		public void Stop() { playing = null; }
 
-		public int GetClipCount() { return states.Count; }
-
-		AnimationState Default
-		{
-			get
-			{
-				if (!clip) return null;
-				var s = states.Find(x => x.clip == clip);
-				if (s == null) { AddClip(clip, clip.name); s = states[states.Count - 1]; }
-				return s;
-			}
-		}
-
-		public bool Play() { return Play(Default?.name); }
-
-		public bool Play(string animation)
-		{
-			var s = animation == null ? null : this[animation];
-			if (s == null) return false;
-			foreach (var other in states) other.enabled = false;
-			s.enabled = true;
-			s.wrapMode = s.clip && s.clip.wrapMode != WrapMode.Default ? s.clip.wrapMode : wrapMode;
-			s.time = 0f;
-			return true;
-		}
-
-		public void Stop() { foreach (var s in states) s.enabled = false; }
-
-		public void Rewind() { foreach (var s in states) s.time = 0f; }
+		public void Rewind() { startTime = Time.time; }
 
 		/// <summary>Poses the object at the clip's current time; nothing is drawn.</summary>
 		public void Sample() { }
 
-		public bool isPlaying { get { return states.Exists(s => s.Playing); } }
-
-		public bool IsPlaying(string name) { var s = this[name]; return s != null && s.Playing; }
-
-		public System.Collections.IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
+		public bool isPlaying { get { return playing && Time.time - startTime < playing.length; } }
 	}
 
 	public static class GUILayout

@@ -14,17 +14,12 @@ namespace UnityEngine.UI
 
 		public virtual Material material { get; set; }
 
-		public bool raycastTarget { get; set; } = true;
-
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 
 		public virtual void SetNativeSize() { }
 	}
 
-	public abstract class MaskableGraphic : Graphic
-	{
-		public bool maskable { get; set; } = true;
-	}
+	public abstract class MaskableGraphic : Graphic { }
 
 	public class Text : MaskableGraphic
 	{
@@ -37,7 +32,7 @@ namespace UnityEngine.UI
 			set { this.value = value ?? ""; }
 		}
 
-		public int fontSize { get; set; } = 14;
+		const int fontSize = 14;
 
 		string[] Lines { get { return value.Split('\n'); } }
 
@@ -96,50 +91,24 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>A toggle: a tap turns it over; in a group, turning one on turns the others off.</summary>
+	/// <summary>A toggle: a tap turns it over.</summary>
 	public class Toggle : Selectable, IPointerClickHandler
 	{
 		public class ToggleEvent : UnityEvent<bool> { }
 
 		bool on;
-		ToggleGroup toggleGroup;
 
 		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
-		public ToggleGroup group
-		{
-			get { return toggleGroup; }
-			set
-			{
-				if (toggleGroup) toggleGroup.toggles.Remove(this);
-				toggleGroup = value;
-				if (toggleGroup)
-				{
-					toggleGroup.toggles.Add(this);
-					if (on) toggleGroup.NotifyToggleOn(this);
-				}
-			}
-		}
-
-		/// <summary>In an active group that can't switch off, the last toggle on stays on.</summary>
 		public bool isOn
 		{
 			get { return on; }
 			set
 			{
-				bool keep = !value && toggleGroup && toggleGroup.isActiveAndEnabled && !toggleGroup.allowSwitchOff && !toggleGroup.toggles.Any(t => t != this && t.on);
-				if (on == value || keep) return;
+				if (on == value) return;
 				on = value;
-				if (on && toggleGroup) toggleGroup.NotifyToggleOn(this);
 				onValueChanged.Invoke(on);
 			}
-		}
-
-		internal void SwitchOff()
-		{
-			if (!on) return;
-			on = false;
-			onValueChanged.Invoke(false);
 		}
 
 		public virtual void OnPointerClick(PointerEventData eventData)
@@ -148,43 +117,25 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class ToggleGroup : UIBehaviour
-	{
-		internal readonly List<Toggle> toggles = new List<Toggle>();
-
-		public bool allowSwitchOff { get; set; }
-
-		public void NotifyToggleOn(Toggle toggle)
-		{
-			foreach (var t in toggles.ToArray()) if (t != toggle) t.SwitchOff();
-		}
-
-		public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
-	}
-
 	/// <summary>
-	/// A text field: setting text keeps it within characterLimit, shows it in textComponent (masked for a password)
-	/// and tells onValueChanged. A host types into it with Enter, which ends the edit (onEndEdit).
+	/// A text field: setting text keeps it within characterLimit, shows it in its text component and tells
+	/// onValueChanged. A host types into it with Enter, which ends the edit (onEndEdit).
 	/// </summary>
 	public class InputField : Selectable
 	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-
 		public class OnChangeEvent : UnityEvent<string> { }
 
 		public class SubmitEvent : UnityEvent<string> { }
 
+#pragma warning disable CS0649 // filled as a prefab's serialized fields are
 		[SerializeField] Text m_TextComponent;
+#pragma warning restore CS0649
 		[SerializeField] Text m_Placeholder;
 		string value = "";
-
-		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
 
 		public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value as Text; } }
 
 		public int characterLimit { get; set; }
-
-		public ContentType contentType { get; set; }
 
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
@@ -219,78 +170,35 @@ namespace UnityEngine.UI
 				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
 				if (v == this.value) return;
 				this.value = v;
-				if (m_TextComponent) m_TextComponent.text = contentType == ContentType.Password || contentType == ContentType.Pin ? new string('*', v.Length) : v;
+				if (m_TextComponent) m_TextComponent.text = v;
 				if (m_Placeholder) m_Placeholder.enabled = v.Length == 0;
 				onValueChanged.Invoke(v);
 			}
 		}
 	}
 
-	/// <summary>A scroll view: the normalized positions move content within the viewport (0 is the bottom or left end).</summary>
+	/// <summary>A scroll view: the vertical position moves content within the view (0 is the bottom end, 1 the top).</summary>
 	public class ScrollRect : UIBehaviour
 	{
-		public class ScrollRectEvent : UnityEvent<Vector2> { }
-
 		[SerializeField] RectTransform m_Content;
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 
-		public RectTransform viewport { get; set; }
-
-		public bool horizontal { get; set; } = true;
-
 		public bool vertical { get; set; } = true;
 
-		public Vector2 velocity { get; set; }
-
-		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-
-		RectTransform View { get { return viewport ? viewport : (RectTransform)transform; } }
-
-		/// <summary>How far content can move along an axis: what it overhangs the viewport by.</summary>
-		float Overhang(int axis) { return m_Content ? Mathf.Max(0f, axis == 0 ? m_Content.rect.width - View.rect.width : m_Content.rect.height - View.rect.height) : 0f; }
-
-		public Vector2 normalizedPosition
-		{
-			get
-			{
-				if (!m_Content) return Vector2.zero;
-				var p = m_Content.anchoredPosition;
-				float hx = Overhang(0), hy = Overhang(1);
-				return new Vector2(hx > 0 ? Mathf.Clamp01(-p.x / hx) : 0f, hy > 0 ? Mathf.Clamp01(1f - p.y / hy) : 1f);
-			}
-			set
-			{
-				if (!m_Content) return;
-				m_Content.anchoredPosition = new Vector2(-value.x * Overhang(0), (1f - value.y) * Overhang(1));
-				onValueChanged.Invoke(normalizedPosition);
-			}
-		}
-
-		public float horizontalNormalizedPosition
-		{
-			get { return normalizedPosition.x; }
-			set { normalizedPosition = new Vector2(value, normalizedPosition.y); }
-		}
+		/// <summary>How far content can move: what it overhangs the view by.</summary>
+		float Overhang { get { return m_Content ? Mathf.Max(0f, m_Content.rect.height - ((RectTransform)transform).rect.height) : 0f; } }
 
 		public float verticalNormalizedPosition
 		{
-			get { return normalizedPosition.y; }
-			set { normalizedPosition = new Vector2(normalizedPosition.x, value); }
+			get { return m_Content && Overhang > 0 ? Mathf.Clamp01(1f - m_Content.anchoredPosition.y / Overhang) : 1f; }
+			set { if (m_Content) m_Content.anchoredPosition = new Vector2(m_Content.anchoredPosition.x, (1f - value) * Overhang); }
 		}
-
-		public void StopMovement() { velocity = Vector2.zero; }
 	}
 
-	/// <summary>Sizes its rectangle to the preferred size of the text on its object, on the axes set to fit.</summary>
+	/// <summary>Sizes its rectangle to the preferred size of the text on its object.</summary>
 	public class ContentSizeFitter : UIBehaviour
 	{
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
-
-		public FitMode horizontalFit { get; set; }
-
-		public FitMode verticalFit { get; set; }
-
 		public void SetLayoutHorizontal() { Fit(0); }
 
 		public void SetLayoutVertical() { Fit(1); }
@@ -298,7 +206,7 @@ namespace UnityEngine.UI
 		void Fit(int axis)
 		{
 			var t = GetComponent<Text>();
-			if (!t || (axis == 0 ? horizontalFit : verticalFit) == FitMode.Unconstrained) return;
+			if (!t) return;
 			var r = (RectTransform)transform;
 			var s = r.sizeDelta;
 			r.sizeDelta = axis == 0 ? new Vector2(t.preferredWidth, s.y) : new Vector2(s.x, t.preferredHeight);
