@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): logging, the clock and the attributes of serialized fields and classes.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -42,6 +44,20 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute { }
+
+	/// <summary>The components a script needs on its object: adding the script adds them first (see GameObject.AddComponent).</summary>
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		readonly Type required;
+
+		public RequireComponent(Type requiredComponent) { required = requiredComponent; }
+
+		internal static IEnumerable<Type> Of(Type script)
+		{
+			return script.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>().Select(r => r.required);
+		}
+	}
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute { }
