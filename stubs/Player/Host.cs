@@ -182,7 +182,7 @@ namespace UnityPlayer
 			if (ended) return;
 			ended = true;
 			Application.quitting -= Quitting;
-			foreach (var root in Roots()) Object.DestroyImmediate(root.gameObject);
+			FrameLoop.Shutdown();
 		}
 
 		/// <summary>The first active component of that type (on an object of that name, if given).</summary>
