@@ -23,8 +23,8 @@ namespace UnityPlayer
 		/// <summary>The frames a second that Step keeps to (0: as fast as it can).</summary>
 		public int FramesPerSecond { get; set; } = 60;
 
-		/// <summary>The frames without a change on screen after which an action's effect counts as done (see Settle).</summary>
-		public int QuietFrames { get; set; } = 15;
+		/// <summary>The time without a change on screen after which an action's effect counts as done (see Settle).</summary>
+		public float QuietSeconds { get; set; } = 0.25f;
 
 		/// <summary>In the background (Pause): no frames run until Resume.</summary>
 		public bool Paused { get; private set; }
@@ -84,7 +84,7 @@ namespace UnityPlayer
 		/// <summary>Lets the seconds pass, running frames.</summary>
 		public void Wait(float seconds) { RunUntil(() => false, seconds); }
 
-		/// <summary>Runs at least a frame, then until the screen stays the same for QuietFrames frames (at most the seconds given).</summary>
+		/// <summary>Runs frames until the screen has stayed the same for QuietSeconds and two frames at least (at most the seconds given).</summary>
 		public void Settle(float seconds = 5f)
 		{
 			if (HasQuit)
@@ -93,14 +93,18 @@ namespace UnityPlayer
 				return;
 			}
 			var last = Screen();
+			var since = clock.Elapsed;
 			int same = 0;
-			Step();
 			RunUntil(() =>
 			{
 				var now = Screen();
-				same = now == last ? same + 1 : 0;
-				last = now;
-				return same >= QuietFrames;
+				if (now != last)
+				{
+					last = now;
+					since = clock.Elapsed;
+					same = 0;
+				}
+				return same++ >= 2 && (clock.Elapsed - since).TotalSeconds >= QuietSeconds;
 			}, seconds);
 		}
 
