@@ -81,8 +81,12 @@ namespace UnityPlayer
 			return true;
 		}
 
-		/// <summary>Lets the seconds pass, running frames.</summary>
-		public void Wait(float seconds) { RunUntil(() => false, seconds); }
+		/// <summary>Lets the seconds pass, running frames (none while the app is in the background).</summary>
+		public void Wait(float seconds)
+		{
+			if (Paused) Thread.Sleep(TimeSpan.FromSeconds(seconds));
+			else RunUntil(() => false, seconds);
+		}
 
 		/// <summary>Runs frames until the screen has stayed the same for QuietSeconds and two frames at least (at most the seconds given).</summary>
 		public void Settle(float seconds = 5f)
