@@ -1,10 +1,30 @@
+using System;
+using System.Collections.Generic;
+
 namespace Ext.String
 {
 	/// <summary>
 	/// URI 의 쿼리 부분을 다룬다. CDN 파일의 쿼리는 그 파일의 버전으로 쓰인다.
+	/// Parse 는 URI 를 '?' 앞(headText)과 쿼리의 키/값(keyValues)으로 나눈다.
 	/// </summary>
-	public static class UriQuery
+	public class UriQuery
 	{
+		public string headText;
+		public Dictionary<string, string> keyValues;
+
+		/// <summary>
+		/// isRaw 이면 값을 %-디코드하지 않고 그대로 둔다 (headText 와 keyValues 로 URI 를 다시 이을 때).
+		/// </summary>
+		public static UriQuery Parse(string uri, bool isRaw = false)
+		{
+			int index = null == uri ? -1 : uri.IndexOf('?');
+			return new UriQuery
+			{
+				headText = 0 > index ? uri : uri.Substring(0, index),
+				keyValues = ExtractKeyValues(0 > index ? null : uri.Substring(index + 1), isRaw),
+			};
+		}
+
 		/// <summary>
 		/// '?' 뒤의 텍스트. 쿼리가 없으면 null. 예: "http://cdn/a.png?v=3" 은 "v=3".
 		/// </summary>
@@ -12,6 +32,33 @@ namespace Ext.String
 		{
 			int index = null == uri ? -1 : uri.IndexOf('?');
 			return 0 > index ? null : uri.Substring(index + 1);
+		}
+
+		/// <summary>
+		/// "a=1&amp;b=2" 를 키/값으로. '=' 가 없는 항목은 값이 빈 문자열이다. 값은 %-디코드한다.
+		/// </summary>
+		public static Dictionary<string, string> ExtractKeyValues(string query)
+		{
+			return ExtractKeyValues(query, false);
+		}
+
+		static Dictionary<string, string> ExtractKeyValues(string query, bool isRaw)
+		{
+			var keyValues = new Dictionary<string, string>();
+			if (string.IsNullOrEmpty(query))
+				return keyValues;
+
+			foreach (string item in query.Split('&'))
+			{
+				if (0 == item.Length)
+					continue;
+
+				int index = item.IndexOf('=');
+				string key = 0 > index ? item : item.Substring(0, index);
+				string value = 0 > index ? string.Empty : item.Substring(index + 1);
+				keyValues[key] = isRaw ? value : Uri.UnescapeDataString(value.Replace('+', ' '));
+			}
+			return keyValues;
 		}
 	}
 }
