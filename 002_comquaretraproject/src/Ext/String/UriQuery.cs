@@ -5,7 +5,7 @@ namespace Ext.String
 {
 	/// <summary>
 	/// URI 의 쿼리 부분을 다룬다. CDN 파일의 쿼리는 그 파일의 버전으로 쓰인다.
-	/// Parse 는 URI 를 '?' 앞(headText)과 쿼리의 키/값(keyValues)으로 나눈다.
+	/// Parse 는 텍스트를 '?' 앞(headText)과 쿼리의 키/값(keyValues, 쓰인 순서대로, 값은 쓰인 그대로)으로 나눈다.
 	/// </summary>
 	public class UriQuery
 	{
@@ -13,15 +13,15 @@ namespace Ext.String
 		public Dictionary<string, string> keyValues;
 
 		/// <summary>
-		/// isRaw 이면 값을 %-디코드하지 않고 그대로 둔다 (headText 와 keyValues 로 URI 를 다시 이을 때).
+		/// isUri 이면 text 는 URI 이고 '?' 뒤가 쿼리다. 아니면 text 전체가 쿼리이고 headText 는 빈 문자열이다.
 		/// </summary>
-		public static UriQuery Parse(string uri, bool isRaw = false)
+		public static UriQuery Parse(string text, bool isUri = false)
 		{
-			int index = null == uri ? -1 : uri.IndexOf('?');
+			int index = !isUri ? -1 : text.IndexOf('?');
 			return new UriQuery
 			{
-				headText = 0 > index ? uri : uri.Substring(0, index),
-				keyValues = ExtractKeyValues(0 > index ? null : uri.Substring(index + 1), isRaw),
+				headText = !isUri ? string.Empty : 0 > index ? text : text.Substring(0, index),
+				keyValues = ExtractKeyValues(!isUri ? text : 0 > index ? null : text.Substring(index + 1), true),
 			};
 		}
 
@@ -35,7 +35,7 @@ namespace Ext.String
 		}
 
 		/// <summary>
-		/// "a=1&amp;b=2" 를 키/값으로. '=' 가 없는 항목은 값이 빈 문자열이다. 값은 %-디코드한다.
+		/// "a=1&amp;b=2" (앞의 '?' 는 있어도 된다) 를 키/값으로. '=' 가 없는 항목은 값이 빈 문자열이다. 값은 %-디코드한다.
 		/// </summary>
 		public static Dictionary<string, string> ExtractKeyValues(string query)
 		{
@@ -48,7 +48,7 @@ namespace Ext.String
 			if (string.IsNullOrEmpty(query))
 				return keyValues;
 
-			foreach (string item in query.Split('&'))
+			foreach (string item in query.TrimStart('?').Split('&'))
 			{
 				if (0 == item.Length)
 					continue;
