@@ -9,7 +9,7 @@ namespace Ext.Unity3D
 	/// </summary>
 	public class Pool : MonoBehaviour
 	{
-		[SerializeField] ImageCache prefab;
+		[SerializeField] ImageCache prefab = null;
 		[SerializeField] int capacity = 10;
 		ImageCache[] caches;
 

@@ -9,11 +9,11 @@ namespace Ext.Unity3D.UI
 	public class ButtonCache : UICache
 	{
 		[SerializeField] Button button;
-		[SerializeField] Text text;
-		[SerializeField] Image box;
-		[SerializeField] Text price;
-		[SerializeField] Image priceBox;
-		[SerializeField] GameObject sweep;
+		[SerializeField] Text text = null;
+		[SerializeField] Image box = null;
+		[SerializeField] Text price = null;
+		[SerializeField] Image priceBox = null;
+		[SerializeField] GameObject sweep = null;
 
 		public Button Button
 		{

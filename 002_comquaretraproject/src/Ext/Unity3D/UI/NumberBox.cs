@@ -9,7 +9,7 @@ namespace Ext.Unity3D.UI
 	public class NumberBox : MonoBehaviour
 	{
 		[SerializeField] Image[] digits = new Image[0];
-		[SerializeField] SpritesComponent numberSprites;
+		[SerializeField] SpritesComponent numberSprites = null;
 		uint value;
 
 		public uint Value

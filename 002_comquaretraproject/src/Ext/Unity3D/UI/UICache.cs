@@ -4,11 +4,12 @@ namespace Ext.Unity3D.UI
 {
 	/// <summary>
 	/// 자주 쓰는 컴포넌트(RectTransform, Animation)를 처음 찾을 때 잡아 두는 UI 오브젝트.
+	/// Animation 은 지정해 둔 것(cachedAnimation)이 없으면 자기 것을 쓴다.
 	/// </summary>
 	public class UICache : MonoBehaviour
 	{
+		[SerializeField] Animation cachedAnimation;
 		RectTransform cachedRectTransform;
-		Animation cachedAnimation;
 
 		public RectTransform rectTransform
 		{
