@@ -37,7 +37,7 @@ namespace Ext.Unity3D.Cdn
 
 			var request = new object();
 			Requests[image] = request;
-			var location = WWWFile_DownloadPathExternalInterface.IsBuiltIn(photoPath) ? WWWFile.Location.CreateBuiltIn(photoPath.Url()) : WWWFile.Location.CreateNet(photoPath.Url());
+			var location = photoPath.Locations();
 			WWWFile.OnResultCallback callback = result =>
 			{
 				object last;
