@@ -14,7 +14,7 @@ namespace Ext.Unity3D.Cdn
 	public static class WWWFile
 	{
 		/// <summary>
-		/// 읽은 결과의 형식. 모두 파일 데이터(Bytes)를 주고, IMAGE 와 TEXTURE 는 그것으로 만든 Texture 도 준다.
+		/// 읽은 결과의 형식. 모두 파일 데이터(Bytes)를 주고, IMAGE 와 TEXTURE 는 그것으로 만든 Texture 도 준다 (이미지가 아니면 실패).
 		/// </summary>
 		public enum TYPE { BINARY, CSV_ONLY_FILEDATA, IMAGE, TEXTURE }
 
@@ -284,8 +284,16 @@ namespace Ext.Unity3D.Cdn
 
 				if (null != value.Bytes && (TYPE.IMAGE == type || TYPE.TEXTURE == type))
 				{
-					value.Texture = new Texture2D(2, 2);
-					value.Texture.LoadImage(value.Bytes);
+					var texture = new Texture2D(2, 2);
+					if (texture.LoadImage(value.Bytes))
+					{
+						value.Texture = texture;
+					}
+					else
+					{
+						value.Bytes = null;
+						value.Error = "not an image";
+					}
 				}
 			}
 			catch (Exception e)
