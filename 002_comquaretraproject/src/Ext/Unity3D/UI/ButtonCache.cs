@@ -4,8 +4,9 @@ using UnityEngine.UI;
 namespace Ext.Unity3D.UI
 {
 	/// <summary>
-	/// 버튼과 그 글자, 바탕(Box), 가격 글자와 바탕(PriceBox), 반짝이는 효과(sweep)를 함께 쥔 UI 오브젝트.
+	/// 버튼과 그 글자, 바탕(Box), 가격 글자와 바탕(PriceBox), 반짝이는 효과(sweep)를 함께 쥔 UI 오브젝트. 버튼은 자기 오브젝트의 것이다.
 	/// </summary>
+	[RequireComponent(typeof(Button))]
 	public class ButtonCache : UICache
 	{
 		[SerializeField] Button button;
