@@ -20,8 +20,8 @@ namespace Ext.Unity3D.Cdn
 
 		/// <summary>
 		/// completed 이면 다 읽을 때까지 image 를 끄고, 아니면 그동안 defaultTexture 를 보인다.
-		/// 다 읽으면 image 를 켜고 읽은 텍스처를 (실패하면 defaultTexture 를) 걸며, nativeSize 이면 그 크기로 맞춘 뒤
-		/// succeed 에 성공 여부를 알린다.
+		/// 다 읽으면 image 를 켜고 읽은 텍스처를 (실패하면, 또는 경로가 없으면 defaultTexture 를) 걸며, nativeSize 이면 그 크기로
+		/// 맞춘 뒤 succeed 에 성공 여부를 알린다.
 		/// </summary>
 		public static void SetCdnTexture(this RawImage image, WWWFile.DownloadPath photoPath, Texture2D defaultTexture = null, Action<bool> succeed = null, bool completed = true, bool nativeSize = true, OnPostProcess postProcess = null)
 		{
@@ -37,34 +37,44 @@ namespace Ext.Unity3D.Cdn
 
 			var request = new object();
 			Requests[image] = request;
-			var location = photoPath.Locations();
-			WWWFile.OnResultCallback callback = result =>
+			if (null == photoPath)
 			{
-				object last;
-				if (!Requests.TryGetValue(image, out last) || last != request)
-					return;
+				Set(image, null, defaultTexture, succeed, nativeSize, postProcess, request);
+				return;
+			}
 
-				Requests.Remove(image);
-				if (!image)
-					return;
-
-				var texture = result.Value.Texture;
-				if (texture && null != postProcess)
-					texture = postProcess(texture);
-
-				image.texture = texture ? texture : defaultTexture;
-				image.enabled = true;
-				if (nativeSize && image.texture)
-					image.SetNativeSize();
-
-				if (null != succeed)
-					succeed(result.Value.IsSucceed);
-			};
-
+			var location = photoPath.Locations();
+			WWWFile.OnResultCallback callback = result => Set(image, result, defaultTexture, succeed, nativeSize, postProcess, request);
 			if (null == photoPath.FilePath())
 				WWWFile.LoadFrom_Location(WWWFile.TYPE.TEXTURE, location, 0, WWWFile.ORDER.Auto, callback);
 			else
 				WWWFile.LoadFrom_File_or_Location(WWWFile.TYPE.TEXTURE, photoPath.FilePath(), photoPath.Version(), location, 0, WWWFile.ORDER.Auto, callback);
+		}
+
+		/// <summary>
+		/// request 가 image 에 마지막으로 건 것이면 결과를 건다. result 가 null 이면 (경로가 없으면) 실패다.
+		/// </summary>
+		static void Set(RawImage image, WWWFile.Result result, Texture2D defaultTexture, Action<bool> succeed, bool nativeSize, OnPostProcess postProcess, object request)
+		{
+			object last;
+			if (!Requests.TryGetValue(image, out last) || last != request)
+				return;
+
+			Requests.Remove(image);
+			if (!image)
+				return;
+
+			var texture = null != result ? result.Value.Texture : null;
+			if (texture && null != postProcess)
+				texture = postProcess(texture);
+
+			image.texture = texture ? texture : defaultTexture;
+			image.enabled = true;
+			if (nativeSize && image.texture)
+				image.SetNativeSize();
+
+			if (null != succeed)
+				succeed(null != result && result.Value.IsSucceed);
 		}
 	}
 }
