@@ -5,7 +5,7 @@ namespace Ext.Unity3D
 {
 	/// <summary>
 	/// 원본(prefab)을 capacity 개 복제해 자식으로 두고, 보이기(ShowCache)와 숨기기(HideCache)로 돌려 쓰는 풀.
-	/// 숨은 것이 남은 것(RemainCount)이다. 복제는 처음 쓸 때 한다.
+	/// 숨은 것이 남은 것(RemainCount)이다. 원본은 꺼 두고, 복제는 꺼진 채로 시작한다.
 	/// </summary>
 	public class Pool : MonoBehaviour
 	{
@@ -13,24 +13,34 @@ namespace Ext.Unity3D
 		[SerializeField] int capacity = 10;
 		ImageCache[] caches;
 
+		void Awake()
+		{
+			Build();
+		}
+
 		ImageCache[] Caches
 		{
 			get
 			{
-				if (null == caches)
-				{
-					caches = new ImageCache[capacity];
-					for (int i = 0; i < capacity; ++i)
-					{
-						var cache = Instantiate(prefab.gameObject).GetComponent<ImageCache>();
-						cache.transform.SetParent(transform);
-						cache.Pool = this;
-						cache.Index = i;
-						cache.gameObject.SetActive(false);
-						caches[i] = cache;
-					}
-				}
+				Build();
 				return caches;
+			}
+		}
+
+		void Build()
+		{
+			if (null != caches)
+				return;
+
+			prefab.gameObject.SetActive(false);
+			caches = new ImageCache[capacity];
+			for (int i = 0; i < capacity; ++i)
+			{
+				var cache = Instantiate(prefab.gameObject).GetComponent<ImageCache>();
+				cache.transform.SetParent(transform, false);
+				cache.Pool = this;
+				cache.Index = i;
+				caches[i] = cache;
 			}
 		}
 
