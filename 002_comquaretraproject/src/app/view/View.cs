@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Ext.Unity3D;
+
+namespace com.quaretra.project.app.view
+{
+	/// <summary>
+	/// uGUI 화면의 바탕. 이벤트는 열거값(형식과 값)마다 하나의 처리기를 가지며, 처리기는 값을 int 로 받는다.
+	/// 보이기(Show/Hide)는 트랜스폼을 숨기고, 켜기(Active/Inactive)는 게임 오브젝트를 끈다.
+	/// </summary>
+	public class View : MonoBehaviour
+	{
+		#region Event
+
+		/// <summary>
+		/// 열거값을 박싱한 채로 키로 삼으므로, 값이 같아도 형식이 다른 열거(SYSTEM_EVENT 와 EVENT)는 다른 키이다.
+		/// </summary>
+		private Dictionary<object, Action<int, object>> events;
+
+		/// <summary>
+		/// 같은 이벤트에 다시 묶으면 앞의 처리기를 바꾼다.
+		/// </summary>
+		public void BindEvent<T>(T evt, Action<int, object> action)
+		{
+			if (null == events)
+			{
+				events = new Dictionary<object, Action<int, object>>();
+			}
+			events[evt] = action;
+		}
+
+		public Action<int, object> FindEvent<T>(T evt)
+		{
+			Action<int, object> action;
+			if (null != events && events.TryGetValue(evt, out action))
+			{
+				return action;
+			}
+			return null;
+		}
+
+		public void DoEvent<T>(T evt, object arg = null)
+		{
+			Action<int, object> action = FindEvent<T>(evt);
+			if (null != action)
+			{
+				action(Convert.ToInt32(evt), arg);
+			}
+		}
+
+		#endregion
+
+		#region View Hierarchy
+
+		private Dictionary<string, LinkedList<View>> viewMap;
+
+		public void AddView(string tag, View view)
+		{
+			if (view)
+			{
+				if (null == viewMap)
+				{
+					viewMap = new Dictionary<string, LinkedList<View>>();
+				}
+				LinkedList<View> list;
+				if (!viewMap.TryGetValue(tag, out list))
+				{
+					list = new LinkedList<View>();
+					viewMap.Add(tag, list);
+				}
+				list.AddLast(view);
+			}
+		}
+
+		#endregion
+
+		#region Show / Active
+
+		public bool IsShown
+		{
+			get { return !transform.IsHideTransform(); }
+		}
+
+		public virtual void Show()
+		{
+			transform.ShowTransform();
+		}
+
+		public virtual void Hide()
+		{
+			transform.HideTransform();
+		}
+
+		public void Active()
+		{
+			gameObject.SetActive(true);
+		}
+
+		public void Inactive()
+		{
+			gameObject.SetActive(false);
+		}
+
+		#endregion
+	}
+}
