@@ -4,7 +4,6 @@ using Ext.Unity3D;
 using Ext.Unity3D.UI;
 using System;
 using System.Collections.Generic;
-using EnumTween;
 using Ext.Unity3D.Cdn;
 
 namespace com.quaretra.project.app.view.sub

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using EnumTween;
 using Ext.Unity3D;
 
 namespace com.quaretra.project.app.view.sub
