@@ -6,9 +6,7 @@ namespace com.quaretra.project.app.view.scene
 	using UnityEngine;
 	using UnityEngine.UI;
 	using com.quaretra.project.app.view.sub;
-	using com.quaretra.project.app.manager;
 	using com.quaretra.project.app.util;
-	using com.quaretra.project.app.resource;
 	using com.quaretra.project.app.control.based;
 	using com.quaretra.project.app.control;
 

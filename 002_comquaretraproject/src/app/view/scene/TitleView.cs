@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Ext.Unity3D;
+using Ext.Unity3D.Cdn;
 using Ext.Unity3D.UI;
 using UnityEngine;
 using UnityEngine.UI;
