@@ -4,9 +4,7 @@ using System;
 using System.Collections.Generic;
 using Ext.String;
 using Ext.Unity3D;
-using Ext.Unity3D.Cache;
 using Ext.Unity3D.Cdn;
-using Ext.Unity3D.Routine;
 
 namespace com.quaretra.project.app.view.sub
 {

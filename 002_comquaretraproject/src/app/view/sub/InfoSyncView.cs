@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using Ext.String;
 using Ext.Unity3D;
 using Ext.Unity3D.UI;
-using Ext.Unity3D.Cache;
-using Ext.Unity3D.Routine;
 using System.Collections.Generic;
 using System;
 

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using Ext.String;
-using Ext.Unity3D.Cache;
 using Ext.Unity3D.UI;
 
 namespace com.quaretra.project.app.view.sub

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Ext.Unity3D.Cache;
 using Ext.Unity3D.UI;
 
 namespace com.quaretra.project.app.view.sub

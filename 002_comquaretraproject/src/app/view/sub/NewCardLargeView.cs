@@ -43,7 +43,7 @@ namespace com.quaretra.project.app.view.sub {
 		/// </summary>
 		private void Update() {
 			if (isBackgroundAnim == true) {
-				var p = (NewCardLargeView.Params)this.paramBuffer;
+				var p = (CardLargeView.Params)this.paramBuffer;
 				this.animCurrentTime += Time.unscaledDeltaTime;
 				int pathCount = p.backgroundAnimPathList.Count;
 				var intervalTime = p.backgroundAnimTime / pathCount;
