@@ -43,7 +43,7 @@ namespace com.quaretra.project.app.view
 		/// <summary>
 		/// 디코딩하지 않으므로 반복(loop) 여부는 두지 않는다.
 		/// </summary>
-		public static void Open(int type, bool loop)
+		public static void Open(int type, bool loop = true)
 		{
 			string uri;
 			if (!Uris.TryGetValue(type, out uri) || !Exists(uri))

@@ -19,12 +19,12 @@ namespace com.quaretra.project.app.view
 
 		public static bool IsActive { get; private set; }
 
-		public static void Out(Color color, float sec, Action done, float depth)
+		public static void Out(Color color, float sec, Action done, float depth = 0f)
 		{
 			Begin(1f, sec, done);
 		}
 
-		public static void In(Color color, float sec, Action done, float depth)
+		public static void In(Color color, float sec, Action done, float depth = 0f)
 		{
 			Begin(0f, sec, done);
 		}

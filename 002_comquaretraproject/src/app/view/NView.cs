@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using ui.category;
 
 namespace com.quaretra.project.app.view
 {

@@ -30,6 +30,14 @@ namespace com.quaretra.project.app.view
 			events[evt] = action;
 		}
 
+		public void RemoveEvent<T>(T evt)
+		{
+			if (null != events)
+			{
+				events.Remove(evt);
+			}
+		}
+
 		public Action<int, object> FindEvent<T>(T evt)
 		{
 			Action<int, object> action;
@@ -70,6 +78,35 @@ namespace com.quaretra.project.app.view
 					viewMap.Add(tag, list);
 				}
 				list.AddLast(view);
+			}
+		}
+
+		/// <summary>
+		/// 덧붙인 화면(그 아래의 화면까지) 가운데 읽어 들이는 것(IWaitable)이 모두 다 읽었는가. 없어진 화면은 세지 않는다.
+		/// </summary>
+		public bool IsDoneHierarchy
+		{
+			get
+			{
+				if (null != viewMap)
+				{
+					foreach (LinkedList<View> list in viewMap.Values)
+					{
+						foreach (View view in list)
+						{
+							if (!view)
+							{
+								continue;
+							}
+							IWaitable waitable = view as IWaitable;
+							if ((null != waitable && !waitable.IsDone) || !view.IsDoneHierarchy)
+							{
+								return false;
+							}
+						}
+					}
+				}
+				return true;
 			}
 		}
 

@@ -392,7 +392,7 @@ namespace com.quaretra.project.app.view.popup
 		/// </summary>
 		private static LinkedList<RecycleInstance> recycles = new LinkedList<RecycleInstance>();
 
-		public static Popup Open(string name, Params p, OnResultCallback resultCallback, OnLoadedCallback loadedCallback = null)
+		public static Popup Open(string name, Params p, OnResultCallback resultCallback = null, OnLoadedCallback loadedCallback = null)
 		{
 			Popup pop = Load(name);
 			if (null != pop)
