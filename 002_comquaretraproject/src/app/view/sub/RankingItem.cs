@@ -19,6 +19,9 @@ namespace com.quaretra.project.app.view.sub
 			Promote,
 			Degrade,
 			None,
+			Bold,
+			League,
+			League_Me,
 		}
 
 		public class Params : System.IDisposable
@@ -86,8 +89,8 @@ namespace com.quaretra.project.app.view.sub
 				if(p.type != TYPE.None)
 				{
 					this.selectedBox.gameObject.SetActive(true);
-					// The enum value is used as the index, so selectedBoxColors needs entries for
-					// Me, Promote and Degrade, which are 0 to 2.
+					// The enum value is used as the index, so selectedBoxColors needs an entry for
+					// every value, None's included (Bold, League and League_Me follow it).
 					this.selectedBox.color = this.selectedBoxColors[(int)p.type];
 				}
 				else
