@@ -12,7 +12,7 @@ namespace com.quaretra.project.app.view
 	/// </summary>
 	public static class Fade
 	{
-		public const int SCREEN_LOCK = 7772;
+		private const int SCREEN_LOCK = 7772;
 
 		private static float alpha;
 		private static int generation;

@@ -11,7 +11,7 @@ namespace com.quaretra.project.app.view
 	/// </summary>
 	public static class Wait
 	{
-		public const int SCREEN_LOCK = 7774;
+		private const int SCREEN_LOCK = 7774;
 
 		public class Data
 		{

@@ -80,7 +80,7 @@ namespace com.quaretra.project.app.view.popup
 		/// Event id broadcast with true when dialogs start blocking the screen and with false when
 		/// none remain shown.
 		/// </summary>
-		public const int SCREEN_LOCK = 7771;
+		private const int SCREEN_LOCK = 7771;
 
 		public Params GetParam()
 		{
@@ -92,12 +92,11 @@ namespace com.quaretra.project.app.view.popup
 			return retBuffer;
 		}
 
-		public OnResultCallback ResultCallback { get; protected set; }
-		public OnLoadedCallback LoadedCallback { get; protected set; }
+		private OnResultCallback ResultCallback;
+		private OnLoadedCallback LoadedCallback;
 
-		[SerializeField]
 		private RectTransform cachedRectTransform;
-		public RectTransform CachedRectTransform
+		private RectTransform CachedRectTransform
 		{
 			get
 			{
@@ -110,11 +109,11 @@ namespace com.quaretra.project.app.view.popup
 		}
 
 		[SerializeField]
-		protected Ext.Unity3D.UI.UICache popupBase;
+		private Ext.Unity3D.UI.UICache popupBase;
 
 		[SerializeField]
-		protected Ext.Unity3D.UI.UICache blindBase;
-		public bool Blind
+		private Ext.Unity3D.UI.UICache blindBase;
+		private bool Blind
 		{
 			get
 			{
@@ -134,8 +133,8 @@ namespace com.quaretra.project.app.view.popup
 		}
 
 		[SerializeField]
-		protected Ext.Unity3D.UI.UICache contentsBase;
-		public RectTransform ContentsBaseTransform
+		private Ext.Unity3D.UI.UICache contentsBase;
+		private RectTransform ContentsBaseTransform
 		{
 			get{ return contentsBase.rectTransform; }
 		}
@@ -222,7 +221,7 @@ namespace com.quaretra.project.app.view.popup
 		{
 			get{ return (null != messageText ? messageText.Length : 0); }
 		}
-		public string GetMessageString(int index)
+		private string GetMessageString(int index)
 		{
 			if (null != messageText)
 			{
@@ -237,7 +236,7 @@ namespace com.quaretra.project.app.view.popup
 			}
 			return string.Empty;
 		}
-		public void SetMessageString(int index, string value)
+		private void SetMessageString(int index, string value)
 		{
 			if (null != messageText)
 			{
@@ -252,7 +251,7 @@ namespace com.quaretra.project.app.view.popup
 				}
 			}
 		}
-		public void ClearMessages()
+		private void ClearMessages()
 		{
 			if (null != messageText)
 			{
@@ -494,8 +493,7 @@ namespace com.quaretra.project.app.view.popup
 
 			paramBuffer = p;
 
-			// Before Start has run, the build is deferred to Start so the subclass's OnStart setup
-			// happens before OnBuild.
+			// Before Start has run, the build is deferred to Start.
 			if (isStart)
 			{
 				Build();
@@ -687,7 +685,6 @@ namespace com.quaretra.project.app.view.popup
 		private void Start()
 		{
 			isStart = true;
-			OnStart();
 			if (isPostBuild)
 			{
 				isPostBuild = false;
@@ -837,10 +834,6 @@ namespace com.quaretra.project.app.view.popup
 		}
 
 		protected virtual void OnAwake()
-		{
-
-		}
-		protected virtual void OnStart()
 		{
 
 		}
