@@ -18,7 +18,7 @@ namespace com.quaretra.project.app.view
 
 		public static void AddUri(int type, string uri)
 		{
-			Uris.Add(type, uri);
+			Uris[type] = uri;
 		}
 
 		/// <summary>
