@@ -26,4 +26,10 @@ public class CoroutineTaskManager : MonoBehaviour
 	{
 		return Instance.StartCoroutine(task);
 	}
+
+	public static void RemoveTask(Coroutine task)
+	{
+		if (null != task)
+			Instance.StopCoroutine(task);
+	}
 }

@@ -37,6 +37,12 @@ namespace com.quaretra.project.app.control
 		static readonly string PATH_FOLDER_SOUND = AssetPathControl.PATH_FOLDER_DOCUMENT + "sound/";
 		static readonly string PATH_FOLDER_SEQ = AssetPathControl.PATH_FOLDER_DOCUMENT + "seq/";
 
+		/// <summary>
+		/// 효과음 파일 이름 (SoundFx 의 폴더 아래).
+		/// </summary>
+		public const string SOUND_NORMALCARD = "normalcard.ogg";
+		public const string SOUND_RARECARD = "rarecard.ogg";
+
 		public static bool IsOpened { get; private set; }
 		public static STATE State { get; private set; }
 
