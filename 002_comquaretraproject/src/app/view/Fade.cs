@@ -12,19 +12,19 @@ namespace com.quaretra.project.app.view
 	/// </summary>
 	public static class Fade
 	{
-		public const int SCREEN_LOCK = 7772;
+		private const int SCREEN_LOCK = 7772;
 
 		private static float alpha;
 		private static int generation;
 
 		public static bool IsActive { get; private set; }
 
-		public static void Out(Color color, float sec, Action done, float depth)
+		public static void Out(Color color, float sec, Action done, float depth = 0f)
 		{
 			Begin(1f, sec, done);
 		}
 
-		public static void In(Color color, float sec, Action done, float depth)
+		public static void In(Color color, float sec, Action done, float depth = 0f)
 		{
 			Begin(0f, sec, done);
 		}
