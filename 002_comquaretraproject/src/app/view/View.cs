@@ -6,17 +6,15 @@ using Ext.Unity3D;
 namespace com.quaretra.project.app.view
 {
 	/// <summary>
-	/// uGUI 화면의 바탕. 이벤트는 열거값(형식과 값)마다 하나의 처리기를 가지며, 처리기는 값을 int 로 받는다.
+	/// uGUI 화면의 바탕. 이벤트는 그 값(int)마다 하나의 처리기를 가지므로, 열거값으로 묶고 int 로 부르거나 그 반대여도 같은 이벤트다.
+	/// 화면 자신의 EVENT 는 0 부터, SYSTEM_EVENT 는 1001 부터이므로 서로 겹치지 않는다.
 	/// 보이기(Show/Hide)는 트랜스폼을 숨기고, 켜기(Active/Inactive)는 게임 오브젝트를 끈다.
 	/// </summary>
 	public class View : MonoBehaviour
 	{
 		#region Event
 
-		/// <summary>
-		/// 열거값을 박싱한 채로 키로 삼으므로, 값이 같아도 형식이 다른 열거(SYSTEM_EVENT 와 EVENT)는 다른 키이다.
-		/// </summary>
-		private Dictionary<object, Action<int, object>> events;
+		private Dictionary<int, Action<int, object>> events;
 
 		/// <summary>
 		/// 같은 이벤트에 다시 묶으면 앞의 처리기를 바꾼다.
@@ -25,23 +23,23 @@ namespace com.quaretra.project.app.view
 		{
 			if (null == events)
 			{
-				events = new Dictionary<object, Action<int, object>>();
+				events = new Dictionary<int, Action<int, object>>();
 			}
-			events[evt] = action;
+			events[Convert.ToInt32(evt)] = action;
 		}
 
 		public void RemoveEvent<T>(T evt)
 		{
 			if (null != events)
 			{
-				events.Remove(evt);
+				events.Remove(Convert.ToInt32(evt));
 			}
 		}
 
 		public Action<int, object> FindEvent<T>(T evt)
 		{
 			Action<int, object> action;
-			if (null != events && events.TryGetValue(evt, out action))
+			if (null != events && events.TryGetValue(Convert.ToInt32(evt), out action))
 			{
 				return action;
 			}

@@ -348,8 +348,9 @@ namespace com.quaretra.project.app.view.popup
 		}
 
 		/// <summary>
-		/// OK, cancel and close buttons answer the dialog. OK gives isOk; all three are user
-		/// actions. A subclass's OnClickOverride returning false keeps the dialog open.
+		/// The buttons' click (the prefab wires OK, cancel and close to it, and a subclass its
+		/// own buttons) answers the dialog: OK gives isOk, and every click is a user action. A
+		/// subclass's OnClickOverride returning false keeps the dialog open.
 		/// </summary>
 		public void OnClick(GameObject go)
 		{
@@ -367,14 +368,6 @@ namespace com.quaretra.project.app.view.popup
 			}
 		}
 
-		private void BindClick(ButtonCache button)
-		{
-			if (button && button.Button)
-			{
-				GameObject go = button.gameObject;
-				button.Button.onClick.AddListener(() => OnClick(go));
-			}
-		}
 		#endregion
 
 		public static event System.Action<bool> OnPopupShowEvents;
@@ -391,22 +384,22 @@ namespace com.quaretra.project.app.view.popup
 		/// </summary>
 		private static LinkedList<RecycleInstance> recycles = new LinkedList<RecycleInstance>();
 
-		public static Popup Open(string name, Params p, OnResultCallback resultCallback = null, OnLoadedCallback loadedCallback = null)
+		public static Popup Open(string name, Params param, OnResultCallback callback = null, OnLoadedCallback loadedCallback = null)
 		{
 			Popup pop = Load(name);
 			if (null != pop)
 			{
-				pop.Open(p, resultCallback, loadedCallback);
+				pop.Open(param, callback, loadedCallback);
 				return pop;
 			}
 			// A failed load still invokes the callback with isOk and isUserAction false, so
 			// callers always get a result.
-			if (null != resultCallback)
+			if (null != callback)
 			{
 				Result h = new Result();
 				h.isOk = false;
 				h.isUserAction = false;
-				resultCallback(null, h);
+				callback(null, h);
 			}
 			return null;
 		}
@@ -672,9 +665,6 @@ namespace com.quaretra.project.app.view.popup
 			retBufferTemp = AllocResultType();
 			retBufferTemp.Clear();
 			contentsDefaultHeight = ContentsHeight;
-			BindClick(btnOk);
-			BindClick(btnCancel);
-			BindClick(btnX);
 			OnAwake();
 		}
 		private void OnDestroy()

@@ -51,10 +51,6 @@ namespace com.quaretra.project.app.view.sub
 		{
 			Instance = this;
 			DontDestroyOnLoad(gameObject);
-			BindClick(btnInfo, EVENT.Info);
-			BindClick(btnHeadphone, EVENT.Headphone);
-			BindClick(btnRhythmPoint, EVENT.RhythmPoint);
-			BindClick(btnDiamond, EVENT.Diamond);
 		}
 
 		private void OnDestroy()
@@ -65,13 +61,28 @@ namespace com.quaretra.project.app.view.sub
 			}
 		}
 
-		private void BindClick(ButtonCache button, EVENT evt)
+		/// <summary>
+		/// Each handler (wired to its button by the prefab) forwards the press as one EVENT value
+		/// along with the button.
+		/// </summary>
+		public void OnInfo(GameObject go)
 		{
-			if (button && button.Button)
-			{
-				GameObject go = button.gameObject;
-				button.Button.onClick.AddListener(() => DoEvent<EVENT>(evt, go));
-			}
+			DoEvent<EVENT>(EVENT.Info, go);
+		}
+
+		public void OnHeadphone(GameObject go)
+		{
+			DoEvent<EVENT>(EVENT.Headphone, go);
+		}
+
+		public void OnRhythmPoint(GameObject go)
+		{
+			DoEvent<EVENT>(EVENT.RhythmPoint, go);
+		}
+
+		public void OnDiamond(GameObject go)
+		{
+			DoEvent<EVENT>(EVENT.Diamond, go);
 		}
 
 		public static new void Show()
