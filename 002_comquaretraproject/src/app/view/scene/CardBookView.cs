@@ -25,7 +25,6 @@ namespace com.quaretra.project.app.view.scene
 		[SerializeField] private CardBookGroupView groupView;
 		[SerializeField] private ButtonCache btnAllCard;
 		[SerializeField] private ButtonCache btnInventory;
-		[SerializeField] private ButtonCache btnBestCardBook;
 		[SerializeField] private UICache header;
 		[SerializeField] private UICache othersBase;
 		[SerializeField] private Profile othersProfile;

@@ -29,7 +29,6 @@ namespace com.quaretra.project.app.view.scene
 			Select,
 		}
 
-		[SerializeField] private Button[] tabMenus = new Button[0];					// オブジェクト名がタブの番号
 		[SerializeField] private Text[] tabMenuStateTexts = new Text[0];
 		[SerializeField] private EnhancedScroller scroller;
 		[SerializeField] private EnhancedScrollerCellView cellViewPrefab;
