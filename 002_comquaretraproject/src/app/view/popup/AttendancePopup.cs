@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Ext.Unity3D;
 using com.quaretra.project.app.view.sub;
 
 namespace com.quaretra.project.app.view.popup
@@ -52,6 +51,7 @@ namespace com.quaretra.project.app.view.popup
 		/// </summary>
 		private int[] cellDays;
 		private float nextCheckTime;
+		private bool isHidden;
 
 		protected override void OnAwake()
 		{
@@ -81,6 +81,7 @@ namespace com.quaretra.project.app.view.popup
 
 			Params p = (Params)paramBuffer;
 
+			isHidden = false;
 			consecutiveBonusText.text = p.consecutiveBonusText;
 			infoText.text = p.infoText;
 			Refresh(p.monthValue, p.monthText, false);
@@ -176,12 +177,24 @@ namespace com.quaretra.project.app.view.popup
 			}
 		}
 
+		public override void Show()
+		{
+			base.Show();
+			isHidden = false;
+		}
+
+		public override void Hide()
+		{
+			base.Hide();
+			isHidden = true;
+		}
+
 		/// <summary>
 		/// 表示中は 1 秒ごとに日付・月の変化を確かめる(知らせた側が隠すので、隠れている間は確かめない).
 		/// </summary>
 		private void Update()
 		{
-			if (!IsOpened || popupBase.transform.IsHideTransform() || Time.time < nextCheckTime)
+			if (!IsOpened || isHidden || Time.time < nextCheckTime)
 			{
 				return;
 			}

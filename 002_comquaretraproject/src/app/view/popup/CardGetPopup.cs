@@ -1,15 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
-using com.quaretra.netx.dto;
-using com.quaretra.netx.gateway.auction;
-using com.quaretra.netx.gateway.card;
-using com.quaretra.netx.notifier;
-using com.quaretra.netx.request;
-using com.quaretra.netx.service;
-using com.quaretra.netx.service.card;
-using com.quaretra.project.app.view.cell;
-using com.quaretra.project.app.view.data;
 using com.quaretra.project.app.view.sub;
 using Ext.Unity3D.UI;
 using UnityEngine;

@@ -2,8 +2,6 @@ using Ext.Unity3D;
 using Ext.Unity3D.UI;
 using System;
 using System.Collections.Generic;
-using com.quaretra.netx.dto;
-using com.quaretra.project.app.view.cell;
 using com.quaretra.project.app.view.sub;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,10 +1,6 @@
-using com.quaretra.netx.dto;
-using com.quaretra.netx.enumerate;
-using com.quaretra.project.app.view.data;
 using Ext.String;
 using Ext.Unity3D;
 using Ext.Unity3D.UI;
-using Ext.Unity3D.UI.Input;
 using UnityEngine;
 using UnityEngine.UI;
 

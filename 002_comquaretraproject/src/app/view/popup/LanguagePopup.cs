@@ -19,7 +19,7 @@ namespace com.quaretra.project.app.view.popup
 			public Action<LanguagePopup, short> updateCallback;
 		}
 
-		public new class Result : Popup.Result
+		public class Result : Popup.Result
 		{
 			public bool isChanged;
 			public short language;
