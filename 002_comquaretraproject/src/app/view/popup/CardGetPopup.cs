@@ -304,7 +304,7 @@ namespace com.quaretra.project.app.view.popup {
 			case TYPE.One: {
 				    // The first tap while the opening view waits for a touch only plays its open
 				    // step; the next tap moves on to the card groups.
-				    if (openCardOne.State == OpenCardOneView.STATE.Touch) {
+				    if (openCardOne.State == OpenCardOneView.STATE.Loop) {
 					    openCardOne.OnTouch();
 					    return;
 				    } else {
@@ -313,7 +313,7 @@ namespace com.quaretra.project.app.view.popup {
 				}
 				break;
 			case TYPE.Normal: {
-				    if (openCardPackNormal.State == OpenCardPackView.STATE.Touch) {
+				    if (openCardPackNormal.State == OpenCardPackView.STATE.Loop) {
 					    openCardPackNormal.OnTouch();
 					    return;
 				    } else {
@@ -322,7 +322,7 @@ namespace com.quaretra.project.app.view.popup {
 				}
 				break;
 			case TYPE.Premium: {
-				    if (openCardPackPremium.State == OpenCardPackView.STATE.Touch) {
+				    if (openCardPackPremium.State == OpenCardPackView.STATE.Loop) {
 					    openCardPackPremium.OnTouch();
 					    return;
 				    } else {
