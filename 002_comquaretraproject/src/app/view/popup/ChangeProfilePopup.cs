@@ -1,6 +1,7 @@
 using Ext.String;
 using Ext.Unity3D;
 using Ext.Unity3D.UI;
+using Ext.Unity3D.UI.Input;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
