@@ -60,10 +60,6 @@ namespace com.quaretra.project.app.view.popup
 			{
 				int index = i;
 				CalendarItemView view = calendarItems[i];
-				if (view.Button && view.Button.Button)
-				{
-					view.Button.Button.onClick.AddListener(() => view.OnClick(view.Button.gameObject));
-				}
 				view.BindEvent(CalendarItemView.EVENT.Receipt, (evt, arg) =>
 				{
 					Params p = (Params)paramBuffer;
