@@ -1,6 +1,3 @@
-using com.quaretra.netx.dto;
-using com.quaretra.netx.enumerate;
-using com.quaretra.project.app.view.data;
 using Ext.String;
 using Ext.Unity3D;
 using Ext.Unity3D.UI;
