@@ -1,15 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
-using com.quaretra.netx.dto;
-using com.quaretra.netx.gateway.auction;
-using com.quaretra.netx.gateway.card;
-using com.quaretra.netx.notifier;
-using com.quaretra.netx.request;
-using com.quaretra.netx.service;
-using com.quaretra.netx.service.card;
-using com.quaretra.project.app.view.cell;
-using com.quaretra.project.app.view.data;
 using com.quaretra.project.app.view.sub;
 using Ext.Unity3D.UI;
 using UnityEngine;
@@ -314,7 +304,7 @@ namespace com.quaretra.project.app.view.popup {
 			case TYPE.One: {
 				    // The first tap while the opening view waits for a touch only plays its open
 				    // step; the next tap moves on to the card groups.
-				    if (openCardOne.State == OpenCardOneView.STATE.Touch) {
+				    if (openCardOne.State == OpenCardOneView.STATE.Loop) {
 					    openCardOne.OnTouch();
 					    return;
 				    } else {
@@ -323,7 +313,7 @@ namespace com.quaretra.project.app.view.popup {
 				}
 				break;
 			case TYPE.Normal: {
-				    if (openCardPackNormal.State == OpenCardPackView.STATE.Touch) {
+				    if (openCardPackNormal.State == OpenCardPackView.STATE.Loop) {
 					    openCardPackNormal.OnTouch();
 					    return;
 				    } else {
@@ -332,7 +322,7 @@ namespace com.quaretra.project.app.view.popup {
 				}
 				break;
 			case TYPE.Premium: {
-				    if (openCardPackPremium.State == OpenCardPackView.STATE.Touch) {
+				    if (openCardPackPremium.State == OpenCardPackView.STATE.Loop) {
 					    openCardPackPremium.OnTouch();
 					    return;
 				    } else {
