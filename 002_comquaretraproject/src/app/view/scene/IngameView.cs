@@ -246,6 +246,7 @@ namespace com.quaretra.project.app.view.scene
 				PreloadedIngameSfxs.Add(MiniAudioCS.OpenOneshot(MakeFileUrl.Rebuild(quaretra.project.app.control.AssetControl.PATH_BUILTIN_SOUNDFX + quaretra.project.app.control.AssetControl.SOUND_SELECT), false));
 				PreloadedIngameSfxs.Add(MiniAudioCS.OpenOneshot(MakeFileUrl.Rebuild(quaretra.project.app.control.AssetControl.PATH_BUILTIN_SOUNDFX + quaretra.project.app.control.AssetControl.SOUND_CANCEL), false));
 				PreloadedIngameSfxs.Add(MiniAudioCS.OpenOneshot(MakeFileUrl.Rebuild(quaretra.project.app.control.AssetControl.PATH_BUILTIN_SOUNDFX + quaretra.project.app.control.AssetControl.SOUND_GAMEOVER), false));
+				PreloadedIngameSfxs.Add(MiniAudioCS.OpenOneshot(MakeFileUrl.Rebuild(quaretra.project.app.control.AssetControl.PATH_BUILTIN_SOUNDFX + quaretra.project.app.control.AssetControl.SOUND_GEMOBTAIN), false));
             }
             else
             {
