@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using SEQ;
 using Ext.Collection.AntiGC;
@@ -10,6 +11,7 @@ namespace com.quaretra.project.app.view.ingame
 	/// the music and sound effects, the cards, the background, score and fever tables. The view
 	/// closes the chart, music and sounds itself when it unloads; Clear only lets go of them.
 	/// </summary>
+	[Serializable]
 	public class IngameLoadingDatas
 	{
 		public FastValueArray<int> LoadedCardRandomList;

@@ -7,6 +7,7 @@ namespace com.quaretra.project.app.view.ingame
 	/// slot 0 normal, 1 special, 2 and 3 the two event gems. Instance is never null; with nothing
 	/// loaded it holds no items.
 	/// </summary>
+	[Serializable]
 	public class IngameLoadingGemData
 	{
 		private static IngameLoadingGemData instance;
