@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using com.quaretra.project.app.type;
-using com.quaretra.project.app.model;
 using com.quaretra.project.app.view;
 
 namespace com.quaretra.project.app
