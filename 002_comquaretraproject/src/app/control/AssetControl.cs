@@ -43,6 +43,23 @@ namespace com.quaretra.project.app.control
 		public const string SOUND_NORMALCARD = "normalcard.ogg";
 		public const string SOUND_RARECARD = "rarecard.ogg";
 
+		/// <summary>
+		/// 앱에 들어 있는 효과음 폴더와 그 아래의 파일 이름 (인게임, 보상 팝업).
+		/// </summary>
+		public static readonly string PATH_BUILTIN_SOUNDFX = AssetPathControl.PATH_FOLDER_BUILTIN + "soundfx/";
+		public const string SOUND_RAVE1 = "rave1.ogg";
+		public const string SOUND_RAVE2 = "rave2.ogg";
+		public const string SOUND_RAVE3 = "rave3.ogg";
+		public const string SOUND_RAVE4 = "rave4.ogg";
+		public const string SOUND_RAVEFAIL = "ravefail.ogg";
+		public const string SOUND_PAUSE = "pause.ogg";
+		public const string SOUND_RESUMEBEEP = "resumebeep.ogg";
+		public const string SOUND_SELECT = "select.ogg";
+		public const string SOUND_CANCEL = "cancel.ogg";
+		public const string SOUND_GAMEOVER = "gameover.ogg";
+		public const string SOUND_GEMOBTAIN = "gemobtain.ogg";
+		public const string SOUND_BOUNS = "bonus.ogg";
+
 		public static bool IsOpened { get; private set; }
 		public static STATE State { get; private set; }
 
