@@ -50,10 +50,12 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Prefabs.Clone(original, parent, worldPositionStays); }
 
-		/// <summary>Destroys the object at the end of the frame, as the engine does.</summary>
-		public static void Destroy(Object obj) { if (obj) FrameLoop.DestroyLater(obj); }
-
-		public static void DestroyImmediate(Object obj) { if (obj) DestroyNow(obj); }
+		/// <summary>Destroys the object at the end of the frame, as the engine does; a prefab's template is no scene object and stays.</summary>
+		public static void Destroy(Object obj)
+		{
+			if (((obj as GameObject) ?? (obj as Component)?.gameObject)?.isAsset == true) Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+			else if (obj) FrameLoop.DestroyLater(obj);
+		}
 
 		internal static void DestroyNow(Object obj)
 		{
@@ -117,9 +119,17 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-		/// <summary>Creates the component the way the engine does, through its constructor even when that is private.</summary>
+		/// <summary>
+		/// Creates the component the way the engine does, through its constructor even when that is private, after the
+		/// components it requires ([RequireComponent]) that the object lacks (a Graphic required is an Image).
+		/// </summary>
 		public Component AddComponent(Type componentType)
 		{
+			foreach (var r in RequireComponent.Of(componentType))
+			{
+				var need = r.IsAbstract && r.IsAssignableFrom(typeof(UI.Image)) ? typeof(UI.Image) : r;
+				if (GetComponent(r) == null && !need.IsAbstract) AddComponent(need);
+			}
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			c.gameObject = this;
 			components.Add(c);
@@ -139,8 +149,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
 
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 
 		/// <summary>The object's own components and those of its children, depth first.</summary>
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -184,12 +192,6 @@ namespace UnityEngine
 		public Transform transform { get { return gameObject.transform; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 	}
@@ -244,17 +246,17 @@ namespace UnityEngine
 			}
 		}
 
-		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
 
 		/// <summary>Calls the message method the behaviour's class declares (public or private, or in a base class), if any.</summary>
 		internal object Send(string message, params object[] args)
 		{
 			if (!(this is MonoBehaviour)) return null;
-			var m = Message(GetType(), message);
+			var m = Message(GetType(), message, args.Length);
 			if (m == null) return null;
 			try
 			{
-				var r = m.Invoke(this, m.GetParameters().Length == 0 ? null : args);
+				var r = m.Invoke(this, args);
 				if (r is IEnumerator routine) return ((MonoBehaviour)this).StartCoroutine(routine);
 				return r;
 			}
@@ -265,22 +267,22 @@ namespace UnityEngine
 			}
 		}
 
-		internal static MethodInfo Message(Type type, string message)
+		static MethodInfo Message(Type type, string message, int argc)
 		{
 			lock (messages)
 			{
-				if (messages.TryGetValue((type, message), out var m)) return m;
+				if (messages.TryGetValue((type, message, argc), out var m)) return m;
 				for (var t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				{
 					m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(x => x.Name == message && x.GetParameters().Length <= 1);
+						.FirstOrDefault(x => x.Name == message && x.GetParameters().Length == argc);
 				}
-				return messages[(type, message)] = m;
+				return messages[(type, message, argc)] = m;
 			}
 		}
 	}
 
-	public class MonoBehaviour : Behaviour
+	public partial class MonoBehaviour : Behaviour
 	{
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
@@ -299,7 +301,7 @@ namespace UnityEngine
 
 		public void StopCoroutine(Coroutine routine) { FrameLoop.Stop(routine); }
 
-		public void StopAllCoroutines()
+		internal void StopAllCoroutines()
 		{
 			foreach (var co in coroutines.ToArray()) FrameLoop.Stop(co);
 			coroutines.Clear();

@@ -25,6 +25,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal readonly MonoBehaviour owner;
 		internal bool stopped, endOfFrame;
+		internal int frame;
 		internal Func<bool> waitUntil;
 
 		internal Coroutine(IEnumerator routine, MonoBehaviour owner) { stack.Push(routine); this.owner = owner; }
@@ -40,6 +41,7 @@ namespace UnityEngine
 	{
 		static readonly List<Coroutine> running = new List<Coroutine>();
 		static readonly List<Object> doomed = new List<Object>();
+		static int frame;
 
 		/// <summary>Runs the routine at once up to its first yield, as the engine does, then once a frame.</summary>
 		internal static Coroutine Start(IEnumerator routine, MonoBehaviour owner)
@@ -59,18 +61,20 @@ namespace UnityEngine
 
 		public static void Step()
 		{
+			frame++;
 			Time.NextFrame();
 			Input.NextFrame();
 			SceneManagement.SceneManager.LoadPending();
-			var objects = GameObject.Live();
-			foreach (var b in Behaviours(objects).Where(b => !b.started).ToArray())
+			var all = Behaviours().ToList();
+			foreach (var b in all)
 			{
+				if (b.started || !Running(b)) continue;
 				b.started = true;
 				b.Send("Start");
 			}
-			foreach (var b in Behaviours(objects).Where(b => b.started)) b.Send("Update");
+			foreach (var b in all) if (b.started && Running(b)) b.Send("Update");
 			RunCoroutines(false);
-			foreach (var b in Behaviours(objects).Where(b => b.started)) b.Send("LateUpdate");
+			foreach (var b in all) if (b.started && Running(b)) b.Send("LateUpdate");
 			RunCoroutines(true);
 			Object[] now;
 			lock (doomed) { now = doomed.ToArray(); doomed.Clear(); }
@@ -80,26 +84,36 @@ namespace UnityEngine
 		/// <summary>Sends OnApplicationPause(paused) to every active behaviour, as the player does when the app goes to the background and back.</summary>
 		public static void ApplicationPause(bool paused)
 		{
-			foreach (var b in Behaviours(GameObject.Live()).ToArray()) b.Send("OnApplicationPause", paused);
+			foreach (var b in Behaviours().Where(Running).ToArray()) b.Send("OnApplicationPause", paused);
+		}
+
+		/// <summary>
+		/// Host side: the player's end, after Application.Quit. Every object goes (OnDisable, OnDestroy), inactive and
+		/// kept ones too; the coroutines, the objects to destroy, a scene load asked for and the input given are dropped,
+		/// so that another game can start in the same process.
+		/// </summary>
+		public static void Shutdown()
+		{
+			foreach (var go in GameObject.Live()) if (go.transform.parent == null) Object.DestroyNow(go);
+			lock (running) { foreach (var co in running) co.stopped = true; running.Clear(); }
+			lock (doomed) { doomed.Clear(); }
+			SceneManagement.SceneManager.Reset();
+			Input.Reset();
 		}
 
 		internal static void ApplicationQuit()
 		{
-			foreach (var b in Behaviours(GameObject.Live()).ToArray()) b.Send("OnApplicationQuit");
+			foreach (var b in Behaviours().Where(Running).ToArray()) b.Send("OnApplicationQuit");
 		}
 
-		/// <summary>The enabled behaviours of the active objects, each still there when it is reached.</summary>
-		static IEnumerable<MonoBehaviour> Behaviours(GameObject[] objects)
+		/// <summary>The behaviours of the active objects.</summary>
+		static IEnumerable<MonoBehaviour> Behaviours()
 		{
-			foreach (var g in objects)
-			{
-				if (!g.activeInHierarchy) continue;
-				foreach (var b in g.components.OfType<MonoBehaviour>().ToArray())
-				{
-					if (b.enabled && b.awoken && !b.destroyed && g.activeInHierarchy) yield return b;
-				}
-			}
+			return GameObject.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray());
 		}
+
+		/// <summary>Still there, enabled and active when its turn comes.</summary>
+		static bool Running(MonoBehaviour b) { return !b.destroyed && b.awoken && b.enabled && b.gameObject.activeInHierarchy; }
 
 		static void RunCoroutines(bool endOfFrame)
 		{
@@ -108,7 +122,8 @@ namespace UnityEngine
 			foreach (var co in now)
 			{
 				if (co.owner != null && !co.owner) co.stopped = true;
-				if (!co.IsDone && co.endOfFrame == endOfFrame && (co.waitUntil == null || co.waitUntil()))
+				// what yielded in this frame (but for its end) goes on in the next
+				if (!co.IsDone && co.endOfFrame == endOfFrame && (endOfFrame || co.frame < frame) && (co.waitUntil == null || co.waitUntil()))
 				{
 					co.waitUntil = null;
 					co.endOfFrame = false;
@@ -140,6 +155,7 @@ namespace UnityEngine
 					}
 					if (y is WaitForEndOfFrame) co.endOfFrame = true;
 					if (y is WWW www) co.waitUntil = () => www.isDone;
+					co.frame = frame;
 					return;
 				}
 			}

@@ -11,11 +11,10 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+	public enum KeyCode { None = 0, Escape = 27 }
 
 	public static class Input
 	{
@@ -40,6 +39,17 @@ namespace UnityEngine
 		/// <summary>Host side: the key goes down in the next frame (the back key of Android players is Escape).</summary>
 		public static void PressKey(KeyCode key) { lock (nextKeys) { nextKeys.Add(key); } }
 
+		internal static void Reset()
+		{
+			lock (nextKeys)
+			{
+				keysDown.Clear();
+				nextKeys.Clear();
+				touches = new Touch[0];
+				nextTouches = null;
+			}
+		}
+
 		internal static void NextFrame()
 		{
 			lock (nextKeys)
@@ -48,7 +58,7 @@ namespace UnityEngine
 				keysDown.UnionWith(nextKeys);
 				nextKeys.Clear();
 				var now = nextTouches ?? touches.Where(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
-					.Select(t => { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; return t; }).ToArray();
+					.Select(t => { t.phase = TouchPhase.Stationary; return t; }).ToArray();
 				nextTouches = null;
 				touches = multiTouchEnabled ? now : now.Take(1).ToArray();
 			}

@@ -22,7 +22,7 @@ namespace UnityEngine
 			set { SetParent(value); }
 		}
 
-		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
+		internal Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 
@@ -75,8 +75,6 @@ namespace UnityEngine
 			return at;
 		}
 
-		public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-
 		public void SetSiblingIndex(int index)
 		{
 			if (parentTransform == null) return;
@@ -86,8 +84,6 @@ namespace UnityEngine
 		}
 
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
 		public Vector3 position
 		{
@@ -101,27 +97,15 @@ namespace UnityEngine
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
 
-		public Vector3 TransformPoint(Vector3 point)
+		internal Vector3 TransformPoint(Vector3 point)
 		{
 			var p = localPosition + localRotation * Vector3.Scale(localScale, point);
 			return parentTransform == null ? p : parentTransform.TransformPoint(p);
 		}
 
-		public Vector3 InverseTransformPoint(Vector3 point)
+		internal Vector3 InverseTransformPoint(Vector3 point)
 		{
 			var p = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
 			return Vector3.Scale(Inverse(localScale), Quaternion.Inverse(localRotation) * (p - localPosition));
@@ -143,6 +127,18 @@ namespace UnityEngine
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
 		public Vector2 sizeDelta { get; set; }
+
+		public enum Axis { Horizontal, Vertical }
+
+		/// <summary>Makes the rectangle that size along the axis, the anchors kept.</summary>
+		public void SetSizeWithCurrentAnchors(Axis axis, float size)
+		{
+			var pr = ParentRect;
+			var s = sizeDelta;
+			if (axis == Axis.Horizontal) s.x = size - pr.width * (anchorMax.x - anchorMin.x);
+			else s.y = size - pr.height * (anchorMax.y - anchorMin.y);
+			sizeDelta = s;
+		}
 
 		Rect ParentRect { get { return parent is RectTransform p ? p.rect : new Rect(); } }
 
