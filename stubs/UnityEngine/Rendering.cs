@@ -54,6 +54,11 @@ namespace UnityEngine
 
 	public class Canvas : Behaviour { }
 
+	public class Camera : Behaviour
+	{
+		public bool allowMultiTouch { get; set; }
+	}
+
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1f;

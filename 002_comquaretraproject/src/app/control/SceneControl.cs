@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using com.quaretra.project.app.control.based;
+using Scene = com.quaretra.project.app.control.based.Scene;
 using com.quaretra.project.app.view;
 
 namespace com.quaretra.project.app.control

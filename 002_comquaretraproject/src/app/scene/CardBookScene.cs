@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using Ext.Event;
 using Ext.Unity3D;
 using Ext.Unity3D.Cdn;
-using Ext.Unity3D.IO;
 
-using com.quaretra.project.client.control;
 using com.quaretra.project.client.model.type;
 
 using com.quaretra.project.app.view;

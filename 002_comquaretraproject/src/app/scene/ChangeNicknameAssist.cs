@@ -2,7 +2,6 @@ using System;
 
 using Ext.String;
 
-using JalnoTra.BuddyStar;
 
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.popup;

@@ -1,9 +1,7 @@
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.based;
-using com.quaretra.project.app.model;
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.popup;
-using Ext.Service;
 using Ext.String;
 using System;
 using System.Text.RegularExpressions;

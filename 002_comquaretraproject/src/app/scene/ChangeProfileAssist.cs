@@ -1,18 +1,15 @@
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
-using com.quaretra.project.app.model;
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.popup;
 using com.quaretra.project.app.view.sub;
 using Ext.String;
 using Ext.Unity3D;
 using Ext.Unity3D.Cdn;
-using Ext.Collections;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Ext.Unity3D.UnityApi;
 
 namespace com.quaretra.project.app.scene
 {

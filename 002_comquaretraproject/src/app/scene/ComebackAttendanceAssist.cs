@@ -1,10 +1,8 @@
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.popup;
-using Ext.Collections;
 using System;
 using System.Collections.Generic;
-using Ext.Service;
 
 namespace com.quaretra.project.app.scene
 {

@@ -3,10 +3,8 @@ using Ext.Async;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.view.main;
-using com.quaretra.project.app.data;
 using com.quaretra.project.app.util;
 using com.quaretra.project.app.view;
-using com.quaretra.project.app.helper;
 using SceneType = com.quaretra.project.app.control.SceneControl.SCENE_TYPE;
 using MovieType = com.quaretra.project.app.control.ViewControl.MOVIE_TYPE;
 

@@ -5,15 +5,11 @@ using System.Collections.Generic;
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
-using com.quaretra.project.app.data;
 using com.quaretra.project.app.util;
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.scene;
 using Ext.Unity3D.Cdn;
 using WWWFile = Ext.Unity3D.Cdn.WWWFile;
-using Ext.Unity3D.Caching;
-using Ext.Unity3D.Caching.File;
-using Ext.Unity3D.Caching.File.Toolkit;
 
 namespace com.quaretra.project.app.scene
 {

@@ -5,7 +5,6 @@ using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
 using com.quaretra.project.app.control.contents.model;
-using com.quaretra.project.app.model;
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.popup;
 using com.quaretra.project.app.view.scene;

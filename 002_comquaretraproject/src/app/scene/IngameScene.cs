@@ -1,4 +1,3 @@
-using Ark;
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
@@ -7,9 +6,7 @@ using com.quaretra.project.app.util;
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.popup;
 using com.quaretra.project.app.view.scene;
-using com.quaretra.project.client.Client;
-using com.quaretra.project.client.control.msg.game;
-using com.quaretra.project.client.control.msg.user;
+using static com.quaretra.project.client.Client;
 using com.quaretra.project.client.model.account;
 using com.quaretra.project.client.model.type;
 using Ext.Unity3D.Cdn;

@@ -7,7 +7,7 @@ using com.quaretra.project.app.view.sub;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.storage;
 using Ext.Collection.AntiGC;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 using System;
 using System.Collections.Generic;
 

@@ -3,7 +3,6 @@ using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.popup;
-using Ext.Canvas;
 using Ext.String;
 using System;
 using System.Text.RegularExpressions;

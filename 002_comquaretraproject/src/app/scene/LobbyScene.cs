@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using Ext.Event;
 using Ext.Unity3D.Cdn;
-using Ext.Unity3D.MiniJSON;
-using DG.Tweening;
 
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.scene;
@@ -16,7 +14,6 @@ using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
 using com.quaretra.project.client.command;
 using com.quaretra.project.client.model.type;
-using com.quaretra.project.client.model.result;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -9,7 +9,6 @@ namespace com.quaretra.project.app.scene
 
   using Ext.Event;
   using Ext.Unity3D;
-  using Ext.Unity3D.Input;
   using Ext.Unity3D.Cdn;
   using Ext.Unity3D.UI;
 

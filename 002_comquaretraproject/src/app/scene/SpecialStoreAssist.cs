@@ -1,7 +1,6 @@
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
-using com.quaretra.project.app.control.social;
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.popup;
 using com.quaretra.project.app.view.sub;
@@ -12,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using com.quaretra.project.app.control.etc;
 using Ext.Async;
 
 namespace com.quaretra.project.app.scene

@@ -7,7 +7,7 @@ using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.popup;
 using UnityEngine;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 using Ext.String;
 
 namespace com.quaretra.project.app.scene

@@ -1,7 +1,6 @@
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
-using com.quaretra.project.app.control.storage;
 using com.quaretra.project.app.util;
 using com.quaretra.project.app.view.popup;
 using com.quaretra.project.app.view.sub;

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using Ext.Unity3D.IO;
 
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.popup;

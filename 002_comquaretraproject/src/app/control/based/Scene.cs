@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using com.quaretra.project.app.type;
 using com.quaretra.project.app.view;
-using com.quaretra.project.app.model;
 
 namespace com.quaretra.project.app.control.based
 {
