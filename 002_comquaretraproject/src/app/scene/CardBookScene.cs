@@ -289,7 +289,7 @@ namespace com.quaretra.project.app.scene
 				}
 				// no book.
 				else {
-					barParams.grade = (int)CardGrade.NONE;
+					barParams.grade = (int)CardGrade.NON;
 					barParams.gauge = 0.0f;
 					barParams.isRGrade = false;
 					barParams.level = 0;
@@ -614,7 +614,7 @@ namespace com.quaretra.project.app.scene
 				result.interactable = isMe;
 			} else {
 				result.photoPath = card.Data.SmallImagePath;
-				result.tier = (int)CardGrade.NONE;
+				result.tier = (int)CardGrade.NON;
 				result.isStencil = true;
 				result.interactable = isMe;
 			}

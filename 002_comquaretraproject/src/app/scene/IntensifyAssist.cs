@@ -246,7 +246,7 @@ namespace com.quaretra.project.app.scene {
 				int gameLevelMax = 0;
 				// Counts the grades from C to UR inclusive; this count is the number of level rows
 				// each grade takes in the balance table.
-				for( var cardGrade = CardGrade.C; cardGrade <= CardGrade.UR; ++cardGrade ) { 
+				for( var cardGrade = CardGrade.C; cardGrade <= CardGrade.R; ++cardGrade ) { 
 					gameLevelMax ++;
 				}
 

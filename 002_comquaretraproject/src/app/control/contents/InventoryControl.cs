@@ -9,6 +9,7 @@ using com.quaretra.project.client.model.account;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.model.type;
 using com.quaretra.project.client.storage;
+using UnityEngine;
 using DownloadPath = Ext.Unity3D.Cdn.WWWFile.DownloadPath;
 
 namespace com.quaretra.project.app.control.contents
@@ -27,6 +28,8 @@ namespace com.quaretra.project.app.control.contents
 			public CardItem(Card raw) : this(CardControl.Find(raw.cardID), raw.grade, raw.level)
 			{
 				Raw = raw;
+				Score = raw.score;
+				Energy = raw.energy;
 			}
 
 			/// <summary>
@@ -45,7 +48,47 @@ namespace com.quaretra.project.app.control.contents
 			public Card Raw { get; private set; }
 			public CardControl.Data Card { get; private set; }
 			public CardGrade Grade { get; private set; }
-			public short Level { get; private set; }
+
+			/// <summary>
+			/// 강화 연출(IntensifyAssist)이 한 단계씩 올려 보이느라 바꿔 쓴다.
+			/// </summary>
+			public short Level { get; set; }
+			public short Score { get; set; }
+			public short Energy { get; set; }
+
+			/// <summary>
+			/// 강화 화면에서 재료로 고른 카드.
+			/// </summary>
+			public bool IsMaterial { get; set; }
+
+			/// <summary>
+			/// 받은 뒤 인벤토리에서 아직 보지 않은 카드(HideNewMark 까지).
+			/// </summary>
+			public bool IsNew { get { return newCards.Contains(ObjectID); } }
+
+			public bool IsMaxLevel { get { return (IsRCard ? MaxRCardLevel : MaxCardLevel) <= Level; } }
+
+			/// <summary>
+			/// 다 강화한 카드는 반사광을 입힌다.
+			/// </summary>
+			public bool IsReflection { get { return IsMaxLevel; } }
+
+			/// <summary>
+			/// 등급 보너스 표(CardGradeBonusData)의 이 등급의 능력치.
+			/// </summary>
+			public int CardGradeBonusValue { get { return GradeBonusAbility(Grade); } }
+
+			/// <summary>
+			/// 장착한 카드가 그룹의 테마 세트에 들어 있으면 그 테마 레벨, 아니면 0.
+			/// </summary>
+			public int ThemeLevel
+			{
+				get
+				{
+					var group = IsEquip ? FindToGroupItem(Card.GroupCode) : null;
+					return (null != group && group.ThemeCode == Card.ThemeCode) ? group.ThemeLevel : 0;
+				}
+			}
 
 			public long ObjectID { get { return null != Raw ? Raw.objectID : 0L; } }
 			public bool IsRCard { get { return CardGrade.R == Grade; } }
@@ -69,6 +112,13 @@ namespace com.quaretra.project.app.control.contents
 				Raw = raw;
 				Grade = raw.grade;
 				Level = raw.level;
+				Score = raw.score;
+				Energy = raw.energy;
+			}
+
+			public void ExtractLargeImagePath(List<DownloadPath> paths)
+			{
+				paths.AddPathSafe(Card.LargeImagePath);
 			}
 
 			public void ExtractSmallImagePath(List<DownloadPath> paths)
@@ -77,14 +127,268 @@ namespace com.quaretra.project.app.control.contents
 			}
 		}
 
+		/// <summary>
+		/// 카드를 가진 그룹. 멤버(GroupControl.Data.ArtistList)마다 장착한 카드를 가진다.
+		/// </summary>
 		public class GroupItem
 		{
-			public GroupItem(GroupControl.Data group)
+			public GroupItem(GroupControl.Data group, int displayIndex)
 			{
 				Group = group;
+				DisplayIndex = displayIndex;
 			}
 
 			public GroupControl.Data Group { get; private set; }
+
+			/// <summary>
+			/// DisplayGroupList 에서의 자리.
+			/// </summary>
+			public int DisplayIndex { get; private set; }
+
+			/// <summary>
+			/// 멤버 순서대로 장착한 카드. 장착하지 않은 멤버는 null.
+			/// </summary>
+			public CardItem[] CardItemList
+			{
+				get
+				{
+					var list = new CardItem[Group.ArtistList.Count];
+					for (int i = 0; i < list.Length; ++i)
+						list[i] = (null != Group.ArtistList[i]) ? GetEquippedCard(Group.ArtistList[i].Code) : null;
+					return list;
+				}
+			}
+
+			/// <summary>
+			/// 모든 멤버가 카드를 장착했으면 그 가운데 가장 낮은 등급, 아니면 -1 (등급 보너스 없음).
+			/// </summary>
+			public int GradeCode
+			{
+				get
+				{
+					var grade = CardGrade.NON;
+					foreach (var card in CardItemList)
+					{
+						if (null == card)
+							return (int)CardGrade.EMPTY;
+						if (card.Grade < grade)
+							grade = card.Grade;
+					}
+					return (CardGrade.NON == grade) ? (int)CardGrade.EMPTY : (int)grade;
+				}
+			}
+
+			public int GradeBonusValue { get { return (0 <= GradeCode) ? GradeBonusAbility((CardGrade)GradeCode) : 0; } }
+
+			/// <summary>
+			/// 장착한 카드 가운데 가장 많이 겹친 테마. 두 장 이상 겹친 테마가 없으면 -1.
+			/// </summary>
+			public short ThemeCode
+			{
+				get
+				{
+					short theme;
+					return (0 < CountTheme(out theme)) ? theme : (short)-1;
+				}
+			}
+
+			/// <summary>
+			/// 같은 테마로 장착한 카드가 두 장이면 1, 세 장이면 2, 네 장 이상이면 3.
+			/// </summary>
+			public int ThemeLevel
+			{
+				get
+				{
+					short theme;
+					return CountTheme(out theme);
+				}
+			}
+
+			int CountTheme(out short theme)
+			{
+				var counts = new Dictionary<short, int>();
+				theme = -1;
+				int best = 0;
+				foreach (var card in CardItemList)
+				{
+					if (null == card)
+						continue;
+					int count;
+					counts.TryGetValue(card.Card.ThemeCode, out count);
+					counts[card.Card.ThemeCode] = ++count;
+					if (best < count)
+					{
+						best = count;
+						theme = card.Card.ThemeCode;
+					}
+				}
+				return Math.Min(3, Math.Max(0, best - 1));
+			}
+
+			public void ExtractPath(List<DownloadPath> paths)
+			{
+				paths.AddPathSafe(Group.EmblemImagePath);
+				foreach (var card in CardItemList)
+				{
+					if (null != card)
+						card.ExtractSmallImagePath(paths);
+				}
+			}
+		}
+
+		static HashSet<long> newCards = new HashSet<long>();
+
+		static int GradeBonusAbility(CardGrade grade)
+		{
+			var bonus = Storage<short, CardGradeBonusData>.Find((short)grade);
+			return (null != bonus) ? bonus.abilityValue : 0;
+		}
+
+		static short selectedGroupCode = -1;
+
+		/// <summary>
+		/// 인벤토리 화면에서 고른 그룹. DisplayGroupList 에 없으면 첫 그룹.
+		/// </summary>
+		public static short SelectedGroupCode
+		{
+			get { return selectedGroupCode; }
+			set { selectedGroupCode = value; }
+		}
+
+		public static int SelectedGroupIndex
+		{
+			get
+			{
+				var group = FindToGroupItem(selectedGroupCode);
+				return (null != group) ? group.DisplayIndex : 0;
+			}
+			set
+			{
+				if (null != DisplayGroupList && 0 <= value && value < DisplayGroupList.Count)
+					selectedGroupCode = DisplayGroupList[value].Group.Code;
+			}
+		}
+
+		public static GroupItem FindToGroupItem(short groupCode)
+		{
+			if (null == DisplayGroupList)
+				UpdateDisplayGroupList();
+			for (int i = 0; i < DisplayGroupList.Count; ++i)
+			{
+				if (DisplayGroupList[i].Group.Code == groupCode)
+					return DisplayGroupList[i];
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// 그 아티스트에 장착한 카드. 없으면 null.
+		/// </summary>
+		public static CardItem GetEquippedCard(short artistCode)
+		{
+			if (IsOpened)
+			{
+				foreach (var card in CardMap.Values)
+				{
+					if (card.IsEquip && card.Card.ArtistCode == artistCode)
+						return card;
+				}
+			}
+			return null;
+		}
+
+		public static void HideNewMark()
+		{
+			newCards.Clear();
+		}
+
+		public static int CompareWithNewest(CardItem a, CardItem b)
+		{
+			return b.ObjectID.CompareTo(a.ObjectID);
+		}
+
+		public static int CompareWithHighGrade(CardItem a, CardItem b)
+		{
+			int result = b.Grade.CompareTo(a.Grade);
+			if (0 == result)
+				result = b.Level.CompareTo(a.Level);
+			return (0 != result) ? result : CompareWithNewest(a, b);
+		}
+
+		public static int CompareWithLowGrade(CardItem a, CardItem b)
+		{
+			int result = a.Grade.CompareTo(b.Grade);
+			if (0 == result)
+				result = a.Level.CompareTo(b.Level);
+			return (0 != result) ? result : CompareWithNewest(a, b);
+		}
+
+		public static int MaxMaterial { get { return ConfigControl.GetSafe(5, GameConfig.MAX_MATERIAL_CARD); } }
+		public static int MaxRCardLevel { get { return ConfigControl.GetSafe(10, GameConfig.MAX_R_CARD_LEVEL); } }
+		public static int MaxCardScore { get { return ConfigControl.GetSafe(1000, GameConfig.MAX_CARD_SCORE_VALUE); } }
+		public static int MaxCardEnergy { get { return ConfigControl.GetSafe(1000, GameConfig.MAX_CARD_ENERGY_VALUE); } }
+
+		/// <summary>
+		/// 강화 성공 확률의 구간 경계(%). 화면이 확률을 말로 나눈다.
+		/// </summary>
+		public static double Intensify_Percent_1 { get { return ConfigControl.GetSafe(25.0, GameConfig.INTENSIFY_PERCENT_1); } }
+		public static double Intensify_Percent_2 { get { return ConfigControl.GetSafe(50.0, GameConfig.INTENSIFY_PERCENT_2); } }
+		public static double Intensify_Percent_3 { get { return ConfigControl.GetSafe(75.0, GameConfig.INTENSIFY_PERCENT_3); } }
+		public static double Intensify_Percent_4 { get { return ConfigControl.GetSafe(100.0, GameConfig.INTENSIFY_PERCENT_4); } }
+
+		/// <summary>
+		/// 테마 레벨(0..3)마다의 테마 보너스.
+		/// </summary>
+		public static int[] ThemeAbilityValues
+		{
+			get
+			{
+				return new int[] {
+					0,
+					ConfigControl.GetSafe(0, GameConfig.THEME_ABILITY_VALUE_FIRST),
+					ConfigControl.GetSafe(0, GameConfig.THEME_ABILITY_VALUE_SECOND),
+					ConfigControl.GetSafe(0, GameConfig.THEME_ABILITY_VALUE_THIRD),
+				};
+			}
+		}
+
+		/// <summary>
+		/// R 카드 점수는 MIN_R_CARD_SCORE_VALUE 부터 MAX_R_CARD_TIER_RANGE 마다 한 티어.
+		/// </summary>
+		public static float MaxRCardTierRange { get { return ConfigControl.GetSafe(100.0f, GameConfig.MAX_R_CARD_TIER_RANGE); } }
+		static int MinRCardScore { get { return ConfigControl.GetSafe(MaxCardScore, GameConfig.MIN_R_CARD_SCORE_VALUE); } }
+
+		/// <summary>
+		/// R 카드 점수의 R 구간 안의 값 (최소 점수에서 얼마나 올랐나).
+		/// </summary>
+		public static int ScoreRCard(float score)
+		{
+			return Math.Max(0, (int)score - MinRCardScore);
+		}
+
+		/// <summary>
+		/// 그 값의 지금 티어 안의 몫. 예) 범위 100 에 230 이면 30.
+		/// </summary>
+		public static float ModRCardTierValue(int value)
+		{
+			return value % MaxRCardTierRange;
+		}
+
+		static readonly Color[] tierColors = {
+			new Color(1f, 1f, 1f, 1f),
+			new Color(0.4f, 0.9f, 0.4f, 1f),
+			new Color(0.3f, 0.6f, 1f, 1f),
+			new Color(0.7f, 0.4f, 1f, 1f),
+			new Color(1f, 0.6f, 0.2f, 1f),
+		};
+
+		/// <summary>
+		/// R 카드 점수의 티어 색. 마지막 색 위로는 마지막 색.
+		/// </summary>
+		public static Color ScoreRCardTier(float score)
+		{
+			int tier = (int)(ScoreRCard(score) / MaxRCardTierRange);
+			return tierColors[Math.Min(tier, tierColors.Length - 1)];
 		}
 
 		public static bool IsOpened { get; private set; }
@@ -148,6 +452,7 @@ namespace com.quaretra.project.app.control.contents
 				Storage<long, Card>.Add(card.objectID, card);
 				if (IsOpened)
 					CardMap[card.objectID] = new CardItem(card);
+				newCards.Add(card.objectID);
 			}
 			BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.get", (object[])null);
 			BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.count", (object[])null);
@@ -285,7 +590,7 @@ namespace com.quaretra.project.app.control.contents
 			for (int i = 0; i < GroupControl.DisplayList.Count; ++i)
 			{
 				if (groups.Contains(GroupControl.DisplayList[i].Code))
-					DisplayGroupList.Add(new GroupItem(GroupControl.DisplayList[i]));
+					DisplayGroupList.Add(new GroupItem(GroupControl.DisplayList[i], DisplayGroupList.Count));
 			}
 		}
 	}
