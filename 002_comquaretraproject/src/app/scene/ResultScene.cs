@@ -619,8 +619,8 @@ namespace com.quaretra.project.app.scene {
       }
 
       ResultScoreView.StageType stateType = isFailed
-                                            ? ResultScoreView.StageType.Failed
-                                            : ResultScoreView.StageType.Success;
+                                            ? ResultScoreView.StageType.FAILED
+                                            : ResultScoreView.StageType.CLEARED;
       sceneView.ScoreView.SetSuccess(stateType);
 
       AddStateTask(new Action(() => {
@@ -639,7 +639,7 @@ namespace com.quaretra.project.app.scene {
          && null != musicData) {
         SoundFx.Play(AssetControl.SOUND_NEWRECORD);
 
-        TexturePath profilePath = ViewControl.ToProfilePath(
+        DownloadPath profilePath = ViewControl.ToProfilePath(
           UserControl.ProfileArtistCode
         );
 

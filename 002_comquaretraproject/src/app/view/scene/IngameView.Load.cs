@@ -67,6 +67,42 @@ namespace com.quaretra.project.app.view.scene
         }
 
         /// <summary>
+        /// The notes of a chart, one per event (channels 0 to 12 are played, the others only drive
+        /// the music and the chart), the single play notes and the count of play notes; the long
+        /// notes are linked. The loading scene builds them the same way.
+        /// </summary>
+        public static unsafe void LoadNotes(SeqContext context, out FastArray<Note> notes, out FastArray<Note> singleNotes, out int playNoteCount)
+        {
+            int eventCount = context.Info.eventCount;
+            float noteSyncSec = NoteSyncSec;
+            float calibrationSec = CalibrationSec;
+            notes = new FastArray<Note>(eventCount);
+            singleNotes = new FastArray<Note>(eventCount);
+            playNoteCount = 0;
+            for (int i = 0; i < eventCount; i++)
+            {
+                SEQEvent* raw = context.GetEvent(i);
+                var note = new Note(context, raw, raw->channelId < TRACK_MAX_NUM, noteSyncSec, calibrationSec);
+                notes.Add(note);
+                if (note.IsPlayNote)
+                {
+                    playNoteCount++;
+                    if (!note.IsLongNote)
+                    {
+                        singleNotes.Add(note);
+                    }
+                }
+            }
+            for (int i = 0; i < eventCount; i++)
+            {
+                if (notes[i].IsLongStart)
+                {
+                    LongNoteInfo.Create(notes[i], notes);
+                }
+            }
+        }
+
+        /// <summary>
         /// Loads without the loading scene: the chart and start tick the editing tool gives on the
         /// command line, or else the test chart and music of the key (difficulty) set in the
         /// inspector. Builds the notes (channels 0 to 12 are played, the others only drive the
@@ -95,32 +131,7 @@ namespace com.quaretra.project.app.view.scene
             Tempo = Context.Tempo;
 
             int eventCount = SequenceInfo.eventCount;
-            float noteSyncSec = NoteSyncSec;
-            float calibrationSec = CalibrationSec;
-            Notes = new FastArray<Note>(eventCount);
-            SingleNotes = new FastArray<Note>(eventCount);
-            PlayNoteCount = 0;
-            for (int i = 0; i < eventCount; i++)
-            {
-                SEQEvent* raw = Context.GetEvent(i);
-                var note = new Note(Context, raw, raw->channelId < TRACK_MAX_NUM, noteSyncSec, calibrationSec);
-                Notes.Add(note);
-                if (note.IsPlayNote)
-                {
-                    PlayNoteCount++;
-                    if (!note.IsLongNote)
-                    {
-                        SingleNotes.Add(note);
-                    }
-                }
-            }
-            for (int i = 0; i < eventCount; i++)
-            {
-                if (Notes[i].IsLongStart)
-                {
-                    LongNoteInfo.Create(Notes[i], Notes);
-                }
-            }
+            LoadNotes(Context, out Notes, out SingleNotes, out PlayNoteCount);
 
             BottomNotes = new CachedList<Note>(eventCount);
             LongNotes = new CachedList<LongNoteInfo>(eventCount);
