@@ -89,7 +89,7 @@ namespace com.quaretra.project.client.storage
 			return Map.ContainsKey(key);
 		}
 
-		static void Clear()
+		public static void Clear()
 		{
 			List.Clear();
 			Map.Clear();

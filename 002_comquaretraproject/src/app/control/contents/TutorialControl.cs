@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using com.quaretra.project.app.control.based;
+using com.quaretra.project.app.view.scene;
 using com.quaretra.project.client.command;
 using com.quaretra.project.client.model.type;
 
@@ -34,6 +35,25 @@ namespace com.quaretra.project.app.control.contents
 		}
 
 		public static bool IsCompleted { get { return TutorialStep.TUTORIAL_NORMAL_CARD_PACK30 == Step; } }
+
+		/// <summary>
+		/// 프로필 설정 단계(또는 그 뒤의 단계)를 마쳤는지.
+		/// </summary>
+		public static bool IsProfileSettingCompleted { get { return TutorialStep.PROFILE_SETTING <= Step; } }
+
+		/// <summary>
+		/// 튜토리얼 플레이(IngameView.IsTutorialPlay)이고 오토싱크를 아직 하지 않았으면, 오토싱크 플레이로 로딩 씬을 열고 true.
+		/// 그 밖에는 false: 튜토리얼은 로비에서(TutorialAssist) 진행한다.
+		/// </summary>
+		public static bool PlayTutorialAutoSync()
+		{
+			if (!IsOpened || !IngameView.IsTutorialPlay || TutorialStep.NONE != Step)
+				return false;
+
+			GameControl.PlayMode = GameControl.PLAYMODE_TYPE.AutoSync;
+			SceneControl.OpenScene(SceneControl.SCENE_TYPE.IngameLoading);
+			return true;
+		}
 
 		/// <summary>
 		/// 단계를 마쳤다고 서버에 알리고, 그 단계의 보상을 받는다. 이미 마친 단계면 AlreadyCompleted.
