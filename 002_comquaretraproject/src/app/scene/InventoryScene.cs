@@ -439,10 +439,10 @@ namespace com.quaretra.project.app.scene
                         }
                     }
 
-                    // Walks every grade from C through SSS inclusive by incrementing the enum, so
-                    // it relies on the CardGrade members between C and SSS being contiguous and
+                    // Walks every grade from C through R inclusive by incrementing the enum, so
+                    // it relies on the CardGrade members between C and R being contiguous and
                     // ordered; a gap or reorder would skip or request a nonexistent grade.
-                    for (ClientModel.type.CardGrade g = ClientModel.type.CardGrade.C; g <= ClientModel.type.CardGrade.SSS; ++g)
+                    for (ClientModel.type.CardGrade g = ClientModel.type.CardGrade.C; g <= ClientModel.type.CardGrade.R; ++g)
                     {
                         paths.Add(factor.GetGradeImagePath(g, control.contents.ThemeTypeControl.TYPE.Large));
                         paths.Add(factor.GetGradeImagePath(g, control.contents.ThemeTypeControl.TYPE.Small));

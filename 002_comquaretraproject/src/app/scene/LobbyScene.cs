@@ -559,7 +559,7 @@ namespace com.quaretra.project.app.scene
 			//広告視聴の確認
 			ViewControl.OpenPresentPopup((Popup pop, Popup.Result btn)=>
 			{
-				Popup popup = ViewControl.OpenWaitPopup();
+				Popup popup = ViewControl.OpenWaitPopup(null);
 				// The ad flag is cleared as soon as the choice is made, so the offer is used up
 				// whether the user watches or cancels.
 				sceneView.AdFlg = false;

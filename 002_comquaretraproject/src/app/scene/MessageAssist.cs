@@ -56,7 +56,7 @@ namespace com.quaretra.project.app.scene
             MessageControl.GetMessageList(true, (API_RESULT result) =>
             {
                 LoadingIndicator.Complete();
-                if (result != API_RESULT.SUCCESS)
+                if (result != API_RESULT.Ok)
                 {
                     return;
                 }
@@ -157,7 +157,7 @@ namespace com.quaretra.project.app.scene
             MessageControl.TakeAttachmentAll((API_RESULT result, List<ProvideControl.Data> items) =>
             {
                 LoadingIndicator.Complete();
-                if (result != API_RESULT.SUCCESS)
+                if (result != API_RESULT.Ok)
                 {
                     return;
                 }
@@ -202,7 +202,7 @@ namespace com.quaretra.project.app.scene
             MessageControl.GetMessageList(true, (API_RESULT result) =>
             {
                 LoadingIndicator.Complete();
-                if (result != API_RESULT.SUCCESS)
+                if (result != API_RESULT.Ok)
                 {
                     return;
                 }
@@ -243,7 +243,7 @@ namespace com.quaretra.project.app.scene
                 MessageControl.TakeAttachment(msgData.IsInvenFullMsg, msgData.ObjectID, (API_RESULT result, List<ProvideControl.Data> items) =>
                 {
                     LoadingIndicator.Complete();
-                    if (result != API_RESULT.SUCCESS)
+                    if (result != API_RESULT.Ok)
                     {
                         return;
                     }
@@ -280,7 +280,7 @@ namespace com.quaretra.project.app.scene
                 MessageControl.Delete(msgData.ObjectID, (result) =>
                 {
                     LoadingIndicator.Complete();
-                    if (result != API_RESULT.SUCCESS)
+                    if (result != API_RESULT.Ok)
                     {
                         return;
                     }
@@ -406,7 +406,7 @@ namespace com.quaretra.project.app.scene
                 MessageControl.TakeAttachment(msgData.IsInvenFullMsg, msgData.ObjectID, (API_RESULT result, List<ProvideControl.Data> items) =>
                 {
                     LoadingIndicator.Complete();
-                    if (result != API_RESULT.SUCCESS)
+                    if (result != API_RESULT.Ok)
                     {
                         return;
                     }

@@ -68,9 +68,9 @@ namespace com.quaretra.project.app.scene
 
 			StoreControl.IsAvailablePopupStore(dataList, (API_RESULT result) =>
 			{
-				// Any result other than DONE ends the flow silently, and completeCallback is never
+				// Any result other than Ok ends the flow silently, and completeCallback is never
 				// invoked in that case.
-				if (result != API_RESULT.DONE) { return; }
+				if (result != API_RESULT.Ok) { return; }
 
 				// Cancellation is tied to the static Instance, so Close() or a later Open() that
 				// replaces it stops this task at its next frame.
@@ -218,7 +218,7 @@ namespace com.quaretra.project.app.scene
 							{
 								LoadingIndicator.Complete();
 
-								if (result == StoreControl.IAP_RESULT.COMPLETE)
+								if (result == StoreControl.IAP_RESULT.Ok)
 								{
 									TapjoyContentsControl.SendProvideList(provideList, "event", data.AnalyticsData);
 									string buyName = string.Format("{0}_buy", data.AnalyticsData);
@@ -229,7 +229,7 @@ namespace com.quaretra.project.app.scene
 									data.IsAvailable = false;
 								}
 
-								// This runs for every result; only COMPLETE closes the store
+								// This runs for every result; only Ok closes the store
 								// popup, and any other result shows it again.
 								this.DoBuyIAPResult(storePopup, result, responseCode, provideList, false);
 							});
@@ -291,7 +291,7 @@ namespace com.quaretra.project.app.scene
 			{
 				ViewControl.OpenInAppPurchaseResultPopup(result, responseCode, delegate (bool isOk)
 				{
-					if (result == StoreControl.IAP_RESULT.COMPLETE)
+					if (result == StoreControl.IAP_RESULT.Ok)
 					{
 						// A buyer who is not a regular member is sent to sign-up before the store
 						// popup closes, whether or not sign-up succeeds.

@@ -195,6 +195,14 @@ namespace com.quaretra.project.app.control.contents
                 }
             }
 			
+            /// <summary>
+            /// 보낸 플레이어가 없는 메시지는 운영자가 보낸 것.
+            /// </summary>
+            public bool IsManagerSend
+            {
+                get { return string.IsNullOrEmpty(Sender); }
+            }
+
             public bool IsReceipt 
             { 
                 get
