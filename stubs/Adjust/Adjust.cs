@@ -11,6 +11,8 @@ namespace com.adjust.sdk
 	public class AdjustEvent
 	{
 		public AdjustEvent(string eventToken) { }
+
+		public void setRevenue(double amount, string currency) { }
 	}
 
 	/// <summary>Named by IAdjust only.</summary>

@@ -67,8 +67,16 @@ namespace UnityEngine
 
 	public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
 	public static class Screen
 	{
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+
 		public static int width { get; private set; } = 1136;
 
 		public static int height { get; private set; } = 640;

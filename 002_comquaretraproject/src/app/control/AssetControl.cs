@@ -24,14 +24,24 @@ namespace com.quaretra.project.app.control
 		public enum STATE
 		{
 			None,
+			Network,
+			OpenStorage,
+			OpenContents,
+			Download,
 			Done,
 			Except,
+			UpdatedClientVersion,
 		}
 
 		/// <summary>
 		/// 데이터 테이블이 DisposeMap 에 등록되는 태그.
 		/// </summary>
 		const string TAG = "Asset";
+
+		/// <summary>
+		/// 설치를 마친 데이터의 버전(에셋 목록의 version)을 적어 두는 키.
+		/// </summary>
+		const string KEY_INSTALLED_ASSET_VERSION = "asset_installed_version";
 
 		public static readonly string PATH_FOLDER_DATA = AssetPathControl.PATH_FOLDER_DATA.ToString();
 		static readonly string PATH_FOLDER_SOUND = AssetPathControl.PATH_FOLDER_DOCUMENT + "sound/";
@@ -47,6 +57,40 @@ namespace com.quaretra.project.app.control
 		/// 앱에 들어 있는 효과음 폴더와 그 아래의 파일 이름 (인게임, 보상 팝업).
 		/// </summary>
 		public static readonly string PATH_BUILTIN_SOUNDFX = AssetPathControl.PATH_FOLDER_BUILTIN + "soundfx/";
+		public const string SOUND_CLOSE = "close.ogg";
+		public const string SOUND_DECIDE = "decide.ogg";
+		public const string SOUND_CARDSELECT = "cardselect.ogg";
+		public const string SOUND_EQUIP = "equip.ogg";
+		public const string SOUND_UNEQUIP = "unequip.ogg";
+		public const string SOUND_SLIDEGROUPLIST = "slidegrouplist.ogg";
+		public const string SOUND_EASY = "easy.ogg";
+		public const string SOUND_NORMAL = "normal.ogg";
+		public const string SOUND_HARD = "hard.ogg";
+		public const string SOUND_START = "start.ogg";
+		public const string SOUND_STAR = "star.ogg";
+		public const string SOUND_EXCELLENT = "excellent.ogg";
+		public const string SOUND_MISSIONFAILED = "missionfailed.ogg";
+		public const string SOUND_NEWRECORD = "newrecord.ogg";
+		public const string SOUND_RESULTCHEER = "resultcheer.ogg";
+		public const string SOUND_RESULTSCORE2S = "resultscore2s.ogg";
+		public const string SOUND_POWERUPSUCCESS = "powerupsuccess.ogg";
+		public const string SOUND_POWERUPFAIL = "powerupfail.ogg";
+
+		/// <summary>
+		/// 앱에 들어 있는 배경음 폴더와 그 아래의 파일 이름 (BgmPlayer).
+		/// </summary>
+		public static readonly string PATH_BUILTIN_BGM = AssetPathControl.PATH_FOLDER_BUILTIN + "bgm/";
+		public const string BGM_MAIN = "main.ogg";
+		public const string BGM_SHOP = "shop.ogg";
+		public const string BGM_INVENTORY = "inventory.ogg";
+		public const string BGM_RESULT = "result.ogg";
+
+		/// <summary>
+		/// 내려받은 그림 폴더, 그룹 엠블럼 폴더(EmblemInfo 가 설치한다)와 그 목록 파일.
+		/// </summary>
+		public static readonly string PATH_FOLDER_IMAGE = AssetPathControl.PATH_FOLDER_IMAGE.ToString();
+		public static readonly string PATH_FOLDER_IMAGE_EMBLEM = PATH_FOLDER_IMAGE + "emblem/";
+		public static readonly string PATH_FILE_EMBLEM_LOADING = PATH_FOLDER_IMAGE_EMBLEM + "emblem.csv";
 		public const string SOUND_RAVE1 = "rave1.ogg";
 		public const string SOUND_RAVE2 = "rave2.ogg";
 		public const string SOUND_RAVE3 = "rave3.ogg";
@@ -62,6 +106,31 @@ namespace com.quaretra.project.app.control
 
 		public static bool IsOpened { get; private set; }
 		public static STATE State { get; private set; }
+
+		/// <summary>
+		/// 0..1 의 진행. 데이터 파일 읽기가 앞의 반, 컨트롤이 등록한 파일 내려받기가 뒤의 반.
+		/// </summary>
+		public static float Progress { get; private set; }
+
+		/// <summary>
+		/// 설치를 마친 데이터의 버전. 한 번도 설치하지 않았으면 0.
+		/// </summary>
+		public static int InstalledAssetVersion { get { return PlayerPrefs.GetInt(KEY_INSTALLED_ASSET_VERSION, 0); } }
+
+		/// <summary>
+		/// 에셋 목록의 버전이 설치된 것과 달라 데이터를 새로 받는지.
+		/// </summary>
+		public static bool IsUpdating { get; private set; }
+
+		/// <summary>
+		/// 내려받기 전에 허락을 기다리는지(Open 에 true 를 주었고 TryDownload 가 아직 불리지 않았다).
+		/// </summary>
+		public static bool IsRequireTryDownload { get; private set; }
+
+		/// <summary>
+		/// 내려받을 파일이 있어 Download 단계에 있는지.
+		/// </summary>
+		public static bool IsDownloading { get; private set; }
 
 		static CancellableSignal Signal;
 		static readonly List<DownloadPath> DownloadPaths = new List<DownloadPath>();
@@ -144,11 +213,13 @@ namespace com.quaretra.project.app.control
 
 		/// <summary>
 		/// 설치와 열기를 시작한다. 진행은 State 로 알 수 있다: 끝나면 Done, 파일을 받거나 읽지 못하면 Except.
+		/// isRequireTryDownload 이면 내려받을 파일이 있을 때 TryDownload 가 불릴 때까지 기다린다(모바일 네트워크).
 		/// </summary>
-		public static void Open()
+		public static void Open(bool isRequireTryDownload)
 		{
 			Close();
 			IsOpened = true;
+			IsRequireTryDownload = isRequireTryDownload;
 
 			Signal = new CancellableSignal(null);
 			CoroutineTaskManager.AddTask(OnOpen(Signal));
@@ -166,10 +237,74 @@ namespace com.quaretra.project.app.control
 				CancellableSignal.Cancel(Signal);
 				foreach (var close in Closes)
 					close();
-				DisposeMap.DisposeAllByTag(TAG);
+				CloseAssetStorages();
 				DownloadPaths.Clear();
 			}
 			State = STATE.None;
+			Progress = 0f;
+			IsUpdating = false;
+			IsDownloading = false;
+		}
+
+		public static void CloseAssetStorages()
+		{
+			DisposeMap.DisposeAllByTag(TAG);
+		}
+
+		/// <summary>
+		/// 기다리던 내려받기를 시작한다.
+		/// </summary>
+		public static void TryDownload()
+		{
+			IsRequireTryDownload = false;
+		}
+
+		/// <summary>
+		/// 곡의 소리와 악보 가운데 앱에 들어 있지도 설치되지도 않은 것을 내려받는다. 매 프레임 callback(진행, 끝, 실패).
+		/// 돌려준 신호를 취소하면 멈춘다.
+		/// </summary>
+		public static CancellableSignal DownloadMusic(MusicControl.Data music, Action<float, bool, bool> callback)
+		{
+			var paths = new List<DownloadPath>();
+			if (!music.IsBuiltIn_Sound) paths.AddPathSafe(music.SoundDownloadPath);
+			if (!music.IsBuiltIn_SeqEasy) paths.AddPathSafe(music.SeqDownloadPathEasy);
+			if (!music.IsBuiltIn_SeqNormal) paths.AddPathSafe(music.SeqDownloadPathNormal);
+			if (!music.IsBuiltIn_SeqHard) paths.AddPathSafe(music.SeqDownloadPathHard);
+			var signal = new CancellableSignal(null);
+			CoroutineTaskManager.AddTask(OnDownload(signal, WWWFile.TYPE.BINARY, paths, callback));
+			return signal;
+		}
+
+		/// <summary>
+		/// 그림들을 (없으면 내려받아) 메모리에 올린 뒤 callback.
+		/// </summary>
+		public static void PreloadTexture(List<DownloadPath> paths, Action callback)
+		{
+			CoroutineTaskManager.AddTask(OnDownload(new CancellableSignal(null), WWWFile.TYPE.TEXTURE, paths, (progress, isDone, isFailed) => {
+				if (isDone && null != callback)
+					callback();
+			}));
+		}
+
+		static IEnumerator OnDownload(CancellableSignal signal, WWWFile.TYPE type, List<DownloadPath> paths, Action<float, bool, bool> callback)
+		{
+			var loads = new List<WWWFile.Result>();
+			foreach (var path in paths)
+			{
+				if (null != path)
+					loads.Add(WWWFile.LoadFrom_File_or_Location(type, path.FilePath(), path.Version(), WWWFile.Location.CreateNet(path.Url()), 0, WWWFile.ORDER.Auto, null));
+			}
+			while (loads.Exists(load => !load.Value.IsDone))
+			{
+				callback((float)loads.FindAll(load => load.Value.IsDone).Count / loads.Count, false, false);
+				yield return null;
+				if (CancellableSignal.IsCanceled(signal))
+					yield break;
+			}
+			var failed = loads.Find(load => !load.Value.IsSucceed);
+			if (null != failed)
+				Debug.LogWarning(failed.Value.Error ?? failed.Value.Except.Message);
+			callback(1f, true, null != failed);
 		}
 
 		/// <summary>
@@ -198,6 +333,7 @@ namespace com.quaretra.project.app.control
 		static IEnumerator OnOpen(CancellableSignal signal)
 		{
 			// 에셋 목록. 요청이 실패하면 NetworkControl 이 실패를 이 콜백에 돌려주고(context 는 null), Except 로 끝난다.
+			State = STATE.Network;
 			AssetContext bundle = null;
 			bool answered = false;
 			Platform.checkAssetBundle((handle, context) => { bundle = context; answered = true; return null != context; });
@@ -214,6 +350,8 @@ namespace com.quaretra.project.app.control
 			}
 
 			// 바뀐 파일은 내려받고, 나머지는 설치된 파일을 읽는다. 모두 읽은 뒤에야 테이블을 연다.
+			IsUpdating = bundle.version != InstalledAssetVersion;
+			State = STATE.OpenStorage;
 			var tables = new List<Table>();
 			var loads = new List<WWWFile.Result>();
 			foreach (var table in Tables)
@@ -227,6 +365,7 @@ namespace com.quaretra.project.app.control
 			}
 			while (loads.Exists(load => !load.Value.IsDone))
 			{
+				Progress = 0.5f * loads.FindAll(load => load.Value.IsDone).Count / loads.Count;
 				yield return null;
 				if (CancellableSignal.IsCanceled(signal))
 					yield break;
@@ -242,6 +381,7 @@ namespace com.quaretra.project.app.control
 				for (int i = 0; i < loads.Count; ++i)
 					tables[i].Open(Encoding.UTF8.GetString(loads[i].Value.Bytes));
 
+				State = STATE.OpenContents;
 				foreach (var open in Opens)
 					open();
 			}
@@ -253,14 +393,23 @@ namespace com.quaretra.project.app.control
 			}
 
 			// 컨트롤들이 등록한 파일 가운데 설치되지 않은 것을 내려받는다.
-			var downloads = new List<WWWFile.Result>();
-			foreach (var path in DownloadPaths)
+			State = STATE.Download;
+			var missing = DownloadPaths.FindAll(path => !WWWFile.DownloadPathExists(path, null));
+			IsDownloading = 0 < missing.Count;
+			while (IsDownloading && IsRequireTryDownload)
 			{
-				if (!WWWFile.DownloadPathExists(path, null))
-					downloads.Add(WWWFile.LoadFrom_File_or_Location(WWWFile.TYPE.BINARY, path.FilePath(), path.Version(), WWWFile.Location.CreateNet(path.Url()), 0, WWWFile.ORDER.Auto, null));
+				yield return null;
+				if (CancellableSignal.IsCanceled(signal))
+					yield break;
+			}
+			var downloads = new List<WWWFile.Result>();
+			foreach (var path in missing)
+			{
+				downloads.Add(WWWFile.LoadFrom_File_or_Location(WWWFile.TYPE.BINARY, path.FilePath(), path.Version(), WWWFile.Location.CreateNet(path.Url()), 0, WWWFile.ORDER.Auto, null));
 			}
 			while (downloads.Exists(download => !download.Value.IsDone))
 			{
+				Progress = 0.5f + 0.5f * downloads.FindAll(download => download.Value.IsDone).Count / downloads.Count;
 				yield return null;
 				if (CancellableSignal.IsCanceled(signal))
 					yield break;
@@ -274,6 +423,10 @@ namespace com.quaretra.project.app.control
 				yield break;
 			}
 
+			IsDownloading = false;
+			PlayerPrefs.SetInt(KEY_INSTALLED_ASSET_VERSION, bundle.version);
+			PlayerPrefs.Save();
+			Progress = 1f;
 			State = STATE.Done;
 		}
 	}

@@ -10,6 +10,27 @@ namespace com.quaretra.project.app.control
 	public static class LocaleControl
 	{
 		/// <summary>
+		/// 빌드 언어의 이름 (LanguageBuiltInType 과 견준다).
+		/// </summary>
+		public static class LANGUAGE_BUILT_IN_TYPE
+		{
+			public const Language JA = Language.jaJP;
+		}
+
+		public static bool IsOpened { get; private set; }
+
+		public static void Open()
+		{
+			Close();
+			IsOpened = true;
+		}
+
+		public static void Close()
+		{
+			IsOpened = false;
+		}
+
+		/// <summary>
 		/// 지금 쓰는 언어. 정하기 전에는 빌드 언어.
 		/// </summary>
 		public static short LanguageCode
@@ -24,6 +45,23 @@ namespace com.quaretra.project.app.control
 		public static string GetString(int key)
 		{
 			return GetStringWantlang(key, LanguageCode);
+		}
+
+		/// <summary>
+		/// 문자열이 없으면 defaultText.
+		/// </summary>
+		public static string GetString(int key, string defaultText)
+		{
+			return GetString(key) ?? defaultText;
+		}
+
+		/// <summary>
+		/// 문자열 키(숫자)면 그 문자열, 키가 아니거나 문자열이 없으면 text 그대로.
+		/// </summary>
+		public static string TryParseString(string text)
+		{
+			int key;
+			return int.TryParse(text, out key) ? GetString(key) ?? text : text;
 		}
 
 		/// <summary>

@@ -1,21 +1,55 @@
 using System;
 using UnityEngine;
 using com.quaretra.project.client;
+using com.quaretra.project.client.model.type;
 
 namespace com.quaretra.project.app.control
 {
 	/// <summary>
-	/// 서버와의 연결. Open 하면 Client 의 예외 핸들러를 등록하고, 서버 시각을 받는다(TimeControl).
+	/// 서버와의 연결. Open 하면 Client 의 예외 핸들러를 등록하고, 서버 시각을 받아(TimeControl) 서버에 닿는지 본다.
 	/// 실패한 요청은 Client 가 예외 핸들러로 보내는데, 여기서 그 요청의 콜백에 돌려주어 부른 쪽이 실패 코드에 따라 다루게 한다.
 	/// </summary>
 	public static class NetworkControl
 	{
+		public enum SERVER_STATE
+		{
+			None,
+			Normal,
+			Maintenance,
+			Failed,
+			TimeOut,
+			Error,
+			Updated,
+			Unknwon,
+		}
+
+		const string KEY_TERMS_AND_POLICY = "network_terms_and_policy";
+
 		public static bool IsOpened { get; private set; }
 
 		/// <summary>
-		/// Open 이 보낸 시각 요청에 답이 왔는지.
+		/// Open 이 보낸 확인 요청에 답이 왔는지.
 		/// </summary>
 		public static bool IsDone { get; private set; }
+
+		public static SERVER_STATE ServerState { get; private set; }
+
+		/// <summary>
+		/// 확인 요청이 실패했을 때의 응답 코드와 HTTP 오류.
+		/// </summary>
+		public static int ServerStateErrCode { get; private set; }
+		public static string ServerStateErrHttpStatus { get; private set; }
+
+		public static bool IsValid { get { return IsDone && SERVER_STATE.Normal == ServerState; } }
+
+		/// <summary>
+		/// 이 기기에서 이용 약관과 개인정보 처리방침에 동의했는지.
+		/// </summary>
+		public static bool IsTermsAndPolicy
+		{
+			get { return 1 == PlayerPrefs.GetInt(KEY_TERMS_AND_POLICY, 0); }
+			set { PlayerPrefs.SetInt(KEY_TERMS_AND_POLICY, value ? 1 : 0); PlayerPrefs.Save(); }
+		}
 
 		public static void Open()
 		{
@@ -25,7 +59,11 @@ namespace com.quaretra.project.app.control
 			Client.registExceptionHandler(OnException);
 
 			IsDone = false;
+			ServerState = SERVER_STATE.None;
 			TimeControl.Open((handle) => {
+				ServerState = ToServerState(handle);
+				ServerStateErrCode = handle.code;
+				ServerStateErrHttpStatus = handle.httpErrorStatus;
 				IsDone = true;
 			});
 		}
@@ -46,6 +84,37 @@ namespace com.quaretra.project.app.control
 		public static void Update()
 		{
 			Client.NetworkHandler.updateDispose();
+		}
+
+		/// <summary>
+		/// 서버 시각에 맞춘 시계가 기기 시계와 TIMER_TIME_SYNC 초보다 더 어긋났으면(기기가 잠들었거나 시계가 바뀌었으면),
+		/// 또는 아직 맞추지 못했으면 서버 시각을 다시 받고 true.
+		/// </summary>
+		public static bool CheckTimeSync()
+		{
+			if (!IsOpened)
+				return false;
+
+			if (TimeControl.IsSynced &&
+				Math.Abs((TimeControl.RealTimeBySystem - TimeControl.RealTime).TotalSeconds) <= ConfigControl.GetSafe(60, GameConfig.TIMER_TIME_SYNC))
+				return false;
+
+			TimeControl.Refresh(null);
+			return true;
+		}
+
+		static SERVER_STATE ToServerState(Client.NetworkHandler handle)
+		{
+			switch (handle.status)
+			{
+			case Client.NetworkHandler.STATUS.Succeed:					return VersionControl.IsLessClientVersion ? SERVER_STATE.Updated : SERVER_STATE.Normal;
+			case Client.NetworkHandler.STATUS.FailedAPI:				return SERVER_STATE.Error;
+			case Client.NetworkHandler.STATUS.FailedTimeout:
+			case Client.NetworkHandler.STATUS.FailedTimeoutAndDispose:	return SERVER_STATE.TimeOut;
+			case Client.NetworkHandler.STATUS.FailedHttp:
+				return (null != handle.response && Client.Error_Maintenance == handle.response.code) ? SERVER_STATE.Maintenance : SERVER_STATE.Failed;
+			default:													return SERVER_STATE.Unknwon;
+			}
 		}
 
 		/// <summary>

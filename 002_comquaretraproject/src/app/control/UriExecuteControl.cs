@@ -364,7 +364,7 @@ namespace com.quaretra.project.app.control
                     LoadingIndicator.Complete();
                     switch (result)
                     {
-                        case com.quaretra.project.app.control.based.API_RESULT.SUCCESS:
+                        case com.quaretra.project.app.control.based.API_RESULT.Ok:
                             {
                                 if (rewards != null)
                                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Ext.Collection.AntiGC;
+using Ext.Unity3D.UI.Input;
 using com.quaretra.project.app.util;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.storage;
