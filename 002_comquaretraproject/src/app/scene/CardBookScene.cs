@@ -56,7 +56,7 @@ namespace com.quaretra.project.app.scene
 		protected override void
 		OnOpen()
 		{
-			Capabilities.Add("topView");
+			Capabilities.Add("topView", null);
 
 			BgmPlayer.PlaySingle(AssetControl.BGM_MAIN, true, 1.0f, true);
 			// Card-new broadcasts rebuild the group list while the scene is open; OnClose removes

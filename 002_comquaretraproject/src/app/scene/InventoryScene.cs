@@ -77,7 +77,7 @@ namespace com.quaretra.project.app.scene
 
         protected override void OnOpen()
         {
-            Capabilities.Add("topView");
+            Capabilities.Add("topView", null);
             BgmPlayer.PlaySingle(control.AssetControl.BGM_INVENTORY, true, 1.0f, true, true);
 
             BroadcastTunnel<string, object[]>.Add("com.quaretra.inventory.card.get", OnUpdateCardGet);

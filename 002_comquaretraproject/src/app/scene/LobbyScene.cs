@@ -45,7 +45,7 @@ namespace com.quaretra.project.app.scene
 
 		protected override void OnOpen()
 		{
-			Capabilities.Add("topView");
+			Capabilities.Add("topView", null);
 			BgmPlayer.PlaySingle(AssetControl.BGM_MAIN, true, 1.0f, true, true);
 
 			BroadcastTunnel<String,object[]>.Add("com.quaretra.news.update", OnUpdateNews);

@@ -310,7 +310,7 @@ namespace com.quaretra.project.app.scene {
 								TapjoyContentsControl.SendProvideList (provideList, "event", data.AnalyticsData);
 								// PaymentType 1 or 2 is logged as diamond spending, and any other
 								// value as rhythm point spending.
-								if (data.PaymentType == 1 || data.PaymentType == 2) {
+								if ((int)data.PaymentType == 1 || (int)data.PaymentType == 2) {
 									// Diamond
 									TapjoyControl.TrackEvent (
 										"01_economy",

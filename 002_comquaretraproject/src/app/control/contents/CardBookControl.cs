@@ -347,11 +347,11 @@ namespace com.quaretra.project.app.control.contents
 		}
 
 		/// <summary>
-		/// 보상 하나에서 나온 카드를 등록한다.
+		/// 보상 하나(ProvideControl.Provide 의 Data)에서 나온 카드를 모두 등록한다.
 		/// </summary>
-		public static void RegistWithProvide(ProvideControl.Data provide, Action<API_RESULT> callback, string tag = "", bool isNewMark = true)
+		public static void RegistWithProvide(List<ProvideControl.Data> provideList, Action<API_RESULT> callback)
 		{
-			RegistWithProvideList(new List<ProvideControl.Data> { provide }, callback, tag, isNewMark);
+			RegistWithProvideList(provideList, callback);
 		}
 
 		static void Regist(List<Card> cards, Action<API_RESULT> callback, bool isNewMark)
