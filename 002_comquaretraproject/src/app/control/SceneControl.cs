@@ -5,6 +5,7 @@ using UnityEngine.SceneManagement;
 using com.quaretra.project.app.control.based;
 using Scene = com.quaretra.project.app.control.based.Scene;
 using com.quaretra.project.app.view;
+using com.quaretra.project.app.view.popup;
 
 namespace com.quaretra.project.app.control
 {
@@ -80,9 +81,21 @@ namespace com.quaretra.project.app.control
 			}
 		}
 
+		/// <summary>
+		/// 백 키. 팝업이 떠 있으면 맨 위의 팝업이, 없으면 씬이 받는다.
+		/// </summary>
 		public static void Back()
 		{
-			if (IsEnableBackButton && null != SceneInstance)
+			if (!IsEnableBackButton)
+			{
+				return;
+			}
+			Popup focused = Popup.Focused;
+			if (null != focused)
+			{
+				focused.OnBack();
+			}
+			else if (null != SceneInstance)
 			{
 				SceneInstance.Back();
 			}

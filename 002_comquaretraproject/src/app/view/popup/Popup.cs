@@ -737,6 +737,13 @@ namespace com.quaretra.project.app.view.popup
 		{
 			get{ return opened.Count; }
 		}
+		/// <summary>
+		/// 맨 나중에 열린(맨 위의) 팝업. 없으면 null.
+		/// </summary>
+		public static Popup Focused
+		{
+			get{ return null != opened.Last ? opened.Last.Value : null; }
+		}
 		#endregion
 		#region 表示フラグ
 		private static bool Active_ = true;
