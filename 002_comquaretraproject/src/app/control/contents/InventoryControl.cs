@@ -454,6 +454,8 @@ namespace com.quaretra.project.app.control.contents
 					CardMap[card.objectID] = new CardItem(card);
 				newCards.Add(card.objectID);
 			}
+			if (null != DisplayGroupList)
+				UpdateDisplayGroupList();
 			BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.get", (object[])null);
 			BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.count", (object[])null);
 		}
@@ -554,6 +556,8 @@ namespace com.quaretra.project.app.control.contents
 		{
 			Storage<long, Card>.Remove(objectID);
 			CardMap.Remove(objectID);
+			if (null != DisplayGroupList)
+				UpdateDisplayGroupList();
 		}
 
 		/// <summary>
