@@ -59,7 +59,7 @@ namespace com.quaretra.project.app.scene {
 
     protected override void OnOpen() {
       Capabilities.Add(
-        "topView"
+        "topView", null
       );
 
       // main bgm 설정
@@ -302,7 +302,7 @@ namespace com.quaretra.project.app.scene {
         ) => {
           LoadingIndicator.Complete();
           switch(result) {
-            case API_RESULT.SUCCESS:
+            case API_RESULT.Ok:
               ProvideControl.Clear();
               ProvideControl.AddRewards(list, "clearReward");
               ProvideControl.AddRewards(list, "burningTime");
@@ -831,7 +831,7 @@ namespace com.quaretra.project.app.scene {
           // Only SUCCESS continues. On any other result the flow stops here, and the loading
           // indicator from SetStateLeave is still active.
           switch(result) {
-            case API_RESULT.SUCCESS:
+            case API_RESULT.Ok:
               SetStateLeagueRankingReversal(sceneType);
               break;
           } // switch
@@ -946,7 +946,7 @@ namespace com.quaretra.project.app.scene {
                 }
 
                 p.itemParams[i] = ViewControl.GetRankingItemViewData(
-                  rankingData: ranking,
+                  ranking: ranking,
                   type: itemType
                 );
               }
