@@ -349,9 +349,9 @@ namespace com.quaretra.project.app.control.contents
 		/// <summary>
 		/// 보상 하나(ProvideControl.Provide 의 Data)에서 나온 카드를 모두 등록한다.
 		/// </summary>
-		public static void RegistWithProvide(List<ProvideControl.Data> provideList, Action<API_RESULT> callback)
+		public static void RegistWithProvide(List<ProvideControl.Data> provideList, Action<API_RESULT> callback, string tag = "", bool isNewMark = true)
 		{
-			RegistWithProvideList(provideList, callback);
+			RegistWithProvideList(provideList, callback, tag, isNewMark);
 		}
 
 		static void Regist(List<Card> cards, Action<API_RESULT> callback, bool isNewMark)
