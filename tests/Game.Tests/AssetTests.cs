@@ -13,7 +13,7 @@ namespace Game.Tests
 		/// <summary>The asset check against the stand-in server, run until it is done or fails.</summary>
 		static AssetControl.STATE Load()
 		{
-			AssetControl.Open();
+			AssetControl.Open(false);
 			Harness.RunUntil(() => AssetControl.State == AssetControl.STATE.Done || AssetControl.State == AssetControl.STATE.Except);
 			return AssetControl.State;
 		}

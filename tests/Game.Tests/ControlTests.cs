@@ -22,7 +22,7 @@ namespace Game.Tests
 			Harness.RunUntil(() => NetworkControl.IsDone);
 			if (AssetControl.State != AssetControl.STATE.Done)
 			{
-				AssetControl.Open();
+				AssetControl.Open(false);
 				Harness.RunUntil(() => AssetControl.State == AssetControl.STATE.Done);
 			}
 		}
