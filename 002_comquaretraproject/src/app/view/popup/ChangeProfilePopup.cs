@@ -30,7 +30,7 @@ namespace com.quaretra.project.app.view.popup {
 		[SerializeField] private UICache restore;
 		[SerializeField] private UICache itemBase;
 		[SerializeField] private GameObject itemType;
-		[SerializeField] private int itemRowCount;
+		[SerializeField] private int itemRowCount = 4;
 		[SerializeField] private Vector2 itemInterval;
 		[SerializeField] private float contentsPaddingHeight = 50;
 		[SerializeField] private float defaultRestoreHeight = 211;
