@@ -88,11 +88,12 @@ namespace com.quaretra.project.app.control
 
 		/// <summary>
 		/// 서버 시각에 맞춘 시계가 기기 시계와 TIMER_TIME_SYNC 초보다 더 어긋났으면(기기가 잠들었거나 시계가 바뀌었으면),
-		/// 또는 아직 맞추지 못했으면 서버 시각을 다시 받고 true.
+		/// 또는 (Open 의 요청에 답이 온 뒤에도) 맞추지 못했으면 서버 시각을 다시 받고 true.
+		/// Open 의 요청이 아직 가는 중이면 그 답을 기다린다(다시 보내면 그 답은 버려진다).
 		/// </summary>
 		public static bool CheckTimeSync()
 		{
-			if (!IsOpened)
+			if (!IsOpened || !IsDone)
 				return false;
 
 			if (TimeControl.IsSynced &&
