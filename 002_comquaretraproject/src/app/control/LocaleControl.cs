@@ -1,3 +1,8 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Newtonsoft.Json;
+using UnityEngine;
 using com.quaretra.project.client.model.asset;
 using com.quaretra.project.client.model.type;
 using com.quaretra.project.client.storage;
@@ -6,6 +11,7 @@ namespace com.quaretra.project.app.control
 {
 	/// <summary>
 	/// 다국어 문자열. 로케일 테이블(Storage&lt;int, LocaleData&gt;)의 한 줄은 언어(Language 의 값)별 문자열 배열이다.
+	/// 내려받은 테이블이 열리기 전(언어 선택, 약관, 데이터 받기와 그 실패)에는 앱에 들어 있는 테이블(Open 이 읽는다)의 문자열을 쓴다.
 	/// </summary>
 	public static class LocaleControl
 	{
@@ -17,17 +23,38 @@ namespace com.quaretra.project.app.control
 			public const Language JA = Language.jaJP;
 		}
 
+		/// <summary>
+		/// 앱에 들어 있는 로케일 테이블 (LocaleData 의 JSON 배열).
+		/// </summary>
+		static readonly string PATH_BUILTIN_LOCALE = AssetPathControl.PATH_FOLDER_BUILTIN + "lcd.bin";
+
+		static readonly Dictionary<int, LocaleData> BuiltIn = new Dictionary<int, LocaleData>();
+
 		public static bool IsOpened { get; private set; }
 
+		/// <summary>
+		/// 앱에 들어 있는 테이블을 읽는다. 읽지 못하면 기록만 하고, 내려받은 테이블의 문자열만 쓴다.
+		/// </summary>
 		public static void Open()
 		{
 			Close();
 			IsOpened = true;
+
+			try
+			{
+				foreach (var data in JsonConvert.DeserializeObject<LocaleData[]>(File.ReadAllText(PATH_BUILTIN_LOCALE, Encoding.UTF8)))
+					BuiltIn[data.code32] = data;
+			}
+			catch (System.Exception e)
+			{
+				Debug.LogWarning(e);
+			}
 		}
 
 		public static void Close()
 		{
 			IsOpened = false;
+			BuiltIn.Clear();
 		}
 
 		/// <summary>
@@ -70,6 +97,8 @@ namespace com.quaretra.project.app.control
 		public static string GetStringWantlang(int key, short language)
 		{
 			var data = Storage<int, LocaleData>.Find(key);
+			if (null == data)
+				BuiltIn.TryGetValue(key, out data);
 			return null != data && null != data.value && 0 <= language && language < data.value.Length ? data.value[language] : null;
 		}
 	}
