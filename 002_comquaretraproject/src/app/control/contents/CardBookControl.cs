@@ -125,7 +125,7 @@ namespace com.quaretra.project.app.control.contents
 				}
 			}
 
-			public CardGrade Grade
+			CardGrade Grade
 			{
 				get
 				{
@@ -256,11 +256,11 @@ namespace com.quaretra.project.app.control.contents
 				if (IsNew(cardID, grade))
 				{
 					var group = FindGroup(cardID);
-					var prev = group.Grade;
+					var prev = group.GetGrade();
 					group.Cards[cardID] = grade;
 					if (isNewMark)
 						group.NewCards.Add(cardID);
-					if (prev != group.Grade)
+					if (prev != group.GetGrade())
 						group.IsGradeup = true;
 				}
 			}
