@@ -49,6 +49,11 @@ namespace com.quaretra.project.app.view.sub
 
 		private void Awake()
 		{
+			// 再起動で最初のシーンが読み直されたときは、前のものを捨てて新しい方を使う.
+			if (Instance && Instance != this)
+			{
+				Destroy(Instance.gameObject);
+			}
 			Instance = this;
 			DontDestroyOnLoad(gameObject);
 		}
