@@ -1,0 +1,45 @@
+using com.quaretra.project.app.control;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>A new player started on the player stand-in and taken to the Lobby as a user taps it.</summary>
+	static class NewPlayer
+	{
+		/// <summary>
+		/// From the first scene: language, terms, the download, tap to start, a nickname, and in the Lobby the
+		/// tutorial's profile picture and its account question (register later, from the info screen); the host runs.
+		/// </summary>
+		public static UnityPlayer.Host ToLobby(out GameServer.Player player)
+		{
+			UnityEngine.PlayerPrefs.DeleteAll();
+			var server = Harness.Server;
+			var host = new UnityPlayer.Host();
+			host.Start();
+			Assert.True(host.RunUntil(() => host.Shows("languageButtons"), 30), host.Screen());
+			host.Settle();
+			host.Tap("languageButtons#2");
+			host.Tap("btnOk");
+			for (int page = 0; page < 2; page++)
+			{
+				host.Tap("btnTerms");
+				host.Tap("btnAgree");
+			}
+			Assert.True(host.RunUntil(() => host.Shows("mainBase"), 30), host.Screen());
+			host.Tap("mainBase");
+			host.Tap("btnOk");
+			var nickname = Harness.NewNickname();
+			host.Type(nickname);
+			host.Tap("btnOk");
+			host.Tap("btnOk#2");
+			Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Profile picture"), 30), host.Screen());
+			host.Tap("0");
+			host.Tap("btnOk");
+			Assert.True(host.Shows("Register an account"), host.Screen());
+			host.Tap("btnOk");
+			player = server.World.FindPlayer(nickname);
+			Assert.NotNull(player);
+			return host;
+		}
+	}
+}
