@@ -54,7 +54,10 @@ namespace com.quaretra.project.app.view.sub
 			groupName.text = p.groupName;
 			artistName.text = p.artistName;
 
-			stat.Refresh(p.statParams, p.deltaScore, p.deltaEnergy);
+			// A member with no card equipped has no stats (GetCardStatInfoViewData gives null), so the panel hides.
+			stat.gameObject.SetActive(null != p.statParams);
+			if (null != p.statParams)
+				stat.Refresh(p.statParams, p.deltaScore, p.deltaEnergy);
 
 			themeHeader.text = p.themeHeader;
 			themeName.text = p.themeName;
