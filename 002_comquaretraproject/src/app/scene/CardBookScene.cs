@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using Ext.Event;
 using Ext.Unity3D;
 using Ext.Unity3D.Cdn;
-using Ext.Unity3D.IO;
 
-using com.quaretra.project.client.control;
 using com.quaretra.project.client.model.type;
 
 using com.quaretra.project.app.view;
@@ -58,7 +56,7 @@ namespace com.quaretra.project.app.scene
 		protected override void
 		OnOpen()
 		{
-			Capabilities.Add("topView");
+			Capabilities.Add("topView", null);
 
 			BgmPlayer.PlaySingle(AssetControl.BGM_MAIN, true, 1.0f, true);
 			// Card-new broadcasts rebuild the group list while the scene is open; OnClose removes
@@ -291,7 +289,7 @@ namespace com.quaretra.project.app.scene
 				}
 				// no book.
 				else {
-					barParams.grade = (int)CardGrade.NONE;
+					barParams.grade = (int)CardGrade.NON;
 					barParams.gauge = 0.0f;
 					barParams.isRGrade = false;
 					barParams.level = 0;
@@ -616,7 +614,7 @@ namespace com.quaretra.project.app.scene
 				result.interactable = isMe;
 			} else {
 				result.photoPath = card.Data.SmallImagePath;
-				result.tier = (int)CardGrade.NONE;
+				result.tier = (int)CardGrade.NON;
 				result.isStencil = true;
 				result.interactable = isMe;
 			}

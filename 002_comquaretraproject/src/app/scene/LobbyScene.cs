@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using Ext.Event;
 using Ext.Unity3D.Cdn;
-using Ext.Unity3D.MiniJSON;
-using DG.Tweening;
 
 using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.scene;
@@ -16,7 +14,6 @@ using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
 using com.quaretra.project.client.command;
 using com.quaretra.project.client.model.type;
-using com.quaretra.project.client.model.result;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -48,7 +45,7 @@ namespace com.quaretra.project.app.scene
 
 		protected override void OnOpen()
 		{
-			Capabilities.Add("topView");
+			Capabilities.Add("topView", null);
 			BgmPlayer.PlaySingle(AssetControl.BGM_MAIN, true, 1.0f, true, true);
 
 			BroadcastTunnel<String,object[]>.Add("com.quaretra.news.update", OnUpdateNews);
@@ -562,7 +559,7 @@ namespace com.quaretra.project.app.scene
 			//広告視聴の確認
 			ViewControl.OpenPresentPopup((Popup pop, Popup.Result btn)=>
 			{
-				Popup popup = ViewControl.OpenWaitPopup();
+				Popup popup = ViewControl.OpenWaitPopup(null);
 				// The ad flag is cleared as soon as the choice is made, so the offer is used up
 				// whether the user watches or cancels.
 				sceneView.AdFlg = false;

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using Ext.Collection.AntiGC;
 using Ext.String;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 using com.quaretra.project.client;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control;
@@ -11,7 +11,6 @@ using com.quaretra.project.app.view;
 using com.quaretra.project.app.view.scene;
 using com.quaretra.project.app.view.sub;
 using com.quaretra.project.app.view.popup;
-using com.quaretra.project.app.control.sns;
 using com.quaretra.project.app.control.contents;
 using com.quaretra.project.app.control.contents.model;
 using com.quaretra.project.app.util;
@@ -60,7 +59,7 @@ namespace com.quaretra.project.app.scene {
 
     protected override void OnOpen() {
       Capabilities.Add(
-        "topView"
+        "topView", null
       );
 
       // main bgm 설정
@@ -303,7 +302,7 @@ namespace com.quaretra.project.app.scene {
         ) => {
           LoadingIndicator.Complete();
           switch(result) {
-            case API_RESULT.SUCCESS:
+            case API_RESULT.Ok:
               ProvideControl.Clear();
               ProvideControl.AddRewards(list, "clearReward");
               ProvideControl.AddRewards(list, "burningTime");
@@ -620,8 +619,8 @@ namespace com.quaretra.project.app.scene {
       }
 
       ResultScoreView.StageType stateType = isFailed
-                                            ? ResultScoreView.StageType.Failed
-                                            : ResultScoreView.StageType.Success;
+                                            ? ResultScoreView.StageType.FAILED
+                                            : ResultScoreView.StageType.CLEARED;
       sceneView.ScoreView.SetSuccess(stateType);
 
       AddStateTask(new Action(() => {
@@ -640,7 +639,7 @@ namespace com.quaretra.project.app.scene {
          && null != musicData) {
         SoundFx.Play(AssetControl.SOUND_NEWRECORD);
 
-        TexturePath profilePath = ViewControl.ToProfilePath(
+        DownloadPath profilePath = ViewControl.ToProfilePath(
           UserControl.ProfileArtistCode
         );
 
@@ -832,7 +831,7 @@ namespace com.quaretra.project.app.scene {
           // Only SUCCESS continues. On any other result the flow stops here, and the loading
           // indicator from SetStateLeave is still active.
           switch(result) {
-            case API_RESULT.SUCCESS:
+            case API_RESULT.Ok:
               SetStateLeagueRankingReversal(sceneType);
               break;
           } // switch
@@ -947,7 +946,7 @@ namespace com.quaretra.project.app.scene {
                 }
 
                 p.itemParams[i] = ViewControl.GetRankingItemViewData(
-                  rankingData: ranking,
+                  ranking: ranking,
                   type: itemType
                 );
               }

@@ -1,7 +1,6 @@
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.based;
 using com.quaretra.project.app.control.contents;
-using com.quaretra.project.app.control.storage;
 using com.quaretra.project.app.util;
 using com.quaretra.project.app.view.popup;
 using com.quaretra.project.app.view.sub;
@@ -196,7 +195,7 @@ public class TitleScene : Scene
 		if( !LoginControl.IsAccountExists || !LoginControl.IsLoginAvailable ){
 			region = "none";
 		}
-		else if( LocaleControl.LanguageBuiltInType == LocaleControl.LANGUAGE_BUILT_IN_TYPE.JA ){
+		else if( LocaleControl.LanguageBuiltInType == client.model.type.Language.jaJP ){
 			region = "jp";
 		}
 		else{
