@@ -22,6 +22,11 @@ namespace Game.Tests
 				Assert.True(host.Shows("+"), host.Screen());
 				Assert.True(player.AttendedDays[today.Day - 1]);
 				Assert.True(player.freeDiamond + player.freeRhythmPoint + player.freeHeadphone > free);
+				host.Tap("btnOk#2");
+				Assert.True(host.Shows("You received today's attendance reward"), host.Screen());
+				host.Tap("btnOk#2");
+				host.Tap("btnOk");
+				Assert.False(host.Shows("Daily attendance"), host.Screen());
 			}
 			finally
 			{
