@@ -1,0 +1,69 @@
+using com.quaretra.project.app.control;
+using com.quaretra.project.app.view.popup;
+using com.quaretra.project.app.view.scene;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class MusicTests
+	{
+		/// <summary>
+		/// A new player picks a music and its difficulty on the music selection, plays it by autoplay to the result
+		/// (its score, the new record popup, the reward) and, back on the selection, finds the record there.
+		/// </summary>
+		[Fact]
+		public void MusicPlayedByAutoplayLeavesItsRecord()
+		{
+			Harness.WaitOutDayEnd();
+			var host = NewPlayer.ToLobby(out var player);
+			try
+			{
+				// the day's attendance and the special offer, then Play
+				Assert.True(host.RunUntil(() => host.Shows("Daily attendance")), host.Screen());
+				host.Tap("button#" + GameServer.World.Today().Day);
+				host.Tap("btnOk#2");
+				host.Tap("btnOk#2");
+				host.Tap("btnOk");
+				Assert.True(host.RunUntil(() => host.Shows("Recommended pack")), host.Screen());
+				host.Back();
+				host.Tap("btnOk#2");
+				host.Tap("btnReady");
+				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.SelectMusic, 30), host.Screen());
+				host.Settle();
+				host.Tap("button#4");
+				host.Tap("toggle");
+				Assert.True(host.Shows("No record yet"), host.Screen());
+
+				host.Tap("btnStart");
+				Assert.True(host.RunUntil(() => host.Find<IngameView>() != null, 30), host.Screen());
+				host.Find<IngameView>().IsAutoPlay = true;
+				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Result, 300), host.Screen());
+				host.Settle();
+				var record = Assert.Single(player.Records.Values);
+				var score = record.highscore.ToString("N0");
+				Assert.True(record.highscore > 0 && record.EasyScoreGrade >= 0, host.Screen());
+				Assert.NotNull(host.Find<NewRecordPopup>());
+				Assert.True(host.Shows("Blue Wind") && host.Shows(score), host.Screen());
+				host.Tap("btnOk");
+				Assert.True(host.Shows("You received a reward"), host.Screen());
+				host.Tap("btnOk");
+
+				// back through the lobby to the selection, where the record now shows
+				host.Tap("btnMenu");
+				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Recommended pack"), 30), host.Screen());
+				host.Tap("btnOk");
+				host.Back();
+				host.Tap("btnOk#2");
+				host.Tap("btnReady");
+				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.SelectMusic, 30), host.Screen());
+				host.Settle();
+				host.Tap("button#4");
+				Assert.True(host.Shows(score), host.Screen());
+			}
+			finally
+			{
+				host.Quit();
+			}
+		}
+	}
+}
