@@ -32,9 +32,12 @@ The game's log goes to standard error (lines starting '| '), the screen to stand
   wait N          let N seconds pass (wait Nf: N frames)
   until TEXT      run until a button or field of that name, or a text holding TEXT, is on screen (at most 60 s)
   screen          print the screen again (an empty line does too)
+  maintenance on  the in-process stand-in server refuses the game's calls as in maintenance (off: serves again)
   quit            quit the game (also at the end of the input, or Ctrl+C)
   help            this text
 ";
+
+		static GameServer.Server server;
 
 		static int Main(string[] args)
 		{
@@ -61,7 +64,6 @@ The game's log goes to standard error (lines starting '| '), the screen to stand
 			UnityEngine.Application.persistentDataPath = data;
 			Console.SetError(new LogWriter(Console.Error));
 
-			GameServer.Server server = null;
 			if (endpoint == null)
 			{
 				if (port == 0)
@@ -127,6 +129,10 @@ The game's log goes to standard error (lines starting '| '), the screen to stand
 					case "pause": host.Pause(); break;
 					case "resume": host.Resume(); break;
 					case "tap": host.Tap(rest); break;
+					case "maintenance":
+						if (server == null) throw new InvalidOperationException("The server is not the in-process stand-in");
+						server.World.Maintenance = rest == "on";
+						break;
 					case "type": host.Type(rest); break;
 					case "wait":
 						if (rest.EndsWith("f")) host.Step(int.Parse(rest.TrimEnd('f')));
