@@ -1,0 +1,64 @@
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class MessageTests
+	{
+		/// <summary>
+		/// The lobby's messages: the list shows a new player's two welcome messages; the card pack's message, opened,
+		/// is taken (its card reaches the server's inventory), take all takes the diamonds; a pack too big for the
+		/// inventory is refused with the inventory-full popup, nothing taken.
+		/// </summary>
+		[Fact]
+		public void MessagesAreOpenedTakenAndRefusedWhenTheInventoryIsFull()
+		{
+			var world = Harness.Server.World;
+			var host = NewPlayer.ToLobby(out var player);
+			try
+			{
+				Assert.True(host.RunUntil(() => host.Shows("Daily attendance")), host.Screen());
+				host.Back();
+				Assert.True(host.RunUntil(() => host.Shows("Buy")), host.Screen());
+				host.Settle();
+				host.Back();
+				host.Tap("btnOk#2");
+
+				host.Tap("btnMessage");
+				Assert.True(host.Shows("Opening event") && host.Shows("Welcome!"), host.Screen());
+				var welcome = player.Messages.Single(m => m.subject == "Welcome!");
+				int cards = player.Cards.Count;
+				host.Tap("btnDetail#2");
+				Assert.True(host.Shows("A card pack to start with."), host.Screen());
+				host.Tap("btnReceipt");
+				Assert.False(host.Shows("btnReceipt"), host.Screen());
+				Assert.Null(welcome.provideItem);
+				Assert.Equal(cards + 1, player.Cards.Count);
+				host.Back();
+
+				int diamonds = player.freeDiamond;
+				host.Tap("btnAllReceipt");
+				Assert.True(host.Shows("+100"), host.Screen());
+				Assert.Equal(diamonds + 100, player.freeDiamond);
+				host.Tap("btnOk");
+				Assert.DoesNotContain(player.Messages, m => m.provideItem.HasValue);
+				host.Back();
+
+				var pack = world.Send(player, GameServer.Item.CardPackNormal, player.maxCardInvenCount - player.Cards.Count + 1,
+					GameServer.World.Operator, GameServer.Message.Event, "A big pack", "More cards than fit.");
+				host.Tap("btnMessage");
+				Assert.True(host.Shows("A big pack"), host.Screen());
+				host.Tap("objReceipt");
+				Assert.True(host.Shows("Card inventory full"), host.Screen());
+				host.Tap("btnOk");
+				Assert.False(host.Shows("Card inventory full"), host.Screen());
+				Assert.NotNull(pack.provideItem);
+				Assert.Equal(cards + 1, player.Cards.Count);
+			}
+			finally
+			{
+				host.Quit();
+			}
+		}
+	}
+}
