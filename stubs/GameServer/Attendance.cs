@@ -120,7 +120,8 @@ namespace GameServer
 
 			server.Add("AttendanceCheckAttendance", call => new { AttendanceList = world.Attend(call.Player) });
 
-			// The day of the comeback week's reward is the number of days since it started.
+			// The day of the comeback week's reward is the number of days since it started; its tag ends in "-" and the day (from 1),
+			// which the client's popup reads.
 			server.Add("AttendanceComebackAttendanceGetAndTake", call => {
 				var player = call.Player;
 				int day = World.ComebackDay(player);
@@ -129,7 +130,7 @@ namespace GameServer
 				if (!player.ComebackTaken[day])
 				{
 					var row = world.Row("ComebackAttendanceData", player.ComebackID);
-					take.Add(world.Grant(player, World.IconItem((int)row["icon" + (day + 1)]), (int)row["quantity" + (day + 1)], "comebackAttendanceReward"));
+					take.Add(world.Grant(player, World.IconItem((int)row["icon" + (day + 1)]), (int)row["quantity" + (day + 1)], "comebackAttendanceReward-" + (day + 1)));
 					player.ComebackTaken[day] = true;
 				}
 				var status = new JObject { ["comebackAttendanceID"] = player.ComebackID, ["endAt"] = World.ComebackEnd(player) };

@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace Game.Tests
@@ -27,6 +28,62 @@ namespace Game.Tests
 				host.Tap("btnOk#2");
 				host.Tap("btnOk");
 				Assert.False(host.Shows("Daily attendance"), host.Screen());
+			}
+			finally
+			{
+				host.Quit();
+			}
+		}
+
+		/// <summary>
+		/// A player back after a month, logging in by e-mail on the title, gets the comeback popup in the lobby: its first
+		/// day's reward taken (the server marks it).
+		/// </summary>
+		[Fact]
+		public void PlayerBackAfterAMonthGetsTheComebackPopup()
+		{
+			Harness.WaitOutDayEnd();
+			var world = Harness.Server.World;
+			NewPlayer.ToLobby(out var player).Quit();
+			// an e-mail sign-in on the server (as the info screen's sign-up keeps it), and the last login a month ago
+			string email = player.nickname + "@example.com", password = "secret12";
+			world.Auths.Add(email, new GameServer.Authentication { objectID = world.NewID(), provider = 1, userID = email, localPassword = password, userObjectID = player.objectID });
+			player.lastLogin -= (long)TimeSpan.FromDays(31).TotalMilliseconds;
+
+			UnityEngine.PlayerPrefs.DeleteAll();
+			var host = new UnityPlayer.Host();
+			try
+			{
+				host.Start();
+				Assert.True(host.RunUntil(() => host.Shows("languageButtons"), 30), host.Screen());
+				host.Settle();
+				host.Tap("languageButtons#2");
+				host.Tap("btnOk");
+				for (int page = 0; page < 2; page++)
+				{
+					host.Tap("btnTerms");
+					host.Tap("btnAgree");
+				}
+				Assert.True(host.RunUntil(() => host.Shows("mainBase"), 30), host.Screen());
+				host.Tap("btnLogin");
+				host.Type(email, "input");
+				host.Type(password, "input#2");
+				host.Tap("btnOk");
+				Assert.True(host.Shows("You are logged in"), host.Screen());
+				host.Tap("btnOk#2");
+
+				Assert.True(host.RunUntil(() => host.Shows("Daily attendance"), 30), host.Screen());
+				host.Back();
+				Assert.True(host.RunUntil(() => host.Shows("Buy")), host.Screen());
+				host.Settle();
+				host.Back();
+				host.Tap("btnOk#2");
+				Assert.True(host.RunUntil(() => host.Shows("Comeback attendance")), host.Screen());
+				Assert.True(player.ComebackTaken[0]);
+				host.Tap("button");
+				Assert.True(host.Shows("+100"), host.Screen());
+				host.Tap("btnOk");
+				Assert.False(host.Shows("Comeback attendance") || host.Shows("+100"), host.Screen());
 			}
 			finally
 			{
