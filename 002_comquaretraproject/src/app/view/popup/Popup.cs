@@ -333,6 +333,8 @@ namespace com.quaretra.project.app.view.popup
 				if (btnOk)
 				{
 					btnOk.Text = (null != value ? value : string.Empty);
+					// a text given shows the button (a popup that changes its OK text by step, as the gift popup does)
+					if (!string.IsNullOrEmpty(value)) btnOk.gameObject.SetActive(true);
 				}
 			}
 		}
