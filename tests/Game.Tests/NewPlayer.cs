@@ -8,7 +8,8 @@ namespace Game.Tests
 	{
 		/// <summary>
 		/// From the first scene: language, terms, the download, tap to start, a nickname, and in the Lobby the
-		/// tutorial's profile picture and its account question (register later, from the info screen); the host runs.
+		/// tutorial's profile picture, its starter pack and its account question (register later, from the info screen);
+		/// the host runs.
 		/// </summary>
 		public static UnityPlayer.Host ToLobby(out GameServer.Player player)
 		{
@@ -35,6 +36,15 @@ namespace Game.Tests
 			Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Profile picture"), 30), host.Screen());
 			host.Tap("0");
 			host.Tap("btnOk");
+			// the starter pack's 30 cards: a tap opens the pack, then each ten are opened and passed
+			host.Wait(1);
+			host.Tap("button");
+			for (int i = 0; i < 3; i++)
+			{
+				host.Tap("btnOpen");
+				Assert.True(host.RunUntil(() => host.Shows("btnOk")), host.Screen());
+				host.Tap("btnOk");
+			}
 			Assert.True(host.Shows("Register an account"), host.Screen());
 			host.Tap("btnOk");
 			player = server.World.FindPlayer(nickname);

@@ -1,3 +1,4 @@
+using com.quaretra.project.app.view.popup;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -31,8 +32,8 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The top bar's headphone button opens the store on its headphones: headphones, rhythm points (paid in diamonds),
-		/// a card pack (in rhythm points) and an inventory expansion are bought, each kept by the server; headphones the
-		/// player can't pay get the shortage popup, and the store turns to its diamonds.
+		/// a card pack (in rhythm points, opened in the card get popup) and an inventory expansion are bought, each kept by
+		/// the server; headphones the player can't pay get the shortage popup, and the store turns to its diamonds.
 		/// </summary>
 		[Fact]
 		public void StoreSellsForDiamondsAndRhythmPointsAndRefusesWhatThePlayerCannotPay()
@@ -54,6 +55,13 @@ namespace Game.Tests
 				host.Tap("4");
 				int cards = player.Cards.Count;
 				host.Tap("0#2");
+				host.Tap("btnOk");
+				// the card get popup: a tap opens the pack, then its card
+				Assert.NotNull(host.Find<CardGetPopup>());
+				host.Wait(1);
+				host.Tap("button");
+				host.Tap("btnOpen");
+				Assert.True(host.RunUntil(() => host.Shows("btnOk")), host.Screen());
 				host.Tap("btnOk");
 				Assert.True(host.Shows("Purchase complete"), host.Screen());
 				host.Tap("btnOk");
@@ -160,7 +168,7 @@ namespace Game.Tests
 				Assert.True(host.Shows("Purchase complete"), host.Screen());
 				host.Tap("btnOk");
 				// a guest is offered to sign up: not now
-				Assert.NotNull(host.Find<com.quaretra.project.app.view.popup.SignUpPopup>());
+				Assert.NotNull(host.Find<SignUpPopup>());
 				host.Back();
 				Assert.Equal((60, 50), (player.diamond, player.freeDiamond));
 				Assert.True(host.Shows("110"), host.Screen());

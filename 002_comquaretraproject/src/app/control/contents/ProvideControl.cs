@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using com.quaretra.project.app.view.popup;
+using com.quaretra.project.app.view.sub;
 using com.quaretra.project.client.model.account;
 using com.quaretra.project.client.model.type;
 
@@ -150,13 +151,13 @@ namespace com.quaretra.project.app.control.contents
 
 		/// <summary>
 		/// tag 로 모은 보상을 AddParams 의 순서대로 보상 팝업에 잇달아 보이고, 마지막 팝업이 닫히면 모은 것을 비우고 callback.
-		/// 카드는 받을 때 이미 인벤토리에 들어가, 여기서는 재화만 보인다.
+		/// 카드는 받을 때 이미 인벤토리에 들어가, Card 는 받은 카드를 카드 획득 팝업으로 보인다 (카드 팩이면 팩을 여는 데서부터).
 		/// </summary>
 		public static void Open(Action callback, string tag = "")
 		{
 			Provide provide;
 			Provides.TryGetValue(tag ?? string.Empty, out provide);
-			var queue = new Queue<RewardPopup.Params>();
+			var queue = new Queue<Popup.Params>();
 			foreach (var param in Params)
 			{
 				switch (param.type)
@@ -170,6 +171,28 @@ namespace com.quaretra.project.app.control.contents
 							if (ToRewardType(data.Item, out type))
 								queue.Enqueue(ToPopupParams(param, type, data.Quantity));
 						}
+					}
+					break;
+				case TYPE.Card:
+					if (null != provide)
+					{
+						var cards = new CardGetPopup.Params { icon = param.title, title = param.message, btnOkText = param.button, itemParams = new List<CardLargeView.Params>(), itemSpriteIndex = -1 };
+						foreach (var data in provide.Data)
+						{
+							foreach (var card in data.Cards)
+							{
+								InventoryControl.CardItem item;
+								cards.itemParams.Add(ViewControl.GetLargeCardViewData(InventoryControl.CardMap.TryGetValue(card.objectID, out item) ? item : null));
+							}
+							// 카드 팩에서 나왔으면 그 팩을 연다
+							if (ItemCategory.CARD_PACK_NORMAL == data.Item || ItemCategory.CARD_PACK_PREMIUM == data.Item)
+							{
+								cards.itemType = ItemCategory.CARD_PACK_NORMAL == data.Item ? CardGetPopup.TYPE.Normal : CardGetPopup.TYPE.Premium;
+								cards.itemSpriteIndex = 0;
+							}
+						}
+						if (0 < cards.itemParams.Count)
+							queue.Enqueue(cards);
 					}
 					break;
 				case TYPE.Unlock:
@@ -195,7 +218,7 @@ namespace com.quaretra.project.app.control.contents
 			OpenNext(queue, callback);
 		}
 
-		static void OpenNext(Queue<RewardPopup.Params> queue, Action callback)
+		static void OpenNext(Queue<Popup.Params> queue, Action callback)
 		{
 			if (0 == queue.Count)
 			{
@@ -203,7 +226,8 @@ namespace com.quaretra.project.app.control.contents
 					callback();
 				return;
 			}
-			Popup.Open("Custom/Popup_Reward", queue.Dequeue(), (pop, btn) => OpenNext(queue, callback));
+			var next = queue.Dequeue();
+			Popup.Open(next is CardGetPopup.Params ? "Custom/Popup_Card_Get" : "Custom/Popup_Reward", next, (pop, btn) => OpenNext(queue, callback));
 		}
 
 		static RewardPopup.Params ToPopupParams(Param param, RewardPopup.TYPE type, int value)
