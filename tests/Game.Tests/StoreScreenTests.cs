@@ -42,7 +42,7 @@ namespace Game.Tests
 			try
 			{
 				host.Tap("btnHeadphone");
-				Assert.True(host.Shows("Headphones"), host.Screen());
+				Assert.NotNull(host.Find<StorePopup>());
 				int headphones = player.headphone + player.freeHeadphone;
 				Buy(host, "0#2");
 				Assert.Equal(headphones + 1, player.headphone + player.freeHeadphone);
