@@ -3,8 +3,8 @@
 // materials one by one at the rate and price of CardIntensifyData: the card's row (coded by grade and level as the
 // client's CardIntensifyControl.GetCode) and the material's column ("B1" for a grade B card at level 1). Prices are
 // divided by the price rate of IntensifyTimeData in force (1 when none) and paid in rhythm points; a success raises the
-// level by one and the score by the grade's CardBalanceData point. Upgrading a card at its grade's top level with one
-// like it raises the grade, back to level 1 with new stats.
+// level by one and the score by the CardBalanceData point of the card's grade and new level (its rows coded the same
+// way). Upgrading a card at its grade's top level with one like it raises the grade, back to level 1 with new stats.
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -93,7 +93,7 @@ namespace GameServer
 					if (success)
 					{
 						card.level++;
-						card.score += (short)world.Row("CardBalanceData", card.grade)["point"];
+						card.score += (short)world.Row("CardBalanceData", card.grade * 5 + card.level - 1)["point"];
 					}
 					results.Add(success ? Success : Failed);
 				}

@@ -83,10 +83,10 @@ namespace GameServer
 			return card;
 		}
 
-		/// <summary>Puts a card back to level 1, its energy and score drawn within its grade's balance.</summary>
+		/// <summary>Puts a card back to level 1, its energy and score drawn within its grade's balance at that level.</summary>
 		public void Draw(Card card)
 		{
-			var balance = Row("CardBalanceData", card.grade);
+			var balance = Row("CardBalanceData", card.grade * 5);
 			card.level = 1;
 			card.energy = (short)random.Next((int)balance["minEnergy"], (int)balance["maxEnergy"] + 1);
 			card.score = (short)random.Next((int)balance["minScore"], (int)balance["maxScore"] + 1);
