@@ -155,8 +155,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The card book shows the groups and the cards registered on the server; a group's detail shows its cards,
-		/// and its receipt button the coming-soon notice.
+		/// The card book shows the groups and the cards registered on the server, all cards by group in its popup; a
+		/// group's detail shows its cards, and its receipt button the coming-soon notice.
 		/// </summary>
 		[Fact]
 		public void CardBookShowsGroupsAndDetail()
@@ -168,6 +168,9 @@ namespace Game.Tests
 				Assert.True(host.Shows("7 / 7") && host.Shows("Most collected book"), host.Screen());
 				foreach (var group in new[] { "Stella", "Nova", "Luna", "Sol", "Aqua" })
 					Assert.True(host.Shows(group + " Book"), host.Screen());
+				host.Tap("btnAllCard");
+				Assert.True(host.Shows("7 of 7 cards collected") && host.Shows("3 / 3"), host.Screen());
+				host.Back();
 
 				host.Tap("button");
 				Assert.Contains("(CardBookDetailPopup): \"Stella\"", host.Screen());
