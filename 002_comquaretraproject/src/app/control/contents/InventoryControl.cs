@@ -514,11 +514,12 @@ namespace com.quaretra.project.app.control.contents
 
 		/// <summary>
 		/// 재료 카드로 카드를 강화한다. 서버가 시도한(ABORT 가 아닌) 재료는 없어지고, 그 가격(prices, 할인율 priceRate 로 나눈 값)만큼
-		/// 리듬 포인트가 줄며, 카드는 서버가 돌려준 레벨과 점수가 된다.
+		/// 리듬 포인트가 줄며, 카드는 서버가 돌려준 레벨과 점수가 된다. 최고 레벨 카드는 같은 카드 하나로 업그레이드하고, 오른 등급은
+		/// 카드북에 등록한다.
 		/// </summary>
 		public static void Intensify(CardItem cardItem, List<CardItem> materials, List<int> prices, short priceRate, Action<API_RESULT, CardIntensifyResult[]> callback)
 		{
-			CardInventory.intensify((handle, intensify) => {
+			Action<Client.NetworkHandler, CardIntensify> done = (handle, intensify) => {
 				if (handle.isSucceed)
 				{
 					for (int i = 0; i < intensify.result.Length; ++i)
@@ -531,11 +532,16 @@ namespace com.quaretra.project.app.control.contents
 					}
 					Storage<long, Card>.Add(intensify.card.objectID, intensify.card);
 					cardItem.Refresh(intensify.card);
+					CardBookControl.RegistWithCardItemMap(new Dictionary<long, CardItem> { { cardItem.ObjectID, cardItem } }, null, true);
 					BroadcastTunnel<string, object[]>.Notify("com.quaretra.inventory.card.count", (object[])null);
 				}
 				if (null != callback)
 					callback(ToResult(handle), handle.isSucceed ? intensify.result : null);
-			}, cardItem.ObjectID, priceRate, materials.ConvertAll(material => material.ObjectID).ToArray());
+			};
+			if (cardItem.IsMaxLevel)
+				CardInventory.upgrade(done, cardItem.ObjectID, priceRate, materials[0].ObjectID);
+			else
+				CardInventory.intensify(done, cardItem.ObjectID, priceRate, materials.ConvertAll(material => material.ObjectID).ToArray());
 		}
 
 		/// <summary>
