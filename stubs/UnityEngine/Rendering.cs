@@ -75,7 +75,7 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 size { get; set; }
+		public Vector2 size { get; set; } = new Vector2(1f, 1f);
 
 		public Vector2 offset { get; set; }
 	}
