@@ -45,7 +45,7 @@ namespace Game.Tests
 				var music = GameControl.SelectedMusic;
 				Assert.Equal(0, music.Code);
 				int preview = BgmPlayer.FindIndex(WWWFile.DownloadPath.GetFileInstalledUri(music.SoundPreviewDownloadPath));
-				Assert.True(preview >= 0 && MiniAudioCS.GetState(BgmPlayer.GetAt(preview).Handle) == 101, "no preview playing");
+				Assert.True(preview >= 0 && MiniAudioCS.GetState(BgmPlayer.GetAt(preview).Handle) == 101 /* playing */, "no preview playing");
 
 				host.Tap("recordBase");
 				Assert.True(host.RunUntil(() => host.Shows("World ranking")), host.Screen());
