@@ -5,7 +5,8 @@ using UnityEngine;
 namespace Webview
 {
     /// <summary>
-    /// Opens pages in the web view of the scene's WebviewRoot, which registers itself on Awake, and holds the
+    /// Opens pages in the web view of the first scene's WebviewRoot, which registers itself on Awake and is kept
+    /// across scenes (a restart's new one replaces it), and holds the
     /// protocol in which the game and its pages pass string arrays.
     /// </summary>
     public static class WebviewManager
@@ -42,7 +43,10 @@ namespace Webview
 
         public static void SetRoot(WebviewRoot root)
         {
+            if (WebviewManager.root && WebviewManager.root != root)
+                UnityEngine.Object.Destroy(WebviewManager.root.gameObject);
             WebviewManager.root = root;
+            UnityEngine.Object.DontDestroyOnLoad(root.gameObject);
         }
 
         public static Protocol GetProtocol()

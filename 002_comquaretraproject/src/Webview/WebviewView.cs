@@ -24,6 +24,12 @@ namespace Webview
 
         public bool CanGoBack { get; private set; }
 
+        void Awake()
+        {
+            // The frame shows only with a page.
+            SetActiveRoot(false);
+        }
+
         public void SetBtnBackAction(Action action)
         {
             btnBack.onClick.AddListener(() => action());

@@ -78,7 +78,7 @@ namespace com.quaretra.project.app.scene
 				item.IsWait = true;
 				helpItemList.Add (i, item);
 
-				List<WWWFile.DownloadPath> paths = HelpControl.FindImages (i, LocaleControl.LanguageBuiltInType);
+				List<WWWFile.DownloadPath> paths = HelpControl.FindImages (i, LocaleControl.LanguageBuiltInType) ?? new List<WWWFile.DownloadPath> ();
 				// The callback clears IsWait only after every path of that tab has been handled,
 				// whether it succeeded or failed.
 				CoroutineTaskManager.AddTask (PreloadTexture (item, paths, (h) => {
