@@ -4,7 +4,8 @@
 // The week ends on Monday 00:00 UTC: the league calls that touch it close it then, through World.EndWeek, which
 // tests may also call to end the week at once. Closing ranks each group, moves its top (promote) players up a class
 // and its bottom (degrade) places of the full group down one, and keeps the results until the next close, so that
-// each player may take the week's reward (LeagueWeeklyRewardData by class and rank) once.
+// each player may take the week's reward (LeagueWeeklyRewardData by class and rank) once; until then the ranking
+// tells that player the closed week's end, which the client takes for the reward's time.
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -67,6 +68,8 @@ namespace GameServer
 
 		Dictionary<long, LeagueEntry> week = new Dictionary<long, LeagueEntry>();
 		public Dictionary<long, LeagueResult> ClosedWeek;
+		/// <summary>When the closed week ended: the end that a player with its reward still to take is told.</summary>
+		public long ClosedAt;
 		public long WeekEnd = NextWeekEnd(Now());
 
 		/// <summary>The next Monday 00:00 UTC after the given time, in ms (day 0 of the epoch was a Thursday).</summary>
@@ -87,6 +90,7 @@ namespace GameServer
 		{
 			int members = (int)Config(LeagueWeeklyMaxMemberCount);
 			ClosedWeek = new Dictionary<long, LeagueResult>();
+			ClosedAt = System.Math.Min(WeekEnd, Now());
 			foreach (var group in week.Values.Where(e => e.Best.Count > 0).GroupBy(e => new { e.LeagueClass, e.Group }))
 			{
 				var info = Row("LeagueWeeklyInfoData", group.Key.LeagueClass);
@@ -173,7 +177,9 @@ namespace GameServer
 					while (i < 5) row["music" + ++i + "ID"] = -1;
 					ranking.Add(row);
 				}
-				return new { leagueClass = entry.LeagueClass, endAt = world.WeekEnd, ranking };
+				LeagueResult result = null;
+				world.ClosedWeek?.TryGetValue(call.Player.objectID, out result);
+				return new { leagueClass = entry.LeagueClass, endAt = result != null && !result.Taken ? world.ClosedAt : world.WeekEnd, ranking };
 			});
 
 			server.Add("LeagueWeeklyGetReward", call => {

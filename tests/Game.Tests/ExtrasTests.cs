@@ -62,6 +62,65 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// A week's play and its end: the music's clear reward shows without the video ad's bonus (no ad is ready), and
+		/// after the server ends the week the lobby shows the league's ranking, the class change and its reward, once.
+		/// </summary>
+		[Fact]
+		public void WeekPlayedEndsInTheLeaguesReward()
+		{
+			Harness.WaitOutDayEnd();
+			var world = Harness.Server.World;
+			world.EndWeek();
+			var host = NewPlayer.ToLobby(out var player);
+			try
+			{
+				host.Back();
+				host.Back();
+				host.Tap("btnOk#2");
+				Assert.False(host.Shows("btnPresent"), host.Screen());
+				host.Tap("btnReady");
+				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.SelectMusic, 30), host.Screen());
+				host.Settle();
+				host.Tap("button#4");
+				host.Tap("btnStart");
+				Assert.True(host.RunUntil(() => host.Find<IngameView>() != null, 30), host.Screen());
+				host.Find<IngameView>().IsAutoPlay = true;
+				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Result, 300), host.Screen());
+				host.Settle();
+				host.Tap("btnOk");
+
+				// the music's unlock, then its clear reward in rhythm points, with no ad bonus to offer
+				Assert.NotNull(host.Find<RewardPopup>());
+				host.Tap("btnOk");
+				Assert.True(host.RunUntil(() => host.Find<RewardPopup>() != null && host.Shows("+")), host.Screen());
+				host.Settle();
+				Assert.False(host.Shows("btnBonus"), host.Screen());
+				int rhythmPoints = player.freeRhythmPoint;
+				host.Tap("btnOk");
+				Assert.True(host.RunUntil(() => host.Find<RewardPopup>() == null), host.Screen());
+				Assert.Equal(rhythmPoints, player.freeRhythmPoint);
+
+				world.EndWeek();
+				int diamonds = player.diamond;
+				host.Tap("btnMenu");
+				Assert.True(host.RunUntil(() => host.Find<LeagueRankingPopup>() != null, 30), host.Screen());
+				host.Settle();
+				host.Tap("btnOk");
+				Assert.True(host.Find<LeagueResultPopup>() != null && host.Shows("Class B"), host.Screen());
+				host.Tap("btnOk");
+				Assert.True(host.Shows("You received the league's reward") && host.Shows("+100"), host.Screen());
+				Assert.Equal(diamonds + 100, player.diamond);
+				Assert.Equal(1, player.LeagueClass);
+				host.Tap("btnOk");
+				Assert.True(host.RunUntil(() => host.Find<SpecialStorePopup>() != null), host.Screen());
+			}
+			finally
+			{
+				host.Quit();
+			}
+		}
+
 		/// <summary>The help's pages on screen that show a picture.</summary>
 		static int Pages()
 		{
