@@ -121,6 +121,40 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// A player overtaken in the week's league, back through the title, takes the headphone that the overtaker gave.
+		/// </summary>
+		[Fact]
+		public void OvertakenPlayerBackThroughTheTitleTakesTheHeadphone()
+		{
+			Harness.WaitOutDayEnd();
+			var world = Harness.Server.World;
+			world.EndWeek();
+			NewPlayer.ToLobby(out var overtaker).Quit();
+			var host = NewPlayer.ToLobby(out var player);
+			host.Quit();
+			world.AddLeagueScore(overtaker, 1, 100000, GameServer.World.Now());
+			int headphones = player.freeHeadphone;
+
+			host = new UnityPlayer.Host();
+			try
+			{
+				// the game logs in by itself and goes to the lobby
+				host.Start();
+				Assert.True(host.RunUntil(() => host.Find<TakeHeadphonePopup>() != null, 60), host.Screen());
+				host.Settle();
+				Assert.True(host.Shows(overtaker.nickname) && host.Shows("+1"), host.Screen());
+				Assert.Equal(headphones + 1, player.freeHeadphone);
+				host.Tap("btnOk");
+				Assert.True(host.RunUntil(() => host.Find<SpecialStorePopup>() != null), host.Screen());
+				Assert.Equal(headphones + 1, player.freeHeadphone);
+			}
+			finally
+			{
+				host.Quit();
+			}
+		}
+
 		/// <summary>The help's pages on screen that show a picture.</summary>
 		static int Pages()
 		{
