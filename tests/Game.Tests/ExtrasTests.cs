@@ -155,6 +155,67 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// The tutorial from its first step to its last: the profile picture, the starter card pack, and the account
+		/// question; "later" resets the device's account, which starts again at the title with a new nickname and
+		/// comes to the lobby with its tutorial done.
+		/// </summary>
+		[Fact]
+		public void TutorialRunsToItsLastStepAndLaterStartsOverWithANewNickname()
+		{
+			UnityEngine.PlayerPrefs.DeleteAll();
+			var world = Harness.Server.World;
+			var host = new UnityPlayer.Host();
+			try
+			{
+				host.Start();
+				Assert.True(host.RunUntil(() => host.Shows("languageButtons"), 30), host.Screen());
+				host.Settle();
+				host.Tap("languageButtons#2");
+				host.Tap("btnOk");
+				for (int page = 0; page < 2; page++)
+				{
+					host.Tap("btnTerms");
+					host.Tap("btnAgree");
+				}
+				Assert.True(host.RunUntil(() => host.Shows("mainBase"), 30), host.Screen());
+				host.Tap("mainBase");
+				host.Tap("btnOk");
+				var nickname = Harness.NewNickname();
+				host.Type(nickname);
+				host.Tap("btnOk");
+				host.Tap("btnOk#2");
+				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Profile picture"), 30), host.Screen());
+				var player = world.FindPlayer(nickname);
+				Assert.InRange(player.tutorialStep, 0, GameServer.World.StarterPackStep - 1);
+				int cards = player.Cards.Count;
+				var picture = player.profileImage;
+				host.Tap("0");
+				host.Tap("btnOk");
+				Assert.NotEqual(picture, player.profileImage);
+				Assert.Equal(GameServer.World.StarterPackStep, player.tutorialStep);
+				Assert.Equal(cards + GameServer.World.StarterPackCards, player.Cards.Count);
+
+				// the account question: later
+				Assert.True(host.Shows("Register an account"), host.Screen());
+				host.Tap("btnCancel");
+				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Title && host.Shows("Choose a nickname to start the game"), 30), host.Screen());
+				host.Tap("btnOk");
+				var renamed = Harness.NewNickname();
+				host.Type(renamed);
+				host.Tap("btnOk");
+				host.Tap("btnOk#2");
+				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Daily attendance"), 30), host.Screen());
+				Assert.Same(player, world.FindPlayer(renamed));
+				Assert.Equal(GameServer.World.StarterPackStep, player.tutorialStep);
+				Assert.False(host.Shows("Profile picture"), host.Screen());
+			}
+			finally
+			{
+				host.Quit();
+			}
+		}
+
 		/// <summary>The help's pages on screen that show a picture.</summary>
 		static int Pages()
 		{
