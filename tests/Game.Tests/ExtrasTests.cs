@@ -64,7 +64,7 @@ namespace Game.Tests
 
 		/// <summary>
 		/// A week's play and its end: the music's clear reward shows without the video ad's bonus (no ad is ready), and
-		/// after the server ends the week the lobby shows the league's ranking, the class change and its reward, once.
+		/// after the server ends the week the lobby shows the league's ranking, the class change and its reward.
 		/// </summary>
 		[Fact]
 		public void WeekPlayedEndsInTheLeaguesReward()
