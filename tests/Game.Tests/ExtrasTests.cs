@@ -195,6 +195,14 @@ namespace Game.Tests
 				Assert.NotEqual(picture, player.profileImage);
 				Assert.Equal(GameServer.World.StarterPackStep, player.tutorialStep);
 				Assert.Equal(cards + GameServer.World.StarterPackCards, player.Cards.Count);
+				host.Wait(1);
+				host.Tap("button");
+				for (int i = 0; i < 3; i++)
+				{
+					host.Tap("btnOpen");
+					Assert.True(host.RunUntil(() => host.Shows("btnOk")), host.Screen());
+					host.Tap("btnOk");
+				}
 
 				// the account question: later
 				Assert.True(host.Shows("Register an account"), host.Screen());
