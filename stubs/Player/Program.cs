@@ -32,7 +32,11 @@ The game's log goes to standard error (lines starting '| '), the screen to stand
   wait N          let N seconds pass (wait Nf: N frames)
   until TEXT      run until a button or field of that name, or a text holding TEXT, is on screen (at most 60 s)
   screen          print the screen again (an empty line does too)
-  maintenance on  the in-process stand-in server refuses the game's calls as in maintenance (off: serves again)
+  autoplay        the play on screen plays itself (IngameView.IsAutoPlay, the box a developer ticks in the editor)
+  The in-process stand-in server, as its operator:
+  maintenance on  it refuses the game's calls as in maintenance (maintenance off: it serves them again)
+  endweek         the week's league ends now (World.EndWeek)
+  away N          its players' last logins move N days back, as if they had been away
   quit            quit the game (also at the end of the input, or Ctrl+C)
   help            this text
 ";
@@ -129,9 +133,21 @@ The game's log goes to standard error (lines starting '| '), the screen to stand
 					case "pause": host.Pause(); break;
 					case "resume": host.Resume(); break;
 					case "tap": host.Tap(rest); break;
+					case "autoplay":
+						var play = host.Find<com.quaretra.project.app.view.scene.IngameView>();
+						if (play == null) throw new InvalidOperationException("No play on screen");
+						play.IsAutoPlay = true;
+						break;
 					case "maintenance":
+					case "endweek":
+					case "away":
 						if (server == null) throw new InvalidOperationException("The server is not the in-process stand-in");
-						server.World.Maintenance = rest == "on";
+						lock (server.World)
+						{
+							if (word == "maintenance") server.World.Maintenance = rest == "on";
+							else if (word == "endweek") server.World.EndWeek();
+							else foreach (var player in server.World.Players.Values) player.lastLogin -= int.Parse(rest) * 86400000L;
+						}
 						break;
 					case "type": host.Type(rest); break;
 					case "wait":
@@ -149,7 +165,7 @@ The game's log goes to standard error (lines starting '| '), the screen to stand
 				}
 			}
 			catch (InvalidOperationException e) { Console.WriteLine(e.Message + " (help: the commands)"); }
-			catch (FormatException) { Console.WriteLine("wait takes a number: seconds, or frames with f (wait 2, wait 30f)"); }
+			catch (FormatException) { Console.WriteLine("a number is needed: wait 2, wait 30f (frames), away 31"); }
 			Console.Write(host.HasQuit ? "The game has quit.\n" : host.Screen());
 		}
 
