@@ -8,9 +8,7 @@ namespace Game.Tests
 		/// <summary>From the Lobby's popups on entering (the attendance, the special offer and its warning) to the info screen.</summary>
 		static void OpenInfo(UnityPlayer.Host host)
 		{
-			host.Back();
-			host.Back();
-			host.Tap("btnOk#2");
+			NewPlayer.PassLobbyPopups(host);
 			host.Tap("btnInfo");
 		}
 

@@ -55,16 +55,7 @@ namespace Game.Tests
 			try
 			{
 				host.Start();
-				Assert.True(host.RunUntil(() => host.Shows("languageButtons"), 30), host.Screen());
-				host.Settle();
-				host.Tap("languageButtons#2");
-				host.Tap("btnOk");
-				for (int page = 0; page < 2; page++)
-				{
-					host.Tap("btnTerms");
-					host.Tap("btnAgree");
-				}
-				Assert.True(host.RunUntil(() => host.Shows("mainBase"), 30), host.Screen());
+				NewPlayer.ToTitle(host);
 				host.Tap("btnLogin");
 				host.Type(email, "input");
 				host.Type(password, "input#2");
@@ -72,12 +63,7 @@ namespace Game.Tests
 				Assert.True(host.Shows("Welcome back"), host.Screen());
 				host.Tap("btnOk");
 
-				Assert.True(host.RunUntil(() => host.Shows("Daily attendance"), 30), host.Screen());
-				host.Back();
-				Assert.True(host.RunUntil(() => host.Shows("Buy")), host.Screen());
-				host.Settle();
-				host.Back();
-				host.Tap("btnOk#2");
+				NewPlayer.PassLobbyPopups(host);
 				Assert.True(host.RunUntil(() => host.Shows("Comeback attendance")), host.Screen());
 				Assert.True(player.ComebackTaken[0]);
 				host.Tap("button");

@@ -18,9 +18,7 @@ namespace Game.Tests
 			var host = NewPlayer.ToLobby(out var player);
 			try
 			{
-				host.Back();
-				host.Back();
-				host.Tap("btnOk#2");
+				NewPlayer.PassLobbyPopups(host);
 				host.Tap("btnInfo");
 				host.Tap("btnLanguage");
 				host.Tap("languageButtons#3");
@@ -75,9 +73,7 @@ namespace Game.Tests
 			var host = NewPlayer.ToLobby(out var player);
 			try
 			{
-				host.Back();
-				host.Back();
-				host.Tap("btnOk#2");
+				NewPlayer.PassLobbyPopups(host);
 				Assert.False(host.Shows("btnPresent"), host.Screen());
 				host.Tap("btnReady");
 				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.SelectMusic, 30), host.Screen());
@@ -169,16 +165,7 @@ namespace Game.Tests
 			try
 			{
 				host.Start();
-				Assert.True(host.RunUntil(() => host.Shows("languageButtons"), 30), host.Screen());
-				host.Settle();
-				host.Tap("languageButtons#2");
-				host.Tap("btnOk");
-				for (int page = 0; page < 2; page++)
-				{
-					host.Tap("btnTerms");
-					host.Tap("btnAgree");
-				}
-				Assert.True(host.RunUntil(() => host.Shows("mainBase"), 30), host.Screen());
+				NewPlayer.ToTitle(host);
 				host.Tap("mainBase");
 				host.Tap("btnOk");
 				var nickname = Harness.NewNickname();
@@ -195,14 +182,7 @@ namespace Game.Tests
 				Assert.NotEqual(picture, player.profileImage);
 				Assert.Equal(GameServer.World.StarterPackStep, player.tutorialStep);
 				Assert.Equal(cards + GameServer.World.StarterPackCards, player.Cards.Count);
-				host.Wait(1);
-				host.Tap("button");
-				for (int i = 0; i < 3; i++)
-				{
-					host.Tap("btnOpen");
-					Assert.True(host.RunUntil(() => host.Shows("btnOk")), host.Screen());
-					host.Tap("btnOk");
-				}
+				NewPlayer.OpenStarterPack(host);
 
 				// the account question: later
 				Assert.True(host.Shows("Register an account"), host.Screen());

@@ -14,12 +14,7 @@ namespace Game.Tests
 			var host = NewPlayer.ToLobby(out var player);
 			try
 			{
-				Assert.True(host.RunUntil(() => host.Shows("Daily attendance")), host.Screen());
-				host.Back();
-				Assert.True(host.RunUntil(() => host.Shows("Buy")), host.Screen());
-				host.Settle();
-				host.Back();
-				host.Tap("btnOk#2");
+				NewPlayer.PassLobbyPopups(host);
 
 				host.Tap("btnInfo");
 				host.Tap("btnEdit");

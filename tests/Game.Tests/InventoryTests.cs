@@ -11,9 +11,7 @@ namespace Game.Tests
 		static UnityPlayer.Host Open(string button, SceneControl.SCENE_TYPE scene, string shows, out GameServer.Player player)
 		{
 			var host = NewPlayer.ToLobby(out player);
-			host.Back();
-			host.Back();
-			host.Tap("btnOk#2");
+			NewPlayer.PassLobbyPopups(host);
 			host.Tap(button);
 			Assert.True(host.RunUntil(() => SceneControl.SceneId == scene && host.Shows(shows), 30), host.Screen());
 			host.Settle();

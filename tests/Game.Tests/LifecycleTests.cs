@@ -81,9 +81,7 @@ namespace Game.Tests
 			var host = NewPlayer.ToLobby(out _);
 			try
 			{
-				host.Back();
-				host.Back();
-				host.Tap("btnOk#2");
+				NewPlayer.PassLobbyPopups(host);
 				host.Tap("btnInfo");
 				host.Tap("btnEdit");
 				host.Tap("btnNickname");

@@ -17,12 +17,7 @@ namespace Game.Tests
 			var host = NewPlayer.ToLobby(out var player);
 			try
 			{
-				Assert.True(host.RunUntil(() => host.Shows("Daily attendance")), host.Screen());
-				host.Back();
-				Assert.True(host.RunUntil(() => host.Shows("Buy")), host.Screen());
-				host.Settle();
-				host.Back();
-				host.Tap("btnOk#2");
+				NewPlayer.PassLobbyPopups(host);
 
 				host.Tap("btnMessage");
 				Assert.True(host.Shows("Opening event") && host.Shows("Welcome!"), host.Screen());

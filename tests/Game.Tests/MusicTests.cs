@@ -19,14 +19,7 @@ namespace Game.Tests
 			try
 			{
 				// the day's attendance and the special offer, then Play
-				Assert.True(host.RunUntil(() => host.Shows("Daily attendance")), host.Screen());
-				host.Tap("button#" + GameServer.World.Today().Day);
-				host.Tap("btnOk#2");
-				host.Tap("btnOk#2");
-				host.Tap("btnOk");
-				Assert.True(host.RunUntil(() => host.Shows("Recommended pack")), host.Screen());
-				host.Back();
-				host.Tap("btnOk#2");
+				NewPlayer.PassLobbyPopups(host, true);
 				host.Tap("btnReady");
 				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.SelectMusic, 30), host.Screen());
 				host.Settle();

@@ -17,6 +17,27 @@ namespace Game.Tests
 			var server = Harness.Server;
 			var host = new UnityPlayer.Host();
 			host.Start();
+			ToTitle(host);
+			host.Tap("mainBase");
+			host.Tap("btnOk");
+			var nickname = Harness.NewNickname();
+			host.Type(nickname);
+			host.Tap("btnOk");
+			host.Tap("btnOk#2");
+			Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Profile picture"), 30), host.Screen());
+			host.Tap("0");
+			host.Tap("btnOk");
+			OpenStarterPack(host);
+			Assert.True(host.Shows("Register an account"), host.Screen());
+			host.Tap("btnOk");
+			player = server.World.FindPlayer(nickname);
+			Assert.NotNull(player);
+			return host;
+		}
+
+		/// <summary>From the first scene to the title's start: the language (English), the terms of use and the privacy policy, the download.</summary>
+		public static void ToTitle(UnityPlayer.Host host)
+		{
 			Assert.True(host.RunUntil(() => host.Shows("languageButtons"), 30), host.Screen());
 			host.Settle();
 			host.Tap("languageButtons#2");
@@ -27,16 +48,11 @@ namespace Game.Tests
 				host.Tap("btnAgree");
 			}
 			Assert.True(host.RunUntil(() => host.Shows("mainBase"), 30), host.Screen());
-			host.Tap("mainBase");
-			host.Tap("btnOk");
-			var nickname = Harness.NewNickname();
-			host.Type(nickname);
-			host.Tap("btnOk");
-			host.Tap("btnOk#2");
-			Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Profile picture"), 30), host.Screen());
-			host.Tap("0");
-			host.Tap("btnOk");
-			// the starter pack's 30 cards: a tap opens the pack, then each ten are opened and passed
+		}
+
+		/// <summary>The tutorial's starter pack of 30 cards in the card get popup: a tap opens the pack, then each ten are opened and passed.</summary>
+		public static void OpenStarterPack(UnityPlayer.Host host)
+		{
 			host.Wait(1);
 			host.Tap("button");
 			for (int i = 0; i < 3; i++)
@@ -45,11 +61,24 @@ namespace Game.Tests
 				Assert.True(host.RunUntil(() => host.Shows("btnOk")), host.Screen());
 				host.Tap("btnOk");
 			}
-			Assert.True(host.Shows("Register an account"), host.Screen());
-			host.Tap("btnOk");
-			player = server.World.FindPlayer(nickname);
-			Assert.NotNull(player);
-			return host;
+		}
+
+		/// <summary>The Lobby's popups on entering: the attendance calendar (today's reward taken, if attend), then the special offer, closed after its warning.</summary>
+		public static void PassLobbyPopups(UnityPlayer.Host host, bool attend = false)
+		{
+			Assert.True(host.RunUntil(() => host.Shows("Daily attendance"), 30), host.Screen());
+			if (attend)
+			{
+				host.Tap("button#" + GameServer.World.Today().Day);
+				host.Tap("btnOk#2");
+				host.Tap("btnOk#2");
+				host.Tap("btnOk");
+			}
+			else host.Back();
+			Assert.True(host.RunUntil(() => host.Shows("Recommended pack")), host.Screen());
+			host.Settle();
+			host.Back();
+			host.Tap("btnOk#2");
 		}
 	}
 }

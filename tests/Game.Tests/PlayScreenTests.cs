@@ -16,14 +16,7 @@ namespace Game.Tests
 		{
 			Harness.WaitOutDayEnd();
 			var host = NewPlayer.ToLobby(out player);
-			Assert.True(host.RunUntil(() => host.Shows("Daily attendance")), host.Screen());
-			host.Tap("button#" + GameServer.World.Today().Day);
-			host.Tap("btnOk#2");
-			host.Tap("btnOk#2");
-			host.Tap("btnOk");
-			Assert.True(host.RunUntil(() => host.Shows("Recommended pack")), host.Screen());
-			host.Back();
-			host.Tap("btnOk#2");
+			NewPlayer.PassLobbyPopups(host, true);
 			host.Tap("btnReady");
 			Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.SelectMusic, 30), host.Screen());
 			host.Settle();

@@ -22,16 +22,7 @@ namespace Game.Tests
 			try
 			{
 				host.Start();
-				Assert.True(host.RunUntil(() => host.Shows("languageButtons"), 30), host.Screen());
-				host.Settle();
-				host.Tap("languageButtons#2");
-				host.Tap("btnOk");
-				for (int page = 0; page < 2; page++)
-				{
-					host.Tap("btnTerms");
-					host.Tap("btnAgree");
-				}
-				Assert.True(host.RunUntil(() => host.Shows("mainBase"), 30), host.Screen());
+				NewPlayer.ToTitle(host);
 
 				// tap to start: the welcome notice, the nickname and its confirmation
 				host.Tap("mainBase");

@@ -10,12 +10,7 @@ namespace Game.Tests
 		static UnityPlayer.Host ToStore(out GameServer.Player player)
 		{
 			var host = NewPlayer.ToLobby(out player);
-			Assert.True(host.RunUntil(() => host.Shows("Daily attendance")), host.Screen());
-			host.Back();
-			Assert.True(host.RunUntil(() => host.Shows("Recommended pack")), host.Screen());
-			host.Settle();
-			host.Back();
-			host.Tap("btnOk#2");
+			NewPlayer.PassLobbyPopups(host);
 			return host;
 		}
 
