@@ -34,8 +34,8 @@ namespace GameServer
 	public sealed partial class World
 	{
 		public const int MessageNotFound = -9001, NoAttachment = -9002;
-		/// <summary>The sender of the game's own messages.</summary>
-		public const string Operator = "Stella";
+		/// <summary>The sender of the game's own messages: none, as the client takes a message with no sender for the operator's.</summary>
+		public const string Operator = null;
 		static readonly TimeSpan MessageLife = TimeSpan.FromDays(30);
 
 		/// <summary>Puts a message, with an item attached unless item is null, into a player's box for 30 days.</summary>

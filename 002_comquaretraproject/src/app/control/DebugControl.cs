@@ -7,12 +7,8 @@ namespace com.quaretra.project.app.control
 	/// </summary>
 	public static class DebugControl
 	{
-		public static bool IsOpened { get; private set; }
-
 		public static void Open()
 		{
-			Close();
-			IsOpened = true;
 			if (!VersionControl.IsDeployAccess)
 			{
 				Debug.Log(string.Format("{0} {1}", VersionControl.VersionStringDevelopment, VersionControl.ServerCode));
@@ -21,7 +17,6 @@ namespace com.quaretra.project.app.control
 
 		public static void Close()
 		{
-			IsOpened = false;
 		}
 	}
 }

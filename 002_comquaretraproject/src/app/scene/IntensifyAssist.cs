@@ -244,7 +244,7 @@ namespace com.quaretra.project.app.scene {
 
 				// 게임레벨 설정
 				int gameLevelMax = 0;
-				// Counts the grades from C to UR inclusive; this count is the number of level rows
+				// Counts the grades from C to R inclusive; this count is the number of level rows
 				// each grade takes in the balance table.
 				for( var cardGrade = CardGrade.C; cardGrade <= CardGrade.R; ++cardGrade ) { 
 					gameLevelMax ++;

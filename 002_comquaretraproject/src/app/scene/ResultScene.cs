@@ -828,7 +828,7 @@ namespace com.quaretra.project.app.scene {
       // 최신 랭킹
       LeagueControl.GetRank(
         (API_RESULT result) => {
-          // Only SUCCESS continues. On any other result the flow stops here, and the loading
+          // Only Ok continues. On any other result the flow stops here, and the loading
           // indicator from SetStateLeave is still active.
           switch(result) {
             case API_RESULT.Ok:

@@ -195,7 +195,7 @@ public class TitleScene : Scene
 		if( !LoginControl.IsAccountExists || !LoginControl.IsLoginAvailable ){
 			region = "none";
 		}
-		else if( LocaleControl.LanguageBuiltInType == client.model.type.Language.jaJP ){
+		else if( LocaleControl.LanguageBuiltInType == LocaleControl.LANGUAGE_BUILT_IN_TYPE.JA ){
 			region = "jp";
 		}
 		else{

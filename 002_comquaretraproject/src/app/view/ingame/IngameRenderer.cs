@@ -62,11 +62,6 @@ namespace com.quaretra.project.app.view.ingame
 		private Texture[] CardTextures = new Texture[0];
 		private Texture[] TierTextures = new Texture[0];
 
-		private const int SPECIAL_SLOT_MAX = 4;
-		private const int SPECIAL_ANIMATION_MAX = 12;
-		private string[,] SpecialNoteAnimationsSetup = new string[SPECIAL_SLOT_MAX, SPECIAL_ANIMATION_MAX];
-		private string[,] SpecialNoteAnimations = new string[SPECIAL_SLOT_MAX, SPECIAL_ANIMATION_MAX];
-
 		#region [Cards]
 
 		public void LoadCardSprites_FromLoadedData(Texture[] sprites)
@@ -140,22 +135,15 @@ namespace com.quaretra.project.app.view.ingame
 		#region [Special notes]
 
 		/// <summary>
-		/// Sets the twelve note animations of a gem slot; they are used from
-		/// ApplySpecialNoteAnimations on.
+		/// The twelve note animations of a gem slot; no note is drawn, so none is kept.
 		/// </summary>
 		public void SetupSpecialNoteAnimations(int slot, string anim0, string anim1, string anim2, string anim3, string anim4, string anim5,
 			string anim6, string anim7, string anim8, string anim9, string anim10, string anim11)
 		{
-			string[] anims = { anim0, anim1, anim2, anim3, anim4, anim5, anim6, anim7, anim8, anim9, anim10, anim11 };
-			for (int i = 0; i < SPECIAL_ANIMATION_MAX; i++)
-			{
-				SpecialNoteAnimationsSetup[slot, i] = anims[i];
-			}
 		}
 
 		public void ApplySpecialNoteAnimations()
 		{
-			System.Array.Copy(SpecialNoteAnimationsSetup, SpecialNoteAnimations, SpecialNoteAnimations.Length);
 		}
 
 		/// <summary>
@@ -192,7 +180,7 @@ namespace com.quaretra.project.app.view.ingame
 		}
 
 		/// <summary>
-		/// Ends the frame. The lanes light by their tracks' touch states; nothing is drawn here.
+		/// Ends the frame; nothing is drawn here.
 		/// </summary>
 		public void EndRender(IngameView.TrackInfo[] tracks)
 		{
