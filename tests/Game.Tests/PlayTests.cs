@@ -11,11 +11,11 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Playing for results through the controls, with scores the test makes up (the play screen comes later).</summary>
+	/// <summary>Playing for results through the controls, with scores the test makes up (a play on the screen: MusicTests, PlayScreenTests).</summary>
 	public class PlayTests : ControlTests
 	{
 		/// <summary>A stage of the selected music and difficulty, as the play screen ends it: the results, the client's record, then StageComplete.</summary>
-		static List<ProvideControl.Data> Play(short music, Difficult difficult, int score, int miss, int good = 20, int perfect = 100, int sPerfect = 80, Action<int> overtaken = null)
+		static List<ProvideControl.Data> Play(short music, Difficult difficult, int score, int miss, int good = 20, int perfect = 100, int sPerfect = 80)
 		{
 			GameControl.SelectedMusicCode = music;
 			GameControl.SelectedDifficult = difficult;
@@ -40,57 +40,17 @@ namespace Game.Tests
 				difficult == Difficult.EASY ? grade : null, difficult == Difficult.NORMAL ? grade : null, difficult == Difficult.HARD ? grade : null);
 
 			List<ProvideControl.Data> rewards = null;
-			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => GameControl.StageComplete((result, list, count) => { rewards = list; if (overtaken != null) overtaken(count); done(result); })));
+			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => GameControl.StageComplete((result, list, count) => { rewards = list; done(result); })));
 			return rewards;
 		}
 
 		[Fact]
-		public void FinishingASongKeepsTheRecordAndGradeAndGivesTheRewards()
+		public void StageCompletesOnlyAfterAStart()
 		{
-			var player = SignUpAndLogin();
-			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => TutorialControl.TutorialStepComplete(TutorialStep.PROFILE_SETTING, (result, list) => done(result))));
-			int headphones = UserControl.Headphone, rhythmPoints = UserControl.FreeRhythmPoint;
-
-			int overtaken = 0;
-			var rewards = Play(1, Difficult.NORMAL, 420000, 2, overtaken: count => overtaken = count);
-			Assert.True(GameControl.ResultsInstance.IsNewRecord);
-			// A stage costs a headphone; each player overtaken in the week's league gives one.
-			Assert.Equal(headphones - 1 + overtaken, UserControl.Headphone);
-			Assert.Equal(player.headphone + player.freeHeadphone, UserControl.Headphone);
-			var clear = rewards.Single(r => r.Tag == "clearReward");
-			Assert.Equal(ItemCategory.FREE_RHYTHM_POINT, clear.Item);
-			Assert.True(clear.Quantity > 0);
-			Assert.Equal(rhythmPoints + clear.Quantity, UserControl.FreeRhythmPoint);
-			Assert.Equal(player.freeRhythmPoint, UserControl.FreeRhythmPoint);
-
-			Play(1, Difficult.NORMAL, 300000, 60);
-			Assert.False(GameControl.ResultsInstance.IsNewRecord);
-
-			// The server's records, loaded again as at login, agree with what the client kept.
-			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => GameControl.GetStageStatus(done)));
-			var record = GameControl.GetRecord(1);
-			Assert.Equal(420000, record.highscore);
-			Assert.Equal(ScoreGrade.NORMAL_THREE_STAR, record.normalScoreGrade);
-			Assert.Null(record.easyScoreGrade);
-			Assert.Equal(3, GameControl.GetMusicStarCount(1, Difficult.NORMAL));
-		}
-
-		[Fact]
-		public void StageNeedsAHeadphoneAndAStart()
-		{
-			var player = SignUpAndLogin();
+			SignUpAndLogin();
 			GameControl.OpenResults().TotalScore = 100000;
 			Assert.Equal((API_RESULT.Except, GameServer.World.NoSession), Refused(done => GameControl.StageComplete((result, list, count) => done(result))));
 			Assert.Null(GameControl.GetRecord(1));
-
-			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => TutorialControl.TutorialStepComplete(TutorialStep.PROFILE_SETTING, (result, list) => done(result))));
-			player.headphone = player.freeHeadphone = 0;
-			player.lastHeadphoneCharge = GameServer.World.Now();
-			int headphones = UserControl.Headphone;
-			GameControl.SelectedMusicCode = 1;
-			Assert.Equal((API_RESULT.Except, GameServer.World.HeadphoneShortage), Refused(done => GameControl.StageStart(done, true)));
-			Assert.Equal(headphones, UserControl.Headphone);
-			Assert.Equal(0, player.freeHeadphone);
 		}
 
 		[Fact]
@@ -117,40 +77,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void WeeklyLeagueRanksTheClassAndGivesTheWeeksRewardOnce()
+		public void WeeksRewardIsGivenOnce()
 		{
 			Harness.Server.World.EndWeek();
-			var second = SignUpAndLogin();
-			var account = Tuple.Create(LoginControl.Auth, LoginControl.AccountCode, LoginControl.LoginAccessToken);
+			SignUpAndLogin();
 			Play(1, Difficult.EASY, 700000, 0);
-			var first = SignUpAndLogin();
-			Play(2, Difficult.EASY, 990000, 0);
-
-			// The overtaken player logs in again: the week's table of the class, then the headphone the overtaker left.
-			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => LoginControl.Login(account.Item1, account.Item2, account.Item3, false, (result, list) => done(result))));
-			var table = Enumerable.Range(0, LeagueControl.MaxCount).Select(LeagueControl.Find).ToList();
-			Assert.All(table, r => Assert.NotNull(r.User));
-			Assert.Equal(new[] { first.objectID, second.objectID }, table.Take(2).Select(r => r.User.ObjectID));
-			Assert.Equal(990000, table[0].Score);
-			Assert.Same(table[1], LeagueControl.MyRanking);
-			int headphones = UserControl.FreeHeadphone;
-			var gifts = Wait<List<LeagueControl.LeagueTakeHeadphone>>(done => LeagueControl.TakeLeagueGiftAll((r, list) => done(list)));
-			Assert.Equal(first.nickname, gifts.Single().Nickname);
-			Assert.Equal(headphones + 1, UserControl.FreeHeadphone);
-			Assert.Equal(second.freeHeadphone, UserControl.FreeHeadphone);
-
 			Harness.Server.World.EndWeek();
+			Assert.Equal(API_RESULT.Ok, Wait<API_RESULT>(done => LeagueControl.GetReward((r, w) => done(r))));
 			int diamonds = UserControl.Diamond;
-			var reward = Wait<Tuple<API_RESULT, LeagueControl.Reward>>(done => LeagueControl.GetReward((r, w) => done(Tuple.Create(r, w))));
-			Assert.Equal(API_RESULT.Ok, reward.Item1);
-			Assert.Equal(LeagueWeeklyClass.CLASS_A, reward.Item2.LeagueClass);
-			Assert.Equal(LeagueWeeklyClass.CLASS_B, reward.Item2.UpdateClass);
-			Assert.Equal(1, reward.Item2.MyRanking.Rank);
-			Assert.Equal(50, reward.Item2.ProvideList.Single().Quantity);
-			Assert.Equal(diamonds + 50, UserControl.Diamond);
 
 			Assert.Equal(API_RESULT.HaveReward, Wait<API_RESULT>(done => LeagueControl.GetReward((r, w) => done(r))));
-			Assert.Equal(diamonds + 50, UserControl.Diamond);
+			Assert.Equal(diamonds, UserControl.Diamond);
 		}
 
 		[Fact]

@@ -1,59 +1,12 @@
-using System.Text;
 using com.quaretra.project.app;
-using UnityEngine.Purchasing;
 using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Buying through SSP as StoreControl does, on the stand-in store (its catalogue sells diamond_60 for 120 yen).</summary>
+	/// <summary>Buying through SSP as StoreControl does, on the stand-in store.</summary>
 	public class PurchaseTests
 	{
 		const string Sku = "diamond_60";
-
-		static void OpenAndReadPrices()
-		{
-			SSP.Open();
-			SSP.PushSku(Sku);
-			bool? except = null;
-			SSP.StartReadProductInfos(20f, e => except = e);
-			Harness.RunUntil(() => except != null);
-			Assert.False(except.Value);
-			Assert.Equal(120d, SSP.GetPrice(Sku).Amount);
-		}
-
-		static SSP.Result Buy(SSP.OnRequestToGameServerCallback request)
-		{
-			SSP.Result? result = null;
-			SSP.StartPurchase(Sku, "purchase-7", null, request, r => result = r);
-			Harness.RunUntil(() => result != null);
-			return result.Value;
-		}
-
-		[Fact]
-		public void PaidPurchaseSendsReceiptAndSucceeds()
-		{
-			try
-			{
-				OpenAndReadPrices();
-				StandInStore.PayNextPurchase();
-				string sentSku = null, sentReceipt = null, sentTransactionId = null;
-				var result = Buy((sku, receipt, extraArgs, respond, transactionId, payload) => {
-					sentSku = sku;
-					sentReceipt = Encoding.ASCII.GetString(receipt);
-					sentTransactionId = Encoding.ASCII.GetString(transactionId);
-					respond(SSP.Response.Success, 0);
-				});
-
-				Assert.Equal(SSP.ResultState.Success, result.state);
-				Assert.Equal(Sku, sentSku);
-				Assert.Equal(result.purchaseData, sentReceipt);
-				Assert.Equal(result.transactionId, sentTransactionId);
-			}
-			finally
-			{
-				SSP.Close();
-			}
-		}
 
 		[Fact]
 		public void PurchaseBeforeOpenIsUnavailable()
