@@ -17,12 +17,13 @@ namespace Game.Tests
 			try
 			{
 				var today = GameServer.World.Today();
+				int quantity = (int)Harness.Server.World.Row("AttendanceData", today.Month * 100 + today.Day)["quantity1"];
 				Assert.True(host.RunUntil(() => host.Shows("Daily attendance")), host.Screen());
 				int free = player.freeDiamond + player.freeRhythmPoint + player.freeHeadphone;
 				host.Tap("button#" + today.Day);
-				Assert.True(host.Shows("+"), host.Screen());
+				Assert.Contains("\"+" + quantity + "\"", host.Screen());
 				Assert.True(player.AttendedDays[today.Day - 1]);
-				Assert.True(player.freeDiamond + player.freeRhythmPoint + player.freeHeadphone > free);
+				Assert.Equal(free + quantity, player.freeDiamond + player.freeRhythmPoint + player.freeHeadphone);
 				host.Tap("btnOk#2");
 				Assert.True(host.Shows("You received today's attendance reward"), host.Screen());
 				host.Tap("btnOk#2");

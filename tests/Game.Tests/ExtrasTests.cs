@@ -74,6 +74,7 @@ namespace Game.Tests
 			try
 			{
 				NewPlayer.PassLobbyPopups(host);
+				int start = player.freeRhythmPoint;
 				Assert.False(host.Shows("btnPresent"), host.Screen());
 				host.Tap("btnReady");
 				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.SelectMusic, 30), host.Screen());
@@ -89,7 +90,7 @@ namespace Game.Tests
 				// the music's unlock, then its clear reward in rhythm points, with no ad bonus to offer
 				Assert.NotNull(host.Find<RewardPopup>());
 				host.Tap("btnOk");
-				Assert.True(host.RunUntil(() => host.Find<RewardPopup>() != null && host.Shows("+")), host.Screen());
+				Assert.True(host.RunUntil(() => host.Find<RewardPopup>() != null && host.Screen().Contains("\"+" + (player.freeRhythmPoint - start) + "\"")), host.Screen());
 				host.Settle();
 				Assert.False(host.Shows("btnBonus"), host.Screen());
 				int rhythmPoints = player.freeRhythmPoint;
@@ -176,10 +177,9 @@ namespace Game.Tests
 				var player = world.FindPlayer(nickname);
 				Assert.InRange(player.tutorialStep, 0, GameServer.World.StarterPackStep - 1);
 				int cards = player.Cards.Count;
-				var picture = player.profileImage;
 				host.Tap("0");
 				host.Tap("btnOk");
-				Assert.NotEqual(picture, player.profileImage);
+				Assert.Equal((short?)1, player.profileImage);
 				Assert.Equal(GameServer.World.StarterPackStep, player.tutorialStep);
 				Assert.Equal(cards + GameServer.World.StarterPackCards, player.Cards.Count);
 				NewPlayer.OpenStarterPack(host);

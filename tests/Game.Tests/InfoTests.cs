@@ -19,17 +19,17 @@ namespace Game.Tests
 				host.Tap("btnInfo");
 				host.Tap("btnEdit");
 				host.Tap("btnProfile");
-				var before = player.profileImage;
 				host.Tap("2");
 				host.Tap("btnOk");
-				Assert.NotEqual(before, player.profileImage);
+				// the third profile picture: artist 3
+				Assert.Equal((short?)3, player.profileImage);
 
 				host.Tap("btnLanguage");
 				Assert.True(host.Shows("languageButtons"), host.Screen());
-				var language = player.language;
 				host.Tap("languageButtons");
 				host.Tap("btnOk");
-				Assert.NotEqual(language, player.language);
+				// the first language, Japanese (Language.jaJP)
+				Assert.Equal(0, player.language);
 			}
 			finally
 			{

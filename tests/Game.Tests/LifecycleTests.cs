@@ -71,7 +71,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A nickname change refused by the server (in maintenance, as its SetMaintenanceState admin call puts it)
+		/// A nickname change refused by the server (its maintenance state set directly on the stand-in)
 		/// reaches ApiExceptControl's popup, whose OK restarts the game to the title.
 		/// </summary>
 		[Fact]

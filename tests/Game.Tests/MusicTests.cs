@@ -34,7 +34,8 @@ namespace Game.Tests
 				host.Settle();
 				var record = Assert.Single(player.Records.Values);
 				var score = record.highscore.ToString("N0");
-				Assert.True(record.highscore > 0 && record.EasyScoreGrade >= 0, host.Screen());
+				// the play's own score, and three stars (2, EASY_THREE_STAR: autoplay misses nothing)
+				Assert.True(record.highscore == com.quaretra.project.app.control.contents.GameControl.ResultsInstance.TotalScore && record.EasyScoreGrade == 2, host.Screen());
 				Assert.NotNull(host.Find<NewRecordPopup>());
 				Assert.True(host.Shows("Blue Wind") && host.Shows(score), host.Screen());
 				host.Tap("btnOk");

@@ -80,7 +80,8 @@ namespace Game.Tests
 				host.Tap("btnOk");
 				Assert.Equal(headphones + 1, player.headphone + player.freeHeadphone);
 				Assert.Equal(10, player.diamond + player.freeDiamond);
-				Assert.True(host.Shows("¥"), host.Screen());
+				// diamond_60 at the billing stand-in's price, 120 yen
+				Assert.Contains("(DiamondStoreItem): \"120\" \"¥\"", host.Screen());
 			}
 			finally
 			{
@@ -166,7 +167,7 @@ namespace Game.Tests
 				Assert.NotNull(host.Find<SignUpPopup>());
 				host.Back();
 				Assert.Equal((60, 50), (player.diamond, player.freeDiamond));
-				Assert.True(host.Shows("110"), host.Screen());
+				Assert.Contains("\"110\"", host.Screen());
 
 				host.Tap("2#2");
 				Assert.True(host.Shows("The offer wall opens"), host.Screen());
