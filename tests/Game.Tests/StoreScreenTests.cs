@@ -25,6 +25,21 @@ namespace Game.Tests
 			host.Tap("btnOk");
 		}
 
+		/// <summary>Buys the shown tab's first item, a card pack: the card get popup opens it (a tap, then its card), then the result popup.</summary>
+		static void BuyPack(UnityPlayer.Host host)
+		{
+			host.Tap("0#2");
+			host.Tap("btnOk");
+			Assert.NotNull(host.Find<CardGetPopup>());
+			host.Wait(1);
+			host.Tap("button");
+			host.Tap("btnOpen");
+			Assert.True(host.RunUntil(() => host.Shows("btnOk")), host.Screen());
+			host.Tap("btnOk");
+			Assert.True(host.Shows("Purchase complete"), host.Screen());
+			host.Tap("btnOk");
+		}
+
 		/// <summary>
 		/// The top bar's headphone button opens the store on its headphones: headphones, rhythm points (paid in diamonds),
 		/// a card pack (in rhythm points, opened in the card get popup) and an inventory expansion are bought, each kept by
@@ -49,17 +64,7 @@ namespace Game.Tests
 
 				host.Tap("4");
 				int cards = player.Cards.Count;
-				host.Tap("0#2");
-				host.Tap("btnOk");
-				// the card get popup: a tap opens the pack, then its card
-				Assert.NotNull(host.Find<CardGetPopup>());
-				host.Wait(1);
-				host.Tap("button");
-				host.Tap("btnOpen");
-				Assert.True(host.RunUntil(() => host.Shows("btnOk")), host.Screen());
-				host.Tap("btnOk");
-				Assert.True(host.Shows("Purchase complete"), host.Screen());
-				host.Tap("btnOk");
+				BuyPack(host);
 				Assert.Equal(cards + 1, player.Cards.Count);
 				Assert.Equal(1200, player.rhythmPoint + player.freeRhythmPoint);
 
@@ -129,7 +134,7 @@ namespace Game.Tests
 		/// <summary>
 		/// Diamonds bought with money: the lobby's special offer and the store's diamonds end unpaid in the cancel popup;
 		/// paid (the billing stand-in told to pay), the purchase-done popup and the new balance, kept by the server. The
-		/// diamonds' offer wall opens after its pre-open popup.
+		/// diamonds' offer wall opens after its pre-open popup; the recommended pack opens in the card get popup.
 		/// </summary>
 		[Fact]
 		public void DiamondsAreBoughtByInAppPurchaseOnlyWhenPaid()
@@ -172,6 +177,12 @@ namespace Game.Tests
 				Assert.True(host.Shows("The offer wall opens"), host.Screen());
 				host.Tap("btnOk");
 				Assert.False(host.Shows("The offer wall opens"), host.Screen());
+
+				// the recommended premium pack (40 rhythm points) opens as the card packs do
+				host.Tap("0");
+				int cards = player.Cards.Count;
+				BuyPack(host);
+				Assert.Equal((cards + 1, 460), (player.Cards.Count, player.rhythmPoint + player.freeRhythmPoint));
 			}
 			finally
 			{
