@@ -96,7 +96,8 @@ namespace com.quaretra.project.app.view.popup
 			CardBookDetailCellView cell = (CardBookDetailCellView)scroller.GetCellView(cellViewPrefab);
 			cell.name = dataIndex.ToString();
 			cell.dataIndex = dataIndex;
-			cell.SetItem(((Params)paramBuffer).memberCount, ((Params)paramBuffer).eventCallback, (card) =>
+			// テーマのカードごとに一枠 (一人のメンバーのカードが複数のこともある)
+			cell.SetItem(((Params)paramBuffer).eventCallback(cell, dataIndex).cardParam.Count, ((Params)paramBuffer).eventCallback, (card) =>
 			{
 				Params p = (Params)paramBuffer;
 				if (IsOpened && null != p.onClickEventHandler)
