@@ -518,10 +518,11 @@ namespace com.quaretra.project.app.view.popup
 			OnResultCallback resultCallback = ResultCallback;
 			ResultCallback = null;
 			// The two result buffers are swapped so a reopen inside the callback writes into a
-			// fresh buffer while the callback still reads this one; the old one is cleared
-			// afterwards.
+			// fresh (cleared) buffer while this one stays as it is for the callback, which may read
+			// it later (after another popup).
 			Result result = retBuffer;
 			retBuffer = retBufferTemp;
+			retBuffer.Clear();
 			retBufferTemp = result;
 
 			if (null != resultCallback)
@@ -529,7 +530,6 @@ namespace com.quaretra.project.app.view.popup
 				resultCallback(this, result);
 			}
 			OnClose();
-			result.Clear();
 
 			if (Active && Popup.OnPopupShowEvents != null)
 			{
