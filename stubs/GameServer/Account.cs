@@ -31,8 +31,12 @@ namespace GameServer
 				};
 				world.Players.Add(player.objectID, player);
 				auth.userObjectID = player.objectID;
-				// One card of each kind, and welcome messages with a card pack and diamonds attached.
-				foreach (var kind in world.Table("CardData")) world.NewCard(player, (short)kind["code"], 0);
+				// One card of each kind, in the card book from the start, and welcome messages with a card pack and diamonds attached.
+				foreach (var kind in world.Table("CardData"))
+				{
+					var card = world.NewCard(player, (short)kind["code"], 0);
+					player.CardBook.Add(card.cardID, new CardBookEntry { cardID = card.cardID, grade = card.grade, createdAt = World.Now() });
+				}
 				world.Send(player, Item.CardPackNormal, 1, World.Operator, Message.Notice, "Welcome!", "A card pack to start with.");
 				world.Send(player, Item.FreeDiamond, 100, World.Operator, Message.Event, "Opening event", "Diamonds for the opening.");
 				return null;

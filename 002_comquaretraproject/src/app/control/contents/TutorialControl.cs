@@ -71,7 +71,10 @@ namespace com.quaretra.project.app.control.contents
 				{
 					Step = step;
 					var provideList = ProvideControl.CreateList(list);
-					if (null != callback) callback(API_RESULT.Ok, provideList);
+					// 받은 카드는 받을 때 카드북에 등록한다
+					CardBookControl.RegistWithProvideList(provideList, result => {
+						if (null != callback) callback(API_RESULT.Ok, provideList);
+					});
 				}
 				else if (null != callback)
 				{
