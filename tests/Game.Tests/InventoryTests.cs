@@ -111,12 +111,14 @@ namespace Game.Tests
 
 		/// <summary>
 		/// An equipped card powered up with the recommended materials: the server draws each try (the first, a C card on
-		/// a level 1 card, always succeeds), takes the materials tried and their price; the card shows the server's
-		/// stats after the results, and the card book's grade-up popup (the groups the first cards opened) comes last.
+		/// a level 1 card, always succeeds; here every try does, up to the top level), takes the materials tried and their
+		/// price; the card shows the server's stats after the results, and after the card book's grade-up popup (the groups
+		/// the starter pack raised) the screen leaves the power-up panel.
 		/// </summary>
 		[Fact]
 		public void InventoryIntensifiesWithMaterials()
 		{
+			var world = Harness.Server.World;
 			var host = Open("btnInventory", SceneControl.SCENE_TYPE.Inventory, "Cards 37 / 100", out var player);
 			try
 			{
@@ -125,6 +127,8 @@ namespace Game.Tests
 				host.Tap("btnEquip");
 				var card = Assert.Single(player.Cards, c => c.isEquip);
 				int score = card.score, points = RhythmPoints(player), count = player.Cards.Count;
+				// every try succeeds: the card reaches its top level at the fourth
+				for (int row = 1; row < 4; row++) world.Row("CardIntensifyData", row)["C1"] = 100;
 
 				host.Tap("btnIntensify");
 				host.Tap("btnRecommend");
@@ -134,27 +138,25 @@ namespace Game.Tests
 				host.Tap("btnTry");
 				for (int i = 0; i < 10 && host.Shows("Power up the card"); i++) host.Tap("btnOk");
 
-				int tried = count - player.Cards.Count;
-				Assert.InRange(tried, 4, 5);
-				Assert.InRange(card.level, 2, 1 + tried);
-				Assert.Equal(score + 10 * (card.level - 1), card.score);
-				Assert.Equal(points - 50 * tried, RhythmPoints(player));
+				Assert.Equal((count - 4, 5), (player.Cards.Count, (int)card.level));
+				Assert.Equal(score + 40, card.score);
+				Assert.Equal(points - 200, RhythmPoints(player));
 
 				Assert.True(host.Shows("Your card book's grade went up"), host.Screen());
-				Assert.Equal(7, player.CardBook.Count);
 				host.Tap("btnOk");
 				Assert.Equal(card.score, ShownScore(host));
-				Assert.True(host.Shows($"Cards {player.Cards.Count} / 100"), host.Screen());
+				Assert.True(host.Shows($"Cards {player.Cards.Count} / 100") && !host.Shows("btnTry"), host.Screen());
 			}
 			finally
 			{
+				world.ReloadTables();
 				host.Quit();
 			}
 		}
 
 		/// <summary>
-		/// The card book shows the groups and the cards registered on the server, all cards by group in its popup; a
-		/// group's detail shows its cards, and its receipt button the coming-soon notice.
+		/// The card book shows the groups and the cards registered on the server (every card got, as it is got), all cards
+		/// by group in its popup; a group's detail shows each of its cards, and its receipt button the coming-soon notice.
 		/// </summary>
 		[Fact]
 		public void CardBookShowsGroupsAndDetail()
@@ -162,7 +164,8 @@ namespace Game.Tests
 			var host = Open("btnCardBook", SceneControl.SCENE_TYPE.CardBook, "Stella Book", out var player);
 			try
 			{
-				Assert.Equal(7, player.CardBook.Count);
+				// every card got, the starting ones and the starter pack's, is in the book at its grade
+				Assert.All(player.Cards, c => Assert.InRange(c.grade, 0, player.CardBook[c.cardID].grade));
 				Assert.True(host.Shows("7 / 7") && host.Shows("Most collected book"), host.Screen());
 				foreach (var group in new[] { "Stella", "Nova", "Luna", "Sol", "Aqua" })
 					Assert.True(host.Shows(group + " Book"), host.Screen());
@@ -172,6 +175,7 @@ namespace Game.Tests
 
 				host.Tap("button");
 				Assert.Contains("(CardBookDetailPopup): \"Stella\"", host.Screen());
+				Assert.Equal(3, Regex.Matches(host.Screen(), "[0-9] \\(CardCollectionView\\)").Count);
 				host.Tap("btnReceipt");
 				Assert.True(host.Shows("This will be available soon"), host.Screen());
 				host.Tap("btnOk");
