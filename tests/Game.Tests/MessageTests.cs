@@ -7,8 +7,8 @@ namespace Game.Tests
 	{
 		/// <summary>
 		/// The lobby's messages: the list shows a new player's two welcome messages; the card pack's message, opened,
-		/// is taken (its card reaches the server's inventory), take all takes the diamonds; a pack too big for the
-		/// inventory is refused with the inventory-full popup, nothing taken.
+		/// is taken (its card shown in the card get popup and in the server's inventory), take all takes the diamonds; a
+		/// pack too big for the inventory is refused with the inventory-full popup, nothing taken.
 		/// </summary>
 		[Fact]
 		public void MessagesAreOpenedTakenAndRefusedWhenTheInventoryIsFull()
@@ -26,6 +26,12 @@ namespace Game.Tests
 				host.Tap("btnDetail#2");
 				Assert.True(host.Shows("A card pack to start with."), host.Screen());
 				host.Tap("btnReceipt");
+				// the pack opens in the card get popup, as the store's packs do
+				host.Wait(1);
+				host.Tap("button");
+				host.Tap("btnOpen");
+				Assert.True(host.RunUntil(() => host.Shows("btnOk")), host.Screen());
+				host.Tap("btnOk");
 				Assert.False(host.Shows("btnReceipt"), host.Screen());
 				Assert.Null(welcome.provideItem);
 				Assert.Equal(cards + 1, player.Cards.Count);
