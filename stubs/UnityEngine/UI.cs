@@ -91,7 +91,10 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>A toggle: a tap turns it over.</summary>
+	/// <summary>
+	/// A toggle: a tap turns it over. In a group (a ToggleGroup on its parent, where a prefab's toggle points its group),
+	/// one turned on turns the others off first, and the one on stays on unless the group allows switching off.
+	/// </summary>
 	public class Toggle : Selectable, IPointerClickHandler
 	{
 		public class ToggleEvent : UnityEvent<bool> { }
@@ -100,13 +103,17 @@ namespace UnityEngine.UI
 
 		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
+		public ToggleGroup group { get { return transform.parent ? transform.parent.GetComponent<ToggleGroup>() : null; } }
+
 		public bool isOn
 		{
 			get { return on; }
 			set
 			{
-				if (on == value) return;
+				var g = IsActive() ? group : null;
+				if (on == value || (!value && g && !g.allowSwitchOff && !g.Toggles.Any(t => t != this && t.on))) return;
 				on = value;
+				if (on && g) foreach (var t in g.Toggles.Where(t => t != this)) t.isOn = false;
 				onValueChanged.Invoke(on);
 			}
 		}
@@ -115,6 +122,14 @@ namespace UnityEngine.UI
 		{
 			if (IsActive() && IsInteractable()) isOn = !isOn;
 		}
+	}
+
+	/// <summary>A toggle group: the toggles under its object, one on at a time.</summary>
+	public class ToggleGroup : UIBehaviour
+	{
+		public bool allowSwitchOff { get; set; }
+
+		internal IEnumerable<Toggle> Toggles { get { return transform.Children().Select(c => c.GetComponent<Toggle>()).Where(t => t); } }
 	}
 
 	/// <summary>

@@ -5,8 +5,8 @@ namespace Game.Tests
 	public class InfoTests
 	{
 		/// <summary>
-		/// The top bar's info screen: its edit popup changes the profile picture, and its option the language, each kept
-		/// by the server.
+		/// The top bar's info screen: its music timing's two choices are on one at a time; its edit popup changes the
+		/// profile picture, and its option the language, each kept by the server.
 		/// </summary>
 		[Fact]
 		public void InfoChangesProfilePictureAndLanguage()
@@ -17,6 +17,8 @@ namespace Game.Tests
 				NewPlayer.PassLobbyPopups(host);
 
 				host.Tap("btnInfo");
+				host.Tap("toggles#2");
+				Assert.Contains("[toggles (off)] [toggles#2 (on)]", host.Screen());
 				host.Tap("btnEdit");
 				host.Tap("btnProfile");
 				var before = player.profileImage;
