@@ -182,7 +182,7 @@ namespace Game.Tests
 				Assert.NotEqual(picture, player.profileImage);
 				Assert.Equal(GameServer.World.StarterPackStep, player.tutorialStep);
 				Assert.Equal(cards + GameServer.World.StarterPackCards, player.Cards.Count);
-				NewPlayer.OpenStarterPack(host);
+				NewPlayer.OpenCardPack(host);
 
 				// the account question: later
 				Assert.True(host.Shows("Register an account"), host.Screen());

@@ -8,7 +8,7 @@ namespace Game.Tests
 	{
 		/// <summary>
 		/// From the first scene: language, terms, the download, tap to start, a nickname, and in the Lobby the
-		/// tutorial's profile picture, its starter pack and its account question (register later, from the info screen);
+		/// tutorial's profile picture, its starter pack and its account question (register, then later in the sign-up, a guest);
 		/// the host runs.
 		/// </summary>
 		public static UnityPlayer.Host ToLobby(out GameServer.Player player)
@@ -27,9 +27,11 @@ namespace Game.Tests
 			Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Profile picture"), 30), host.Screen());
 			host.Tap("0");
 			host.Tap("btnOk");
-			OpenStarterPack(host);
+			OpenCardPack(host);
 			Assert.True(host.Shows("Register an account"), host.Screen());
 			host.Tap("btnOk");
+			Assert.True(host.Shows("A gift for signing up"), host.Screen());
+			host.Tap("btnLater");
 			player = server.World.FindPlayer(nickname);
 			Assert.NotNull(player);
 			return host;
@@ -50,12 +52,12 @@ namespace Game.Tests
 			Assert.True(host.RunUntil(() => host.Shows("mainBase"), 30), host.Screen());
 		}
 
-		/// <summary>The tutorial's starter pack of 30 cards in the card get popup: a tap opens the pack, then each ten are opened and passed.</summary>
-		public static void OpenStarterPack(UnityPlayer.Host host)
+		/// <summary>A card pack in the card get popup (the tutorial's starter pack: three groups of ten cards): a tap opens the pack, then each group is opened and passed.</summary>
+		public static void OpenCardPack(UnityPlayer.Host host, int groups = 3)
 		{
 			host.Wait(1);
 			host.Tap("button");
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < groups; i++)
 			{
 				host.Tap("btnOpen");
 				Assert.True(host.RunUntil(() => host.Shows("btnOk")), host.Screen());

@@ -178,6 +178,12 @@ namespace com.quaretra.project.app.scene
 					//リセットが必要なので、タイトルへ戻る
 					SceneControl.OpenScene(SceneControl.SCENE_TYPE.Title);
 				}
+				else if(LoginControl.CreNow)
+				{
+					//アカウント登録を選んだので、登録へ
+					LoginControl.CreNow = false;
+					SignUpAssist.Open((bool isOk)=>{ SetStateMessage(); });
+				}
 				else
 				{
 					SetStateMessage();
