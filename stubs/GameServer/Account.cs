@@ -78,12 +78,16 @@ namespace GameServer
 				string userID = call.Get<string>("NewAuthProviderUserID");
 				if (world.Auths.ContainsKey(userID) && world.Auths[userID] != current) throw new ApiException(World.AuthTaken, "sign-in taken");
 				world.Auths.Remove(current.userID);
+				// A guest's first sign-up gets the gift its popup names: a card pack, as the card store's normal pack (row 1).
+				var gift = new JArray();
+				if (current.provider == 0)
+					gift.Add(JObject.FromObject(world.Grant(player, Item.CardPackNormal, (int)world.Row("CardStoreData", 1)["quantity"], "signUp")));
 				current.provider = call.Get<int>("NewAuthProviderValue");
 				current.userID = userID;
 				current.localPassword = call.Get<string>("NewAuthProviderAccessToken");
 				world.Auths.Add(userID, current);
 				player.device = call.Get<int>("NewDevice");
-				return new { AuthenticationRewardList = new JArray() };
+				return new { AuthenticationRewardList = gift };
 			});
 
 			server.Add("AccountChangeLanguage", call => {

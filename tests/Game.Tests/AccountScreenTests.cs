@@ -12,7 +12,7 @@ namespace Game.Tests
 			host.Tap("btnInfo");
 		}
 
-		/// <summary>The info screen's sign-up, from the Lobby: an invalid e-mail is refused, a valid one registers the guest.</summary>
+		/// <summary>The info screen's sign-up, from the Lobby: an invalid e-mail is refused, a valid one registers the guest, who opens the gift.</summary>
 		static void SignUp(UnityPlayer.Host host, string email, string password)
 		{
 			OpenInfo(host);
@@ -28,11 +28,14 @@ namespace Game.Tests
 			host.Tap("BtnYes");
 			Assert.True(host.Shows("Your account is registered"), host.Screen());
 			host.Tap("btnOk");
+			// the gift for signing up: a card pack, opened
+			Assert.True(host.Shows("You got new cards"), host.Screen());
+			NewPlayer.OpenCardPack(host, 1);
 		}
 
 		/// <summary>
-		/// A guest signs up on the info screen, then changes its e-mail and password, and its nickname twice: with the
-		/// new player's ticket, then for diamonds. The server keeps each.
+		/// A guest signs up on the info screen (a card pack its gift), then changes its e-mail and password, and its
+		/// nickname twice: with the new player's ticket, then for diamonds. The server keeps each.
 		/// </summary>
 		[Fact]
 		public void GuestSignsUpAndChangesEmailPasswordAndNickname()
@@ -42,8 +45,10 @@ namespace Game.Tests
 			string email = player.nickname + "@example.com", changed = "new." + email;
 			try
 			{
+				int cards = player.Cards.Count;
 				SignUp(host, email, "pass1234");
 				Assert.True(host.Shows("Registered account") && host.Shows(email), host.Screen());
+				Assert.Equal(cards + 1, player.Cards.Count);
 				Assert.Equal((player.objectID, "pass1234"), (world.Auths[email].userObjectID, world.Auths[email].localPassword));
 
 				host.Tap("buttons#2");

@@ -7,7 +7,7 @@ namespace Game.Tests
 	{
 		/// <summary>
 		/// The lobby's messages: the list shows a new player's two welcome messages; the card pack's message, opened,
-		/// is taken (its card reaches the server's inventory), take all takes the diamonds; a pack too big for the
+		/// is taken (its card shown, and on the server's inventory), take all takes the diamonds; a pack too big for the
 		/// inventory is refused with the inventory-full popup, nothing taken.
 		/// </summary>
 		[Fact]
@@ -26,6 +26,7 @@ namespace Game.Tests
 				host.Tap("btnDetail#2");
 				Assert.True(host.Shows("A card pack to start with."), host.Screen());
 				host.Tap("btnReceipt");
+				NewPlayer.OpenCardPack(host, 1);
 				Assert.False(host.Shows("btnReceipt"), host.Screen());
 				Assert.Null(welcome.provideItem);
 				Assert.Equal(cards + 1, player.Cards.Count);

@@ -15,7 +15,7 @@ namespace com.quaretra.project.app.control.contents
 	public static class ProvideControl
 	{
 		/// <summary>
-		/// 보상 팝업 한 장이 보여 주는 것. All 은 모은 재화 보상을 하나씩 모두.
+		/// 보상 팝업 한 장이 보여 주는 것. All 은 모은 재화 보상을 하나씩 모두, 그리고 받은 카드를 (Card 처럼).
 		/// </summary>
 		public enum TYPE
 		{
@@ -172,7 +172,7 @@ namespace com.quaretra.project.app.control.contents
 								queue.Enqueue(ToPopupParams(param, type, data.Quantity));
 						}
 					}
-					break;
+					goto case TYPE.Card;
 				case TYPE.Card:
 					if (null != provide)
 					{
