@@ -26,12 +26,7 @@ namespace Game.Tests
 				host.Tap("btnDetail#2");
 				Assert.True(host.Shows("A card pack to start with."), host.Screen());
 				host.Tap("btnReceipt");
-				// the pack opens in the card get popup, as the store's packs do
-				host.Wait(1);
-				host.Tap("button");
-				host.Tap("btnOpen");
-				Assert.True(host.RunUntil(() => host.Shows("btnOk")), host.Screen());
-				host.Tap("btnOk");
+				NewPlayer.OpenCardPack(host, 1);
 				Assert.False(host.Shows("btnReceipt"), host.Screen());
 				Assert.Null(welcome.provideItem);
 				Assert.Equal(cards + 1, player.Cards.Count);
