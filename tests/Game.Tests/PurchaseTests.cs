@@ -65,5 +65,26 @@ namespace Game.Tests
 			Assert.Equal(SSP.ResultState.IapSystemExcept, result.Value.state);
 			Assert.Equal(SSP.IapSystemExceptReason.Unavailable, result.Value.iapSystemExceptReason);
 		}
+
+		/// <summary>UISwitch, an NGUI switch: a drag past its CheckDistance toggles it, a shorter one snaps back.</summary>
+		[Fact]
+		public void SwitchTogglesByDrag()
+		{
+			var go = new UnityEngine.GameObject("switch");
+			var sw = go.AddComponent<UISwitch>();
+			sw.Chk = go.AddComponent<UICheckbox>();
+			sw.Button = go.AddComponent<UIDragAndDrop>();
+			sw.Button.UseX = true;
+			UnityEngine.FrameLoop.Step();
+			foreach (var (drag, on) in new[] { (40f, false), (60f, true) })
+			{
+				sw.Button.OnPress(true);
+				sw.Button.OnDrag(new UnityEngine.Vector2(drag, 0f));
+				sw.Button.OnPress(false);
+				Harness.RunUntil(() => sw.Button.NormalizedPos.x == (on ? 1f : 0f));
+				Assert.Equal(on, sw.Chk.isChecked);
+			}
+			UnityEngine.Object.Destroy(go);
+		}
 	}
 }
