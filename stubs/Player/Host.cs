@@ -1,7 +1,9 @@
 // Stand-in for the Unity player, the host of the game: it loads the first scene, runs the engine's frame loop about
 // 60 times a second, sends the application's pause and quit, and stands in for the touch screen and the back key (a
-// tap on a button by its object's name, text typed into an input field, the Escape key). Screen() tells what is on
-// screen: the open scene, its views and popups with their active texts, input fields and buttons. The console
+// tap on a button by its object's name, text typed into an input field, the Escape key). As on a device, an open popup
+// whose base shows takes the touches of all below it (the popups before it, the scenes and the top bar; not the web view
+// nor the foremost canvas). Screen() tells what is on screen: the open scene, its views and popups with their active
+// texts, input fields and buttons, "(covered)" after a view under such a popup. The console
 // program (Program.cs) and the tests drive the game through the same Host.
 using System;
 using System.Collections.Generic;
@@ -9,6 +11,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using com.quaretra.project.app.view.popup;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -115,12 +118,15 @@ namespace UnityPlayer
 		/// <summary>
 		/// Taps the button (or toggle, or other control taken by a tap) of that object name on screen, "name#2" the
 		/// second of that name in Screen()'s order: pointer down, up and click, as a finger's tap sends them; then Settle.
+		/// A button under a popup is not reached.
 		/// </summary>
 		public void Tap(string name)
 		{
 			Awake();
-			var target = Scan().taps.FirstOrDefault(t => t.Key == name).Value;
+			var shown = Scan();
+			var target = shown.taps.FirstOrDefault(t => t.Key == name).Value;
 			if (!target) throw new InvalidOperationException("No button '" + name + "' on screen");
+			if (shown.covered.Contains(target)) throw new InvalidOperationException("The button '" + name + "' is under a popup");
 			var data = new PointerEventData(EventSystem.current) { position = target.transform.position, pressPosition = target.transform.position, clickCount = 1 };
 			foreach (var h in Handlers<IPointerDownHandler>(target)) Send(() => h.OnPointerDown(data));
 			foreach (var h in Handlers<IPointerUpHandler>(target)) Send(() => h.OnPointerUp(data));
@@ -135,9 +141,10 @@ namespace UnityPlayer
 		public void Type(string text, string field = null)
 		{
 			Awake();
-			var fields = Scan().fields;
-			var target = (field == null ? fields.FirstOrDefault() : fields.FirstOrDefault(f => f.Key == field)).Value;
+			var shown = Scan();
+			var target = (field == null ? shown.fields.FirstOrDefault() : shown.fields.FirstOrDefault(f => f.Key == field)).Value;
 			if (!target) throw new InvalidOperationException(field == null ? "No input field on screen" : "No input field '" + field + "' on screen");
+			if (shown.covered.Contains(target)) throw new InvalidOperationException("The input field is under a popup");
 			var input = target.GetComponent<InputField>();
 			Send(() =>
 			{
@@ -209,8 +216,8 @@ namespace UnityPlayer
 		/// <summary>
 		/// What is on screen: a line for the open scene, then each active root object and, indented under it, each
 		/// view (an object whose script is a ...View, ...Popup or ...Root) with what it shows: texts in quotes, input
-		/// fields as &lt;name "text"&gt;, buttons and toggles as [name "label"]. Inactive objects and those of scale zero
-		/// are not shown, nor views that show nothing.
+		/// fields as &lt;name "text"&gt;, buttons and toggles as [name "label"], "(covered)" after the head of a view under a
+		/// popup (whose buttons take no tap). Inactive objects and those of scale zero are not shown, nor views that show nothing.
 		/// </summary>
 		public string Screen()
 		{
@@ -257,6 +264,10 @@ namespace UnityPlayer
 			public readonly List<KeyValuePair<string, GameObject>> taps = new List<KeyValuePair<string, GameObject>>();
 			public readonly List<KeyValuePair<string, GameObject>> fields = new List<KeyValuePair<string, GameObject>>();
 			public readonly List<string> texts = new List<string>();
+			public readonly HashSet<GameObject> covered = new HashSet<GameObject>();
+			/// <summary>The popup root and the sibling index of its top popup whose base shows (-1: none).</summary>
+			public Transform popups;
+			public int top = -1;
 			readonly Dictionary<string, int> names = new Dictionary<string, int>();
 
 			/// <summary>The name a control is tapped or typed into by: its object's name, "#n" added for the n-th of that name.</summary>
@@ -275,22 +286,35 @@ namespace UnityPlayer
 
 		static Shown Scan()
 		{
-			var shown = new Shown();
+			var shown = new Shown { popups = PopupRoot.Instance ? PopupRoot.Instance.transform : null };
+			for (int i = 0; shown.popups && i < shown.popups.childCount; i++) if (Blocks(shown.popups.GetChild(i))) shown.top = i;
 			foreach (var root in Roots())
 			{
-				var block = new Block { head = Head(root.gameObject) };
+				bool covered = shown.top >= 0 && root != shown.popups && !root.GetComponent<Webview.WebviewRoot>();
+				var block = new Block { head = Head(root.gameObject) + (covered ? " (covered)" : "") };
 				shown.views.Add(block);
-				Walk(root.gameObject, block, false, shown);
+				Walk(root.gameObject, block, false, covered, shown);
 			}
 			return shown;
 		}
 
-		static void Walk(GameObject go, Block view, bool inLabel, Shown shown)
+		/// <summary>An open popup whose base (the popup's popupBase field: the blank child of that name, or the popup itself) shows.</summary>
+		static bool Blocks(Transform t)
+		{
+			var pop = t.GetComponent<Popup>();
+			if (!pop || !pop.IsOpened) return false;
+			for (var b = t.Find("popupBase") ?? t; b; b = b.parent) if (!Visible(b.gameObject)) return false;
+			return true;
+		}
+
+		static void Walk(GameObject go, Block view, bool inLabel, bool covered, Shown shown)
 		{
 			if (!Visible(go)) return;
+			bool under = go.transform.parent == shown.popups && go.transform.GetSiblingIndex() < shown.top && go.transform != PopupRoot.Instance.ForemostCanvasTrans;
+			covered |= under;
 			if (ViewClass(go) != null && go.transform.parent != null)
 			{
-				var inner = new Block { head = Head(go) };
+				var inner = new Block { head = Head(go) + (under ? " (covered)" : "") };
 				view.views.Add(inner);
 				view = inner;
 				inLabel = false;
@@ -300,6 +324,7 @@ namespace UnityPlayer
 			{
 				var key = shown.Key(go);
 				shown.fields.Add(new KeyValuePair<string, GameObject>(key, go));
+				if (covered) shown.covered.Add(go);
 				view.items.Add("<" + key + " " + Quote(field.text) + ">");
 				shown.texts.Add(field.text);
 				return;
@@ -308,6 +333,7 @@ namespace UnityPlayer
 			{
 				var key = shown.Key(go);
 				shown.taps.Add(new KeyValuePair<string, GameObject>(key, go));
+				if (covered) shown.covered.Add(go);
 				var labels = new List<string>();
 				foreach (Transform child in go.transform) Labels(child.gameObject, labels);
 				shown.texts.AddRange(labels);
@@ -328,7 +354,7 @@ namespace UnityPlayer
 					view.items.Add(Quote(t));
 				}
 			}
-			foreach (Transform child in go.transform) Walk(child.gameObject, view, inLabel, shown);
+			foreach (Transform child in go.transform) Walk(child.gameObject, view, inLabel, covered, shown);
 		}
 
 		/// <summary>The texts within a button, up to the controls and views inside it.</summary>

@@ -24,6 +24,7 @@ namespace Game.Tests
 				host.Tap("btnOk");
 				Assert.NotEqual(before, player.profileImage);
 
+				host.Back();
 				host.Tap("btnLanguage");
 				Assert.True(host.Shows("languageButtons"), host.Screen());
 				var language = player.language;

@@ -132,6 +132,7 @@ namespace Game.Tests
 				host.Tap("btnTry");
 				Assert.True(host.Shows("Power up the card"), host.Screen());
 				host.Tap("btnTry");
+				Assert.Contains("[btnTry \"Power up\" (disabled)]", host.Screen());
 				for (int i = 0; i < 10 && host.Shows("Power up the card"); i++) host.Tap("btnOk");
 
 				int tried = count - player.Cards.Count;

@@ -39,7 +39,8 @@ namespace Game.Tests
 				Assert.True(host.Shows("Blue Wind") && host.Shows(score), host.Screen());
 				host.Tap("btnOk");
 				Assert.True(host.Shows("You received a reward"), host.Screen());
-				host.Tap("btnOk");
+				// the day's challenge headphone, then the clear's rhythm points: each closed before the menu under them
+				for (int i = 0; i < 3 && host.Shows("You received a reward"); i++) host.Tap("btnOk");
 
 				// back through the lobby to the selection, where the record now shows
 				host.Tap("btnMenu");

@@ -102,6 +102,7 @@ namespace com.quaretra.project.app.view.popup {
 			}
 
 			State = STATE.Arrow;
+			btnTry.Interactable = true;
 			selectedCard.Refresh(param.selectedCardParams);
 			selectedCard.EffectVisible = false;
 			materialCard.Refresh(param.materialCardParams(index));
@@ -228,6 +229,7 @@ namespace com.quaretra.project.app.view.popup {
 
 			// Locks the back button so the try cannot be dismissed midway.
 			param.backBtnLock = true;
+			btnTry.Interactable = false;
 
 			anim.SelectedIndex = ANIM_STARTING;
 			anim.Ani.ForcePlay(true);
