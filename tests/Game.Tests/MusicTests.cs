@@ -45,7 +45,6 @@ namespace Game.Tests
 				// back through the lobby to the selection, where the record now shows
 				host.Tap("btnMenu");
 				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Recommended pack"), 30), host.Screen());
-				host.Tap("btnOk");
 				host.Back();
 				host.Tap("btnOk#2");
 				host.Tap("btnReady");
