@@ -26,6 +26,7 @@ namespace Game.Tests
 				// the third profile picture: artist 3
 				Assert.Equal((short?)3, player.profileImage);
 
+				host.Back();
 				host.Tap("btnLanguage");
 				Assert.True(host.Shows("languageButtons"), host.Screen());
 				host.Tap("languageButtons");

@@ -136,6 +136,7 @@ namespace Game.Tests
 				host.Tap("btnTry");
 				Assert.True(host.Shows("Power up the card"), host.Screen());
 				host.Tap("btnTry");
+				Assert.Contains("[btnTry \"Power up\" (disabled)]", host.Screen());
 				for (int i = 0; i < 10 && host.Shows("Power up the card"); i++) host.Tap("btnOk");
 
 				Assert.Equal((count - 4, 5), (player.Cards.Count, (int)card.level));

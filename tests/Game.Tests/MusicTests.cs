@@ -40,12 +40,12 @@ namespace Game.Tests
 				Assert.True(host.Shows("Blue Wind") && host.Shows(score), host.Screen());
 				host.Tap("btnOk");
 				Assert.True(host.Shows("You received a reward"), host.Screen());
-				host.Tap("btnOk");
+				// the day's challenge headphone, then the clear's rhythm points: each closed before the menu under them
+				for (int i = 0; i < 3 && host.Shows("You received a reward"); i++) host.Tap("btnOk");
 
 				// back through the lobby to the selection, where the record now shows
 				host.Tap("btnMenu");
 				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Recommended pack"), 30), host.Screen());
-				host.Tap("btnOk");
 				host.Back();
 				host.Tap("btnOk#2");
 				host.Tap("btnReady");
