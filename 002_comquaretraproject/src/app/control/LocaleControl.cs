@@ -58,14 +58,13 @@ namespace com.quaretra.project.app.control
 		}
 
 		/// <summary>
-		/// 지금 쓰는 언어. 정하기 전에는 빌드 언어.
+		/// 지금 쓰는 언어 (PlayerPrefs 에 두어 다음 시작에도 쓴다). 정하기 전에는 빌드 언어.
 		/// </summary>
 		public static short LanguageCode
 		{
-			get { return languageCode ?? (short)VersionControl.BuildLanguage; }
-			set { languageCode = value; }
+			get { return (short)PlayerPrefs.GetInt("language", (short)VersionControl.BuildLanguage); }
+			set { PlayerPrefs.SetInt("language", value); }
 		}
-		static short? languageCode;
 
 		public static Language LanguageBuiltInType { get { return (Language)LanguageCode; } }
 
