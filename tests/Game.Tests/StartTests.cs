@@ -3,6 +3,7 @@ using System.Linq;
 using com.quaretra.project.app.control;
 using com.quaretra.project.app.control.contents;
 using com.quaretra.project.app.view;
+using com.quaretra.project.app.view.scene;
 using Xunit;
 
 namespace Game.Tests
@@ -26,6 +27,9 @@ namespace Game.Tests
 			{
 				host.Start();
 				NewPlayer.ToTitle(host);
+				// the loading panel hidden with its labels
+				var title = host.Find<TitleView>();
+				Assert.All(new[] { title.DownloadWaitText, title.DownloadText, title.UpdatingText, title.LoadingText }, label => Assert.False(label.gameObject.activeInHierarchy, label.text));
 
 				// tap to start: the welcome notice, the nickname and its confirmation
 				host.Tap("mainBase");
