@@ -1,5 +1,6 @@
 using com.quaretra.project.app;
 using com.quaretra.project.app.control;
+using com.quaretra.project.app.control.contents;
 using Xunit;
 
 namespace Game.Tests
@@ -72,13 +73,13 @@ namespace Game.Tests
 
 		/// <summary>
 		/// A nickname change refused by the server (in maintenance, as its SetMaintenanceState admin call puts it)
-		/// reaches ApiExceptControl's popup, whose OK restarts the game to the title.
+		/// reaches ApiExceptControl's popup, whose OK restarts the game through the title to the Lobby, its top bar filled.
 		/// </summary>
 		[Fact]
 		public void RefusedCallShowsTheExceptionPopupAndRestarts()
 		{
 			var world = Harness.Server.World;
-			var host = NewPlayer.ToLobby(out _);
+			var host = NewPlayer.ToLobby(out var player);
 			try
 			{
 				NewPlayer.PassLobbyPopups(host);
@@ -96,6 +97,11 @@ namespace Game.Tests
 				Assert.True(host.RunUntil(() => Restart.Generation == generation + 1 && SceneControl.SceneId == SceneControl.SCENE_TYPE.Title, 30), host.Screen());
 				host.Settle();
 				Assert.True(SystemControl.IsOpened);
+				Assert.True(host.RunUntil(() => host.Shows("Recommended pack"), 30), host.Screen());
+				host.Settle();
+				host.Back();
+				host.Tap("btnOk#2");
+				Assert.Contains($"TopView: \"{player.nickname}\" \"Class A\" \"{UserControl.Diamond}\" \"{UserControl.RhythmPoint}\"", host.Screen());
 			}
 			finally
 			{

@@ -49,10 +49,11 @@ namespace com.quaretra.project.app.view.sub
 
 		private void Awake()
 		{
-			// 再起動で最初のシーンが読み直されたときは、前のものを捨てて新しい方を使う.
+			// 再起動で最初のシーンが読み直されたときは、前のもの(アカウントの表示を持つ)を残して新しい方を捨てる.
 			if (Instance && Instance != this)
 			{
-				Destroy(Instance.gameObject);
+				Destroy(gameObject);
+				return;
 			}
 			Instance = this;
 			DontDestroyOnLoad(gameObject);
