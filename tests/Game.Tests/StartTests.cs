@@ -53,7 +53,7 @@ namespace Game.Tests
 				host.Quit();
 
 				// started on another device (data folder) the game asks for the language; started again on this one,
-				// it logs the player in by itself, its tables kept
+				// it logs the player in by itself, its tables kept, and the tutorial goes on
 				var installed = tables();
 				UnityEngine.Application.persistentDataPath = Path.Combine(data, "other");
 				host = new UnityPlayer.Host();
@@ -63,7 +63,7 @@ namespace Game.Tests
 				UnityEngine.Application.persistentDataPath = data;
 				host = new UnityPlayer.Host();
 				host.Start();
-				Assert.True(host.RunUntil(() => host.Screen().StartsWith("== scene Lobby =="), 30), host.Screen());
+				Assert.True(host.RunUntil(() => host.Screen().StartsWith("== scene Lobby ==") && host.Shows("Profile picture"), 30), host.Screen());
 				Assert.Equal(nickname, UserControl.Nickname);
 				Assert.Equal(installed, tables());
 			}
