@@ -63,7 +63,8 @@ namespace com.quaretra.project.app.control
 		public static short LanguageCode
 		{
 			get { return languageCode ?? (short)VersionControl.BuildLanguage; }
-			set { languageCode = value; }
+			// 씬을 넘어 남는 상단 바의 리그 클래스명도 새 언어로
+			set { languageCode = value; Ext.Event.BroadcastTunnel<string, object[]>.Notify("com.quaretra.account.user.league", null); }
 		}
 		static short? languageCode;
 

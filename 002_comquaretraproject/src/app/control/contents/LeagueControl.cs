@@ -59,7 +59,6 @@ namespace com.quaretra.project.app.control.contents
             // A positive ForcedPromote overrides the per-class table value. As it stands, 5 always
             // wins, and leagueInfo.Promote is read only when ForcedPromote is zero or less.
             Promote = ForcedPromote > 0 ? ForcedPromote : leagueInfo.Promote;
-            ClassName = leagueInfo.ClassName;
             ClassColor = leagueInfo.ClassColor;
             TipImageUrl = leagueInfo.TipImageUrl;
 
@@ -161,7 +160,7 @@ namespace com.quaretra.project.app.control.contents
         /// <summary>
         /// 클래스명.
         /// </summary>
-        public static string ClassName { get; private set; }
+        public static string ClassName { get { return IsOpened ? LeagueWeeklyInfoControl.Find((short)LeagueClass).ClassName : null; } }
         /// <summary>
         /// 클래스 색.
         /// </summary>
