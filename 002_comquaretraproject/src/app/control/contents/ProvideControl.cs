@@ -196,7 +196,12 @@ namespace com.quaretra.project.app.control.contents
 					}
 					break;
 				case TYPE.Unlock:
-					queue.Enqueue(ToPopupParams(param, RewardPopup.TYPE.Unlock, 0));
+					{
+						// 해금 미션을 깬 곡 (고른 곡) 이 풀렸다
+						var unlock = ToPopupParams(param, RewardPopup.TYPE.Unlock, 0);
+						unlock.message = string.Format(LocaleControl.GetString(100503001), GameControl.SelectedMusic.MusicName);
+						queue.Enqueue(unlock);
+					}
 					break;
 				case TYPE.Ticket:
 					if (null != provide && 0 < Sum(provide.Data, ItemCategory.FREE_HEADPHONE))
