@@ -160,7 +160,7 @@ namespace com.quaretra.project.app.control.contents
         /// <summary>
         /// 클래스명.
         /// </summary>
-        public static string ClassName { get { return IsOpened ? LeagueWeeklyInfoControl.Find((short)LeagueClass).ClassName : null; } }
+        public static string ClassName { get { var info = IsOpened ? LeagueWeeklyInfoControl.Find((short)LeagueClass) : null; return info != null ? info.ClassName : null; } }
         /// <summary>
         /// 클래스 색.
         /// </summary>
