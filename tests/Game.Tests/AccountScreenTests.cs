@@ -31,8 +31,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A guest signs up on the info screen, then changes its e-mail and password, and its nickname twice: with the
-		/// new player's ticket, then for diamonds. The server keeps each.
+		/// A guest signs up on the info screen, then changes its e-mail and password (a wrong password refused each time),
+		/// and its nickname twice: with the new player's ticket, then for diamonds. The server keeps each.
 		/// </summary>
 		[Fact]
 		public void GuestSignsUpAndChangesEmailPasswordAndNickname()
@@ -48,6 +48,10 @@ namespace Game.Tests
 
 				host.Tap("buttons#2");
 				host.Type(changed, "input");
+				host.Type("wrong123", "input#2");
+				host.Tap("btnOk");
+				Assert.Contains("\"The password is wrong\" [btnOk \"OK\"]", host.Screen());
+				host.Tap("btnOk");
 				host.Type("pass1234", "input#2");
 				host.Tap("btnOk");
 				Assert.True(host.Shows("The e-mail is changed"), host.Screen());
@@ -55,9 +59,13 @@ namespace Game.Tests
 				Assert.True(host.Shows(changed), host.Screen());
 
 				host.Tap("buttons#3");
-				host.Type("pass1234", "input");
+				host.Type("wrong123", "input");
 				host.Type("word5678", "input#2");
 				host.Type("word5678", "input#3");
+				host.Tap("btnOk");
+				Assert.Contains("\"The password is wrong\" [btnOk \"OK\"]", host.Screen());
+				host.Tap("btnOk");
+				host.Type("pass1234", "input");
 				host.Tap("btnOk");
 				Assert.True(host.Shows("The password is changed"), host.Screen());
 				host.Tap("btnOk");

@@ -8,7 +8,7 @@ namespace Game.Tests
 		/// <summary>
 		/// The lobby's messages: the list shows a new player's two welcome messages; the card pack's message, opened,
 		/// is taken (its card reaches the server's inventory), take all takes the diamonds; a pack too big for the
-		/// inventory is refused with the inventory-full popup, nothing taken.
+		/// inventory is refused with the inventory-full popup, nothing taken; a gift message opens with its sender's words.
 		/// </summary>
 		[Fact]
 		public void MessagesAreOpenedTakenAndRefusedWhenTheInventoryIsFull()
@@ -49,6 +49,12 @@ namespace Game.Tests
 				Assert.False(host.Shows("Card inventory full"), host.Screen());
 				Assert.NotNull(pack.provideItem);
 				Assert.Equal(cards + 1, player.Cards.Count);
+				host.Back();
+
+				world.Send(player, GameServer.Item.Headphone, 2, "Jun", GameServer.Message.Gift, "Locale@9", "for you");
+				host.Tap("btnMessage");
+				host.Tap("btnDetail");
+				Assert.True(host.Shows("Jun sent you 2 headphones\nfor you"), host.Screen());
 			}
 			finally
 			{
