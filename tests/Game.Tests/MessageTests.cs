@@ -8,7 +8,8 @@ namespace Game.Tests
 		/// <summary>
 		/// The lobby's messages: the list shows a new player's two welcome messages; the card pack's message, opened,
 		/// is taken (its card shown in the card get popup and in the server's inventory), take all takes the diamonds; a
-		/// pack too big for the inventory is refused with the inventory-full popup, nothing taken.
+		/// pack too big for the inventory is refused with the inventory-full popup, nothing taken; a gift message opens with
+		/// its sender's words.
 		/// </summary>
 		[Fact]
 		public void MessagesAreOpenedTakenAndRefusedWhenTheInventoryIsFull()
@@ -20,7 +21,7 @@ namespace Game.Tests
 				NewPlayer.PassLobbyPopups(host);
 
 				host.Tap("btnMessage");
-				Assert.True(host.Shows("Opening event") && host.Shows("Welcome!"), host.Screen());
+				Assert.True(host.Shows("Opening event") && host.Shows("Welcome!") && host.Shows("The team sent this"), host.Screen());
 				var welcome = player.Messages.Single(m => m.subject == "Welcome!");
 				int cards = player.Cards.Count;
 				host.Tap("btnDetail#2");
@@ -50,6 +51,12 @@ namespace Game.Tests
 				Assert.False(host.Shows("Card inventory full"), host.Screen());
 				Assert.NotNull(pack.provideItem);
 				Assert.Equal(cards + 1, player.Cards.Count);
+				host.Back();
+
+				world.Send(player, GameServer.Item.Headphone, 2, "Jun", GameServer.Message.Gift, "Locale@9", "for you");
+				host.Tap("btnMessage");
+				host.Tap("btnDetail");
+				Assert.True(host.Shows("Jun sent you 2 headphones\nfor you"), host.Screen());
 			}
 			finally
 			{

@@ -63,7 +63,8 @@ namespace com.quaretra.project.app.control
 		public static short LanguageCode
 		{
 			get { return (short)PlayerPrefs.GetInt("language", (short)VersionControl.BuildLanguage); }
-			set { PlayerPrefs.SetInt("language", value); }
+			// 씬을 넘어 남는 상단 바의 리그 클래스명도 새 언어로
+			set { PlayerPrefs.SetInt("language", value); Ext.Event.BroadcastTunnel<string, object[]>.Notify("com.quaretra.account.user.league", null); }
 		}
 
 		public static Language LanguageBuiltInType { get { return (Language)LanguageCode; } }
