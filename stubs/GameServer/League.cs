@@ -5,7 +5,7 @@
 // tests may also call to end the week at once. Closing ranks each group, moves its top (promote) players up a class
 // and its bottom (degrade) places of the full group down one, and keeps the results until the next close, so that
 // each player may take the week's reward (LeagueWeeklyRewardData by class and rank) once; until then the ranking
-// tells that player the closed week's end, which the client takes for the reward's time.
+// tells that player the closed week's class, table and end, which the client takes for the reward's time.
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -42,6 +42,7 @@ namespace GameServer
 		public int UpdateClass;
 		public int Rank;
 		public JArray RankInfo;
+		public List<LeagueEntry> Table;
 		public bool Taken;
 	}
 
@@ -108,7 +109,7 @@ namespace GameServer
 				{
 					var player = table[i].Player;
 					int updateClass = i < (int)info["promote"] ? player.LeagueClass + 1 : i >= members - (int)info["degrade"] ? player.LeagueClass - 1 : player.LeagueClass;
-					ClosedWeek[player.objectID] = new LeagueResult { LeagueClass = player.LeagueClass, UpdateClass = updateClass, Rank = i, RankInfo = rankInfo };
+					ClosedWeek[player.objectID] = new LeagueResult { LeagueClass = player.LeagueClass, UpdateClass = updateClass, Rank = i, RankInfo = rankInfo, Table = table };
 					player.LeagueClass = updateClass;
 					// The leader card stands for one week.
 					player.Lead(null);
@@ -163,8 +164,12 @@ namespace GameServer
 
 			server.Add("LeagueWeeklyGetRank", call => {
 				var entry = world.EntryOf(call.Player);
+				// until the player takes the closed week's reward, that week's class, table and end
+				LeagueResult result = null;
+				world.ClosedWeek?.TryGetValue(call.Player.objectID, out result);
+				bool closed = result != null && !result.Taken;
 				var ranking = new JArray();
-				foreach (var e in world.LeagueTable(entry))
+				foreach (var e in closed ? result.Table : world.LeagueTable(entry))
 				{
 					var row = JObject.FromObject(e.Player.User());
 					row["updatedAt"] = e.UpdatedAt;
@@ -177,9 +182,7 @@ namespace GameServer
 					while (i < 5) row["music" + ++i + "ID"] = -1;
 					ranking.Add(row);
 				}
-				LeagueResult result = null;
-				world.ClosedWeek?.TryGetValue(call.Player.objectID, out result);
-				return new { leagueClass = entry.LeagueClass, endAt = result != null && !result.Taken ? world.ClosedAt : world.WeekEnd, ranking };
+				return new { leagueClass = closed ? result.LeagueClass : entry.LeagueClass, endAt = closed ? world.ClosedAt : world.WeekEnd, ranking };
 			});
 
 			server.Add("LeagueWeeklyGetReward", call => {

@@ -24,7 +24,8 @@ namespace Game.Tests
 				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.SelectMusic, 30), host.Screen());
 				host.Settle();
 				host.Tap("button#4");
-				host.Tap("toggle");
+				host.Tap("1");
+				host.Tap("0");
 				Assert.True(host.Shows("No record yet"), host.Screen());
 
 				host.Tap("btnStart");
@@ -51,7 +52,11 @@ namespace Game.Tests
 				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.SelectMusic, 30), host.Screen());
 				host.Settle();
 				host.Tap("button#4");
-				Assert.True(host.Shows(score), host.Screen());
+				Assert.True(host.Shows(score) && host.Screen().Contains("[0 (on)]"), host.Screen());
+				// its world ranking: the player's own row
+				host.Tap("recordBase");
+				var row = "(RankingItem): \"" + player.nickname + "\" \"" + score + "\"";
+				Assert.True(host.RunUntil(() => host.Screen().Contains(row)), host.Screen());
 			}
 			finally
 			{

@@ -121,10 +121,7 @@ namespace Game.Tests
 				host.Tap("continue");
 				Assert.True(host.RunUntil(() => !play.IsPaused && play.Sequencer.Tick > tick, 5), host.Screen());
 
-				// The scene's layout is blank: the lanes' area is set to the whole screen, where each lane's collider
-				// is a unit square at its centre, so that a finger at the centre is on the first lane.
-				var corner = NGUIPosition.TouchPosToNGUILocalPos(Vector2.zero);
-				play.TouchTrackArea = new Rect(corner.x, corner.y, -2f * corner.x, -2f * corner.y);
+				// each lane's collider is a unit square at the screen's centre, so that a finger there is on the first lane
 				var centre = new Vector2(Screen.width / 2, Screen.height / 2);
 				IngameView.Note hit = null, miss = null;
 				for (int i = 0; i < play.Notes.Count; i++)
@@ -145,7 +142,7 @@ namespace Game.Tests
 
 				Assert.True(host.RunUntil(() => host.Shows("Watch an ad to continue?"), 30), host.Screen());
 				host.Tap("giveUp");
-				Assert.True(host.Shows("retry") && host.Shows("lobby") && !host.Shows("giveUp"), host.Screen());
+				Assert.True(host.Shows("retry") && host.Shows("lobby") && !host.Shows("giveUp") && !host.Shows("Watch an ad to continue?"), host.Screen());
 				host.Tap("lobby");
 				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby, 30), host.Screen());
 				// the stage cost a headphone and, failed, left no record

@@ -17,5 +17,9 @@ namespace com.quaretra.project.Const
 		/// 스토어 가격을 알 수 없을 때 가격 앞에 붙이는 통화 기호.
 		/// </summary>
 		public const int GAMESTORE001 = 9001;
+		/// <summary>
+		/// 난이도 이름. 여기에 Difficult 값을 더한다.
+		/// </summary>
+		public const int DIFFICULT = 9101;
 	}
 }

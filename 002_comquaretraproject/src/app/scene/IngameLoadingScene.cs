@@ -64,13 +64,17 @@ namespace com.quaretra.project.app.scene
 			{
 				sceneView.ShowSyncLayout(!TutorialControl.IsCompleted);
 			}
+			else if (GameControl.PLAYMODE_TYPE.HiddenGame == GameControl.PlayMode)
+			{
+				sceneView.ShowHiddenLayout(GameControl.SelectedHiddenGame.LoadingImagePath);
+			}
 			else
 			{
 				sceneView.ShowNormalLayout();
 			}
 			sceneView.MusicName.text = music.MusicName;
 			sceneView.GroupName.text = music.DisplayGroupName;
-			sceneView.Difficult.text = difficult.ToString();
+			sceneView.Difficult.text = LocaleControl.GetString(Const.STRING.DIFFICULT + (int)difficult);
 
 			SetStateStageStart();
 		}

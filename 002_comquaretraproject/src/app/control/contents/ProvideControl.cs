@@ -71,7 +71,8 @@ namespace com.quaretra.project.app.control.contents
 				this.raw = raw;
 				// 카드 팩이면 나온 카드들, 그 밖의 보상이면 빈 목록.
 				Cards = raw.context.ToObject<List<Card>>();
-				if (IsOpened)
+				// 리그 추월 헤드폰은 결과 화면이 "헤드폰 획득" 팝업을 닫을 때 더한다.
+				if (IsOpened && !raw.tag.Contains("leagueGiftHeadPhone"))
 					AddToAccount(this);
 			}
 
