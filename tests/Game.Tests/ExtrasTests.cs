@@ -1,4 +1,5 @@
 using com.quaretra.project.app.control;
+using com.quaretra.project.app.control.contents;
 using com.quaretra.project.app.view.popup;
 using com.quaretra.project.app.view.scene;
 using System.Linq;
@@ -70,6 +71,8 @@ namespace Game.Tests
 			Harness.WaitOutDayEnd();
 			var world = Harness.Server.World;
 			world.EndWeek();
+			NewPlayer.ToLobby(out var other).Quit();
+			world.AddLeagueScore(other, 1, 1, GameServer.World.Now());
 			var host = NewPlayer.ToLobby(out var player);
 			try
 			{
@@ -100,8 +103,17 @@ namespace Game.Tests
 				world.EndWeek();
 				int diamonds = player.diamond;
 				host.Tap("btnMenu");
+				// the other player overtaken: the moved-up popup, then the headphones received, counted once
+				var row = "(RankingItem): \"" + player.nickname + "\"";
+				Assert.True(host.RunUntil(() => host.Find<LeagueRankingReversalPopup>() != null && host.Screen().Contains(row), 30), host.Screen());
+				host.Tap("btnOk");
+				Assert.True(host.RunUntil(() => host.Find<GiveHeadphonePopup>() != null && host.Screen().Contains(row), 30), host.Screen());
+				host.Tap("btnOk");
+				Assert.Equal(player.headphone + player.freeHeadphone, UserControl.Headphone);
+				// the closed week's ranking: its class, the player's row
 				Assert.True(host.RunUntil(() => host.Find<LeagueRankingPopup>() != null, 30), host.Screen());
 				host.Settle();
+				Assert.True(host.Shows("Class A") && host.Screen().Contains(row), host.Screen());
 				host.Tap("btnOk");
 				Assert.True(host.Find<LeagueResultPopup>() != null && host.Shows("Class B"), host.Screen());
 				host.Tap("btnOk");
