@@ -95,9 +95,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A play by touches on the first lane: paused and resumed, a note touched in time is judged, the next of the lane
-		/// let pass is missed; when the gauge runs out the continue popup asks, and giving up ends in the game-over
-		/// popup, whose lobby button leaves the play.
+		/// A play by touches on the last lane: paused and resumed, a note touched in time at its lane's centre is judged super
+		/// perfect, the next of the lane let pass is missed; when the gauge runs out the continue popup asks, and giving up
+		/// ends in the game-over popup, whose lobby button leaves the play.
 		/// </summary>
 		[Fact]
 		public void PlayByTouchesJudgesAHitAndAMiss()
@@ -121,22 +121,24 @@ namespace Game.Tests
 				host.Tap("continue");
 				Assert.True(host.RunUntil(() => !play.IsPaused && play.Sequencer.Tick > tick, 5), host.Screen());
 
-				// each lane's collider is a unit square at the screen's centre, so that a finger there is on the first lane
-				var centre = new Vector2(Screen.width / 2, Screen.height / 2);
+				// the last lane (channel 12): a finger where its note meets the judgement arc, in screen pixels (at the
+				// reference resolution an NGUI unit, from the screen's centre), is on that lane's collider, at its centre
 				IngameView.Note hit = null, miss = null;
 				for (int i = 0; i < play.Notes.Count; i++)
 				{
 					var note = play.Notes[i];
-					if (note.ChannelId != 0) continue;
+					if (note.ChannelId != IngameView.TRACK_MAX_NUM - 1) continue;
 					if (hit == null) hit = note;
 					else if (miss == null) miss = note;
 				}
 				Assert.True(host.RunUntil(() => play.Sequencer.Sec >= hit.SecCali - 0.03f, 10), host.Screen());
-				Input.SetTouches(new Touch { fingerId = 1, position = centre, phase = TouchPhase.Began });
+				var sphere = play.Renderer.NoteSphere;
+				var at = sphere.Center + (hit.PosCali2d - sphere.Center) / hit.PosCaliAccel01 + new Vector2(Screen.width / 2, Screen.height / 2);
+				Input.SetTouches(new Touch { fingerId = 1, position = at, phase = TouchPhase.Began });
 				host.Step();
-				Input.SetTouches(new Touch { fingerId = 1, position = centre, phase = TouchPhase.Ended });
+				Input.SetTouches(new Touch { fingerId = 1, position = at, phase = TouchPhase.Ended });
 				host.Step();
-				Assert.True(hit.Judge != IngameView.JUDGEMENT.None && hit.Judge != IngameView.JUDGEMENT.Miss && host.Shows(hit.Judge.ToString()), host.Screen());
+				Assert.True(hit.Judge == IngameView.JUDGEMENT.SuperPerfect && host.Shows(hit.Judge.ToString()), host.Screen());
 				Assert.True(host.RunUntil(() => miss.Judge != IngameView.JUDGEMENT.None, 10), host.Screen());
 				Assert.Equal(IngameView.JUDGEMENT.Miss, miss.Judge);
 
