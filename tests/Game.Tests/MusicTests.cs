@@ -40,8 +40,10 @@ namespace Game.Tests
 				Assert.NotNull(host.Find<NewRecordPopup>());
 				Assert.True(host.Shows("Blue Wind") && host.Shows(score), host.Screen());
 				host.Tap("btnOk");
+				// the unlock mission's music opened, then the day's challenge headphone and the clear's rhythm points: each closed before the menu under them
+				Assert.True(host.Shows("Blue Wind is unlocked"), host.Screen());
+				host.Tap("btnOk");
 				Assert.True(host.Shows("You received a reward"), host.Screen());
-				// the day's challenge headphone, then the clear's rhythm points: each closed before the menu under them
 				for (int i = 0; i < 3 && host.Shows("You received a reward"); i++) host.Tap("btnOk");
 
 				// back through the lobby to the selection, where the record now shows
