@@ -93,7 +93,7 @@ namespace UnityEngine.UI
 
 	/// <summary>
 	/// A toggle: a tap turns it over. In a group (a ToggleGroup on its parent, where a prefab's toggle points its group),
-	/// one turned on turns the others off first, and the one on stays on unless the group allows switching off.
+	/// one turned on turns the others off first, and the one on stays on.
 	/// </summary>
 	public class Toggle : Selectable, IPointerClickHandler
 	{
@@ -103,15 +103,13 @@ namespace UnityEngine.UI
 
 		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
-		public ToggleGroup group { get { return transform.parent ? transform.parent.GetComponent<ToggleGroup>() : null; } }
-
 		public bool isOn
 		{
 			get { return on; }
 			set
 			{
-				var g = IsActive() ? group : null;
-				if (on == value || (!value && g && !g.allowSwitchOff && !g.Toggles.Any(t => t != this && t.on))) return;
+				var g = IsActive() && transform.parent ? transform.parent.GetComponent<ToggleGroup>() : null;
+				if (on == value || (!value && g && !g.Toggles.Any(t => t != this && t.on))) return;
 				on = value;
 				if (on && g) foreach (var t in g.Toggles.Where(t => t != this)) t.isOn = false;
 				onValueChanged.Invoke(on);
@@ -127,8 +125,6 @@ namespace UnityEngine.UI
 	/// <summary>A toggle group: the toggles under its object, one on at a time.</summary>
 	public class ToggleGroup : UIBehaviour
 	{
-		public bool allowSwitchOff { get; set; }
-
 		internal IEnumerable<Toggle> Toggles { get { return transform.Children().Select(c => c.GetComponent<Toggle>()).Where(t => t); } }
 	}
 

@@ -178,14 +178,7 @@ namespace Game.Tests
 			try
 			{
 				host.Start();
-				NewPlayer.ToTitle(host);
-				host.Tap("mainBase");
-				host.Tap("btnOk");
-				var nickname = Harness.NewNickname();
-				host.Type(nickname);
-				host.Tap("btnOk");
-				host.Tap("btnOk#2");
-				Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Profile picture"), 30), host.Screen());
+				var nickname = NewPlayer.ToProfileQuestion(host);
 				var player = world.FindPlayer(nickname);
 				Assert.InRange(player.tutorialStep, 0, GameServer.World.StarterPackStep - 1);
 				int cards = player.Cards.Count;

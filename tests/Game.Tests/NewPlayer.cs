@@ -17,14 +17,7 @@ namespace Game.Tests
 			var server = Harness.Server;
 			var host = new UnityPlayer.Host();
 			host.Start();
-			ToTitle(host);
-			host.Tap("mainBase");
-			host.Tap("btnOk");
-			var nickname = Harness.NewNickname();
-			host.Type(nickname);
-			host.Tap("btnOk");
-			host.Tap("btnOk#2");
-			Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Profile picture"), 30), host.Screen());
+			var nickname = ToProfileQuestion(host);
 			host.Tap("0");
 			host.Tap("btnOk");
 			OpenCardPack(host);
@@ -35,6 +28,20 @@ namespace Game.Tests
 			player = server.World.FindPlayer(nickname);
 			Assert.NotNull(player);
 			return host;
+		}
+
+		/// <summary>From the first scene to the Lobby under a new nickname, where the tutorial asks for a profile picture; the nickname.</summary>
+		public static string ToProfileQuestion(UnityPlayer.Host host)
+		{
+			ToTitle(host);
+			host.Tap("mainBase");
+			host.Tap("btnOk");
+			var nickname = Harness.NewNickname();
+			host.Type(nickname);
+			host.Tap("btnOk");
+			host.Tap("btnOk#2");
+			Assert.True(host.RunUntil(() => SceneControl.SceneId == SceneControl.SCENE_TYPE.Lobby && host.Shows("Profile picture"), 30), host.Screen());
+			return nickname;
 		}
 
 		/// <summary>From the first scene to the title's start: the language (English), the terms of use and the privacy policy, the download.</summary>
