@@ -17,6 +17,8 @@ namespace Game.Tests
 		{
 			OpenInfo(host);
 			host.Tap("buttons#3");
+			// the first step shows its description, not the inputs or the confirmation
+			Assert.False(host.Shows("input") || host.Shows("BtnYes"), host.Screen());
 			host.Tap("btnRegister");
 			host.Type("no mail", "input");
 			host.Type(password, "input#2");
@@ -155,6 +157,8 @@ namespace Game.Tests
 				OpenInfo(host);
 				Assert.True(host.Shows(account.nickname) && host.Shows(email), host.Screen());
 				host.Tap("btnLeave");
+				// the warning first, the password inputs after its OK
+				Assert.False(host.Shows("input"), host.Screen());
 				host.Tap("btnOk");
 				host.Type("wrong123", "input");
 				host.Type("wrong123", "input#2");

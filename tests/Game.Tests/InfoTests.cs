@@ -22,6 +22,9 @@ namespace Game.Tests
 				host.Tap("btnEdit");
 				host.Tap("btnProfile");
 				host.Tap("2");
+				host.Tap("2");
+				// one picture on at a time: the tutorial's goes off, the chosen one stays on when tapped again
+				Assert.True(host.Screen().Contains("[0 (off)]") && host.Screen().Contains("[2 (on)]"), host.Screen());
 				host.Tap("btnOk");
 				// the third profile picture: artist 3
 				Assert.Equal((short?)3, player.profileImage);

@@ -26,7 +26,9 @@ namespace Game.Tests
 				host.Tap("button#4");
 				host.Tap("1");
 				host.Tap("0");
-				Assert.True(host.Shows("No record yet"), host.Screen());
+				// the chosen difficulty tapped again stays on
+				host.Tap("0");
+				Assert.True(host.Shows("No record yet") && host.Screen().Contains("[0 (on)]"), host.Screen());
 
 				host.Tap("btnStart");
 				Assert.True(host.RunUntil(() => host.Find<IngameView>() != null, 30), host.Screen());

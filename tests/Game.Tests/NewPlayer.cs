@@ -62,7 +62,7 @@ namespace Game.Tests
 		/// <summary>A card pack in the card get popup (the tutorial's starter pack: three groups of ten cards): a tap opens the pack, then each group is opened and passed.</summary>
 		public static void OpenCardPack(UnityPlayer.Host host, int groups = 3)
 		{
-			Assert.True(host.RunUntil(() => host.Shows("button")), host.Screen());
+			Assert.True(host.RunUntil(() => host.Shows("button"), 30), host.Screen());
 			host.Wait(1);
 			host.Tap("button");
 			for (int i = 0; i < groups; i++)

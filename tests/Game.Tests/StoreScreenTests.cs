@@ -109,7 +109,8 @@ namespace Game.Tests
 				host.Tap("3");
 				host.Tap("0#2");
 				host.Tap("btnGift");
-				Assert.True(host.Shows("Send a gift"), host.Screen());
+				// the nickname step, without the confirmation's price
+				Assert.True(host.Shows("Send a gift") && !host.Shows("Send this gift?"), host.Screen());
 				host.Type("nobody_here");
 				host.Tap("btnOk");
 				Assert.True(host.Shows("No player has this nickname"), host.Screen());
