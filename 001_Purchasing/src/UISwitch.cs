@@ -183,7 +183,7 @@ public class UISwitch : MonoBehaviour
     }
 
     protected void UpdateColor(Color c, bool body) {
-        {
+        if (ButtonWidgets != null) {
             int i = 0, len = ButtonWidgets.Length;
             for (; i < len;) {
                 var wd = ButtonWidgets[i];
@@ -206,7 +206,7 @@ public class UISwitch : MonoBehaviour
             }
         }
 
-        if (body) {
+        if (body && ChkWidgets != null) {
             int i = 0, len = ChkWidgets.Length;
             for (; i < len;) {
                 var wd = ChkWidgets[i];
