@@ -247,6 +247,7 @@ namespace com.quaretra.project.app.control
 			builder.Replace("\\", "/");
 			
 			if (false == builder.ToString().Contains("http://")) { builder.Replace("http:/", "http://"); }
+			if (false == builder.ToString().Contains("https://")) { builder.Replace("https:/", "https://"); }
 
 			return builder.ToString();
 		}
