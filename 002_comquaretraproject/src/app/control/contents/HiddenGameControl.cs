@@ -33,6 +33,7 @@ namespace com.quaretra.project.app.control.contents {
 			IsOpened = true;
 			Map = new Dictionary<short, Data> (Storage<short, HiddenGameData>.Count);
 			var openedMusicCodes = new HashSet<short> ();
+			var openedSeqKeys = new HashSet<string> ();
 			var node = Storage<short, HiddenGameData>.First;
 			while (node != null) {
 				KeyValuePair<short, HiddenGameData> pair = node.Value;
@@ -42,15 +43,18 @@ namespace com.quaretra.project.app.control.contents {
 				// only once.
 				Map.Add (pair.Key, data);
 				//---
-				if (openedMusicCodes.Contains (data.MusicCode)) {
+				bool musicOpened = openedMusicCodes.Contains (data.MusicCode);
+				if (!openedSeqKeys.Add (data.MusicCode + ":" + data.ForceDifficult)) {
 					continue;
 				}
 				openedMusicCodes.Add (data.MusicCode);
 				//---
 				MusicControl.Data musicData = MusicControl.GetData (data.MusicCode);
 				if (musicData != null) {
-					AssetControl.AddDownloadPath (musicData.ImagePath);
-					AssetControl.AddDownloadPath (musicData.SoundDownloadPath);
+					if (!musicOpened) {
+						AssetControl.AddDownloadPath (musicData.ImagePath);
+						AssetControl.AddDownloadPath (musicData.SoundDownloadPath);
+					}
 					// With no forced difficulty every sequence file is needed, because the player
 					// may pick any level.
 					if (data.ForceDifficult == null) {
