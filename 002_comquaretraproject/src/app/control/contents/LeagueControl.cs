@@ -479,9 +479,10 @@ namespace com.quaretra.project.app.control.contents
                     // so callers must handle null as well as a list.
                     if ((null != list) && (0 < list.Count))
                     {
-                        // length counts null entries too, so the headphone credit and the tracked
-                        // quantity can exceed takeList.Count.
+                        // length counts null entries too; the headphone credit and the tracked
+                        // quantity are the summed gift quantities of the non-null entries.
                         int length = list.Count;
+                        int quantity = 0;
                         takeList = new List<LeagueTakeHeadphone>();
                         
                         for (int i = 0; i < length; ++i)
@@ -494,10 +495,11 @@ namespace com.quaretra.project.app.control.contents
                             }
 
                             takeList.Add(new LeagueTakeHeadphone(raw));
+                            quantity += raw.quantity;
                         }
 
                         // Add Free Headphone
-                        UserControl.FreeHeadphone += length;
+                        UserControl.FreeHeadphone += quantity;
 
                         // Tapjoy Track - Event(ID) : 리그-순위밀리기
                         // 01_economy
@@ -505,7 +507,7 @@ namespace com.quaretra.project.app.control.contents
                         // |- normal
                         // ||- quantity : 헤드폰 수
 
-                        TapjoyControl.TrackEvent("01_economy", "07_earnHeadphone", "normal", null, "quantity", length, "FREE_leagueFallAstern", length);
+                        TapjoyControl.TrackEvent("01_economy", "07_earnHeadphone", "normal", null, "quantity", quantity, "FREE_leagueFallAstern", quantity);
                     }
 
                     if (null != callback)
