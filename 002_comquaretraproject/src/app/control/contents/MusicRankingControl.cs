@@ -120,6 +120,12 @@ namespace com.quaretra.project.app.control.contents
             RankingCommand.getWorldRecord(
                 (handle, list) =>
                 {
+                    if (CancellableSignal.IsCanceled(signal))
+                    {
+                        LoadingIndicator.Complete();
+                        return;
+                    }
+
                     if (handle.isSucceed)
                     {
                         if (musicRankType == MusicRank.Type.Full)
