@@ -233,10 +233,8 @@ namespace com.quaretra.project.app.control.contents
 
 					if( isOpened)
 					{
-						// The value stored per code is the position inside its folder, not the
-						// absolute index in DisplayList; the first music of every opened folder
-						// maps to 0.
-						int displayIndex = 0;
+						// The value stored per code is the absolute index in DisplayList.
+						int displayIndex = DisplayList.Count;
 						for( int j = 0; j < groupMusicList.Count; ++j)
 						{
 							MusicControl.Data musicData = groupMusicList[j];
@@ -267,7 +265,7 @@ namespace com.quaretra.project.app.control.contents
 				
 				if( isOpened)
 				{
-					int displayIndex = 0;
+					int displayIndex = DisplayList.Count;
 					for( int i = 0; i < lockedMusicList.Count; ++i)
 					{
 						MusicControl.Data musicData = lockedMusicList[i];
