@@ -685,14 +685,15 @@ namespace com.quaretra.project.app.control.contents
 					if (nextChargeTic <= ms) // 즉시 업데이트 조건
 					{
 						// eachMs always equals HeadphoneChargeTermMs (300000); chargeCount counts
-						// whole terms elapsed since the last charge. Example: 720000 ms elapsed
-						// gives 2 tickets, with 120000 ms carried over.
+						// whole terms elapsed since the last charge, up to the room left below
+						// MaxRechagableHeadphone. Example: 720000 ms elapsed gives 2 tickets, with
+						// 120000 ms carried over.
 						var eachMs = nextChargeTic - LastHeadphoneChargeMs;
 						var totalMs = ms - LastHeadphoneChargeMs; // 마지막 이벤트 틱 이후
-						var chargeCount = (int)(totalMs / eachMs);
+						var chargeCount = (int)Math.Min(totalMs / eachMs, MaxRechagableHeadphone - Headphone);
 
-						// The full chargeCount is added even when it pushes the total past
-						// MaxRechagableHeadphone; this step does not clamp the total to the cap.
+						// chargeCount is limited so that the refill never pushes the total past
+						// MaxRechagableHeadphone.
 						var totalCount = Headphone + chargeCount;
 						FreeHeadphone += chargeCount;
 						// Below the cap, the last charge time is moved back by the leftover
