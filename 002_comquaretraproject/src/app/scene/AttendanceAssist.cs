@@ -486,6 +486,9 @@ namespace com.quaretra.project.app.scene
                                 });
                             }, tag);
                             break;
+                        default:
+                            OpenExceptionPopup();
+                            break;
                     }
                 }, string.Empty, false);
             }
