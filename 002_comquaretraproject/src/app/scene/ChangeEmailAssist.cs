@@ -276,8 +276,8 @@ namespace com.quaretra.project.app.scene
 			LoadingIndicator.Active();
 			LoginControl.ChangeEmail( inputEmail.text, inputPassword.text, ( API_RESULT result ) => {
 				LoadingIndicator.Complete();
-				// Only these four results are handled; any other result leaves the hidden popup
-				// closed, and Complete is not called.
+				// Four results get their own popup; any other result brings the hidden popup back
+				// with the password cleared.
 				switch ( result ) {
 					case API_RESULT.Ok: {
 						// 성공
@@ -306,6 +306,11 @@ namespace com.quaretra.project.app.scene
 							pop.Show();
 							inputPassword.text = string.Empty;
 						} );
+					} break;
+
+					default: {
+						pop.Show();
+						inputPassword.text = string.Empty;
 					} break;
 				}
 			} );
