@@ -192,7 +192,7 @@ namespace com.quaretra.project.app.scene
 					// and the hidden popup is not shown again.
 					default: {
 						// 예외처리
-						ApiExceptControl.Except( default( API_RESULT ), null );
+						ApiExceptControl.Except( result, null );
 					} break;
 				}
 			} );
@@ -270,7 +270,7 @@ namespace com.quaretra.project.app.scene
 					case API_RESULT.NotLogin:
 					default: {
 						// 예외처리
-						ApiExceptControl.Except( default( API_RESULT ), null );
+						ApiExceptControl.Except( result, null );
 					} break;
 				}
 			} );
