@@ -173,10 +173,14 @@ namespace com.quaretra.project.app.scene
 			UserControl.ChangeProfileImage(artistData, delegate (API_RESULT result)
 			{
 				LoadingIndicator.Complete();
-				// On any result other than Ok the callback is never called.
+				// On any result other than Ok the callback reports failure with the previous code.
 				if (result == API_RESULT.Ok)
 				{
 					this.Complete(true, artistData.Code);
+				}
+				else
+				{
+					this.Complete(false, this.prevArtistCode);
 				}
 			});
 		}
