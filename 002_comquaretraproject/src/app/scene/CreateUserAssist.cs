@@ -267,11 +267,15 @@ namespace com.quaretra.project.app.scene {
             LoadingIndicator.Active();
             control.contents.LeagueControl.GetRank( (control.based.API_RESULT result) => {
                 LoadingIndicator.Complete();
-                // Only Ok calls back. On any other result the callback never runs, and the input
-                // popup stays hidden.
+                // Only Ok reports true. The nickname is already saved, so any other result shows
+                // the exception popup and asks again.
                 switch( result ) {
             	case control.based.API_RESULT.Ok: {
                         if (callback != null) callback(true);
+                    }
+                    break;
+                default: {
+                        this.OpenExceptionPopup((bool isOk) => this.RequestLeagueGetRank(callback));
                     }
                     break;
                 }
