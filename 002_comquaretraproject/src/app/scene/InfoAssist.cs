@@ -293,8 +293,7 @@ namespace com.quaretra.project.app.scene
         {
             // Index 0 maps to quality -1 and every other index maps to 0, so only two quality
             // values can be stored from here. OnInfoOption passes Setting.Quality back as
-            // graphicIndex unchanged, so the index written and the value read are not the same
-            // scale.
+            // graphicIndex unchanged, and InfoOptionView turns a negative value into index 0.
             int graphic = index == 0 ? -1 : 0;
             if (graphic != Setting.Quality)
             {
@@ -370,9 +369,9 @@ namespace com.quaretra.project.app.scene
                         break;
                     default:
                         {
-                            // On failure the info popup stays hidden, because Show is not called
-                            // on this path.
+                            // On failure the info popup is shown again.
                             LoadingIndicator.Complete();
+                            infoPopup.Show();
                         }
                         break;
                 }
