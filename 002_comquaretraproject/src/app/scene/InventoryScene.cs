@@ -683,11 +683,10 @@ namespace com.quaretra.project.app.scene
 
         private void ClearMaterialCardItem()
         {
-            for (int i = 0; i < displayCardList.Count; i++)
+            for (int i = 0; i < materialCardItemList.Count; i++)
             {
-                // Only cards currently in displayCardList lose their material flag; a registered
-                // card no longer displayed would keep IsMaterial true.
-                displayCardList[i].IsMaterial = false;
+                // Every registered material loses its flag, whether or not it is still displayed.
+                materialCardItemList[i].IsMaterial = false;
             }
             materialCardItemList.Clear();
         }
