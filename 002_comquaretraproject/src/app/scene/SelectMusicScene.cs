@@ -526,13 +526,18 @@ namespace com.quaretra.project.app.scene
       {
         int musicIndex = SelectMusicControl.FindMusicIndex(GameControl.SelectedMusicCode);
         // The selected code may sit inside a folder that is currently collapsed, or be absent
-        // under the current sort. The slots are rebuilt once and the lookup is repeated. After the
-        // rebuild the index is used without another -1 check.
+        // under the current sort. The slots are rebuilt once and the lookup is repeated. If it is
+        // still absent after the rebuild, the selection is cleared.
         if (-1 == musicIndex)
         {
           this.UpdateSlots();
           this.UpdateMusicList();
           musicIndex = SelectMusicControl.FindMusicIndex(GameControl.SelectedMusicCode);
+          if (-1 == musicIndex)
+          {
+            this.DeselectMusic(false);
+            return;
+          }
         }
 
         SelectMusicControl.Slot slot = SelectMusicControl.DisplayList[musicIndex];
@@ -543,11 +548,9 @@ namespace com.quaretra.project.app.scene
         int generation = SceneControl.Generation;
         MusicRankingControl.LoadRankData(musicData.Code, false, MusicRank.Type.Summary, (MusicRankingControl.Data rankData) =>
         {
-          // When the scene has changed, the record views are left alone, but the preview is still
-          // started for the music picked before the change.
+          // When the scene has changed, the record views are left alone and no preview is started.
           if (SceneControl.Generation != generation)
           {
-            preview.PlayPreview(musicData);
             return;
           }
 
