@@ -223,7 +223,7 @@ namespace com.quaretra.project.app.scene
 					popup.Show();
 				});
 			}
-			else if (otherUser == null)
+			else if (otherUser == null || otherUser.nickname != input_User.text)
 			{
 				popup.Hide();
 
@@ -471,6 +471,9 @@ namespace com.quaretra.project.app.scene
                             callback();
                         }
                     });
+					break;
+				default:
+					NoticeErrorResult(callback);
 					break;
 			}
 		}
