@@ -58,11 +58,15 @@ namespace com.quaretra.project.app.scene
 
 				switch (result)
 				{
-					// On any other result the flow stops here and the completion callback is never
-					// invoked.
+					// On any other result no popup is shown and the flow completes directly.
 					case API_RESULT.Ok:
 						{
 							OpenTakeHeadphonePopup(array);
+						}
+						break;
+					default:
+						{
+							Complete();
 						}
 						break;
 				}
