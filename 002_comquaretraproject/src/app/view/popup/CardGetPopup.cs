@@ -90,10 +90,14 @@ namespace com.quaretra.project.app.view.popup {
 			isNext = false;
 			HideAll();
 
-			// Shuffles the reveal order by sorting three times with a random comparer; the
-			// comparer is inconsistent, so the order varies from run to run.
-			for (int i = 0; i < 3; i++)
-				param.itemParams.Sort((l, r) => { return Random.Range(-1, 2); });
+			// Shuffles the reveal order with a random swap pass, so the order varies from run
+			// to run.
+			for (int i = param.itemParams.Count - 1; i > 0; i--) {
+				int j = Random.Range(0, i + 1);
+				var tmp = param.itemParams[i];
+				param.itemParams[i] = param.itemParams[j];
+				param.itemParams[j] = tmp;
+			}
 
 			// An itemSpriteIndex of -1 means no pack sprite, so the single-card layout is used
 			// even for Normal or Premium.
