@@ -126,6 +126,7 @@ namespace com.quaretra.project.app.view.popup
 			IconName = p.icon;
 			TitleString = p.title;
 			MessageString = p.message;
+			MessageVisible = true;
 			
 			BtnCancelVisible = false;
 			BtnOkVisible = true;
