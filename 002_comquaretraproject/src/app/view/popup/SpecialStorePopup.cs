@@ -40,7 +40,8 @@ namespace com.quaretra.project.app.view.popup
 			{
 				item.BindEvent<sub.SpecialStoreItem.EVENT>(sub.SpecialStoreItem.EVENT.Detail, (evt, arg) =>
 				{
-					if (param.detailClickedCallback != null) param.detailClickedCallback(this);
+					Params current = paramBuffer as Params;
+					if (current != null && current.detailClickedCallback != null) current.detailClickedCallback(this);
 				});
 			}
 		}
