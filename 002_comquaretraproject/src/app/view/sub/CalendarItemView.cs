@@ -234,7 +234,13 @@ namespace com.quaretra.project.app.view.sub
 		private void RefreshReward(Params p)
 		{
 			// アイコンがない
-			if (p.iconDownloadPath == null) { return; }
+			if (p.iconDownloadPath == null)
+			{
+				reward.gameObject.SetActive(false);
+				rewardText.gameObject.SetActive(false);
+				badge.gameObject.SetActive(false);
+				return;
+			}
 
 			// 再表示
 			reward.gameObject.SetActive(true);
