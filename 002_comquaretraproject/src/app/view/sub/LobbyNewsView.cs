@@ -132,9 +132,9 @@ namespace com.quaretra.project.app.view.sub
 			// The prefab is enabled only while it is copied, so the clones start active while the
 			// template stays hidden.
 			this.dotPrefab.SetActive(true);
-			// The list is replaced before ClearDots, so ClearDots always sees it empty and never
-			// destroys earlier dots.
-			this.dots = new List<UnityEngine.UI.Image>();
+			// ClearDots destroys earlier dots before the new set is built.
+			if(null == this.dots)
+				this.dots = new List<UnityEngine.UI.Image>();
 			this.ClearDots();
 			var mod = newsCount % 2;
 			var devide = ( newsCount >> 1 ) + mod;
@@ -166,7 +166,7 @@ namespace com.quaretra.project.app.view.sub
 				var dot = this.dots[i];
 				if(null != dot)
 				{
-					UnityEngine.Object.Destroy(dot);
+					UnityEngine.Object.Destroy(dot.gameObject);
 				}
 			}
 			this.dots.Clear();
