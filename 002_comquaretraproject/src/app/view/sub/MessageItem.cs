@@ -84,6 +84,8 @@ namespace com.quaretra.project.app.view.sub
 
         private bool isDestroy = false;
 
+        private int dataVersion = 0;
+
         /// <summary>
         /// Cells are reused, so every visible element is reset here from the new Params.
         /// </summary>
@@ -117,12 +119,13 @@ namespace com.quaretra.project.app.view.sub
             btnDetail.interactable = true;
 
             // An already expired message skips the countdown and is shown disabled at once.
+            int version = ++dataVersion;
             DateTime now = p.timeFunc();
             if( now < p.expiredTime)
             {
-                // The task ends itself once the cell is destroyed or this object compares equal to
-                // null, so a countdown never touches a dead view.
-                CoroutineTaskManager.AddTask( RemainingTimeTask( new CancellableSignal( () => null == this || this.isDestroy, null, 1), p));
+                // The task ends itself once the cell is destroyed, rebound to new data or this object
+                // compares equal to null, so a countdown never touches a dead or reused view.
+                CoroutineTaskManager.AddTask( RemainingTimeTask( new CancellableSignal( () => null == this || this.isDestroy || version != this.dataVersion, null, 1), p));
             }
             else
             {
