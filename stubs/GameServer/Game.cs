@@ -66,7 +66,7 @@ namespace GameServer
 			int max = (int)Config(MaxRechargeableHeadphone);
 			if (player.headphone + player.freeHeadphone >= max || player.lastHeadphoneCharge + term > now) return;
 			long elapsed = now - player.lastHeadphoneCharge;
-			Grant(player, Item.FreeHeadphone, (int)(elapsed / term), null);
+			Grant(player, Item.FreeHeadphone, (int)Math.Min(elapsed / term, max - player.headphone - player.freeHeadphone), null);
 			player.lastHeadphoneCharge = player.headphone + player.freeHeadphone < max ? now - elapsed % term : now;
 		}
 
