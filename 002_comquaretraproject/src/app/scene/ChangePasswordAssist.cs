@@ -226,8 +226,8 @@ namespace com.quaretra.project.app.scene
 			LoginControl.ChangePassword(inputPassword.text, inputNewPassword.text, delegate (API_RESULT result)
 			{
 				LoadingIndicator.Complete();
-				// Only Ok and InvalidPassword are handled; any other result leaves the popup
-				// hidden and Complete is not called.
+				// Ok and InvalidPassword get their own popup; any other result shows the hidden
+				// popup again.
 				switch (result)
 				{
 				case API_RESULT.Ok:
@@ -246,6 +246,9 @@ namespace com.quaretra.project.app.scene
 						// are kept for another try.
 						inputPassword.text = string.Empty;
 					});
+					break;
+				default:
+					pop.Show();
 					break;
 				}
 			});
