@@ -197,8 +197,7 @@ namespace com.quaretra.project.app.scene
 			UserControl.Leave( true, inputPassword.text, ( result ) =>
 			{
 				LoadingIndicator.Complete();
-				// Results other than Ok and AuthFailed leave the popup hidden with nothing
-				// reopened.
+				// Results other than Ok and AuthFailed show the popup again as it was.
 				switch ( result )
 				{
 				case API_RESULT.Ok: 
@@ -217,6 +216,9 @@ namespace com.quaretra.project.app.scene
 						inputPassword.text = string.Empty;
 						inputRetypePassword.text = string.Empty;					
 					}); 
+					break;
+				default:
+					pop.Show();
 					break;
 				}					
 			} );
@@ -318,6 +320,9 @@ namespace com.quaretra.project.app.scene
 							inputPopup.Show();
 							inputPopup.InputString = string.Empty;
 						}); 
+						break;
+					default:
+						inputPopup.Show();
 						break;
 					}					
 				} );
