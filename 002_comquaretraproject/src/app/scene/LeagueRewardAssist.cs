@@ -64,8 +64,7 @@ namespace com.quaretra.project.app.scene
 				LeagueControl.GetReward( (API_RESULT result, LeagueControl.Reward reward) => 
 				{
 					LoadingIndicator.Complete();
-					// Results not listed here leave the flow unfinished, and the completion
-					// callback never fires.
+					// Results not listed here finish the flow at once.
 					switch ( result )
 					{
 					case API_RESULT.Ok: OpenRankingPopup( reward ); break;
@@ -87,6 +86,7 @@ namespace com.quaretra.project.app.scene
 							this.RequestLeagueGetRank();
 						} );
 						break;
+					default: Complete(); break;
 					}
 					
 				} );			
@@ -252,8 +252,9 @@ namespace com.quaretra.project.app.scene
 				LoadingIndicator.Complete();
 				switch ( result )
 				{
-				// Complete runs only on Ok. Any other result leaves the flow unfinished.
-				case API_RESULT.Ok: Complete(); break;
+				// Ok and any other result finish the flow.
+				case API_RESULT.Ok:
+				default: Complete(); break;
 				}
 			} );								
 		}
