@@ -828,11 +828,17 @@ namespace com.quaretra.project.app.scene {
       // 최신 랭킹
       LeagueControl.GetRank(
         (API_RESULT result) => {
-          // Only Ok continues. On any other result the flow stops here, and the loading
-          // indicator from SetStateLeave is still active.
+          // Only Ok continues. Any other result shows the exception popup, which restarts the
+          // game.
           switch(result) {
             case API_RESULT.Ok:
               SetStateLeagueRankingReversal(sceneType);
+              break;
+            default:
+              ApiExceptControl.Except(
+                Client.NetworkHandler.lastErrorCode,
+                null
+              );
               break;
           } // switch
         }
