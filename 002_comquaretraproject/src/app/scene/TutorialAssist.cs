@@ -83,8 +83,8 @@ namespace com.quaretra.project.app.scene
 				{
 					case API_RESULT.Ok:
 					// Duplicated and AlreadyCompleted count as success so that a retried step
-					// still moves on. Any other result stops the tutorial without calling the
-					// completion callback.
+					// still moves on. Any other result shows the exception popup, which restarts
+					// the game.
 					case API_RESULT.Duplicated:
 					case API_RESULT.AlreadyCompleted:
 						{
@@ -93,6 +93,9 @@ namespace com.quaretra.project.app.scene
 								callback(list);
 							}
 						}
+						break;
+					default:
+						ApiExceptControl.Except(result, null);
 						break;
 				}
 
