@@ -292,6 +292,7 @@ namespace com.quaretra.project.app.scene
 					break;
 
 				case API_RESULT.Invalid:
+				default:
 					{
 						// Server Error
 						OpenServerErrorPopup(() => {
