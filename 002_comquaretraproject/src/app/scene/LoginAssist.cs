@@ -350,7 +350,7 @@ namespace com.quaretra.project.app.scene
                 default:
                     // Any other result goes to the generic API error handling, and the login
                     // dialog stays hidden.
-                    ApiExceptControl.Except(0, null);
+                    ApiExceptControl.Except(result, null);
                     break;
                 }
             });
