@@ -389,6 +389,9 @@ namespace com.quaretra.project.app.scene {
 							popup.MissMatchPrice();
 						});
 						break;
+					default:
+						ApiExceptControl.Except( result, null );
+						break;
 				}
 			});
 		}
