@@ -160,9 +160,8 @@ namespace com.quaretra.project.app.view.popup
         {
             this.dotPrefab.SetActive(true);
 
-            // A new list is made before ClearDots, so ClearDots runs over an empty list and
-            // destroys nothing here.
-            dots = new List<Image>();
+            // ClearDots destroys earlier dots before the new set is built.
+            if (dots == null) { dots = new List<Image>(); }
             ClearDots();
 
             // halfDotsCount is the count divided by two, rounded up. For 4 dots spaced 10 apart,
@@ -215,7 +214,7 @@ namespace com.quaretra.project.app.view.popup
 
                 if (dot != null)
                 {
-                    GameObject.Destroy(dot);
+                    GameObject.Destroy(dot.gameObject);
                 }
             }
 
