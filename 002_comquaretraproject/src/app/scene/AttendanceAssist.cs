@@ -74,11 +74,11 @@ namespace com.quaretra.project.app.scene
             // never both true.
             bool dayChanged = (currentTime.Month == AttendanceSystemControl.LastOpenTime.Month && currentTime.Day != AttendanceSystemControl.LastOpenTime.Day);
 
-            // The open time is recorded before the fetch, so if the fetch fails, the next call in
-            // the same day takes the no-change branch and opens the popup only when forced.
+            // The open time is recorded before the fetch. Until a fetch succeeds, Map is null and
+            // every call fetches again.
             AttendanceSystemControl.LastOpenTime = currentTime;
 
-            if (monthChanged == true || dayChanged == true) {
+            if (monthChanged == true || dayChanged == true || AttendanceSystemControl.Map == null) {
                 LoadingIndicator.Active();
                 AttendanceSystemControl.GetAttendanceInfo(result =>
                 {
