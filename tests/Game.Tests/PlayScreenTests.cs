@@ -58,7 +58,7 @@ namespace Game.Tests
 
 		/// <summary>
 		/// A player who has spent every headphone (each play started and left from its pause popup) starts a music: the
-		/// shortage popup, whose OK opens the headphone store.
+		/// shortage popup, whose OK opens the headphone store. An hour away then refills only up to the rechargeable most.
 		/// </summary>
 		[Fact]
 		public void StartWithNoHeadphonesLeftGetsTheShortagePopup()
@@ -87,6 +87,14 @@ namespace Game.Tests
 				host.Tap("btnOk");
 				Assert.NotNull(host.Find<StorePopup>());
 				Assert.Equal(SceneControl.SCENE_TYPE.SelectMusic, SceneControl.SceneId);
+
+				// an hour away: the refill stops at the rechargeable most, on the client and on the server
+				UserControl.LastHeadphoneChargeMs -= 12 * UserControl.HeadphoneChargeTermMs;
+				lock (Harness.Server.World) player.lastHeadphoneCharge -= 12 * UserControl.HeadphoneChargeTermMs;
+				host.Step();
+				Assert.Equal(UserControl.MaxRechagableHeadphone, UserControl.Headphone);
+				lock (Harness.Server.World) Harness.Server.World.RechargeHeadphones(player);
+				Assert.Equal(UserControl.MaxRechagableHeadphone, player.headphone + player.freeHeadphone);
 			}
 			finally
 			{

@@ -120,6 +120,14 @@ namespace Game.Tests
 				host.Type("for you", "input#2");
 				host.Tap("btnOk");
 				Assert.True(host.Shows("Send this gift?") && host.Shows(friend.nickname), host.Screen());
+				// back to the nickname: another one is looked up, not the friend found before
+				host.Tap("btnCancel");
+				host.Type("nobody_here");
+				host.Tap("btnOk");
+				Assert.True(host.Shows("No player has this nickname"), host.Screen());
+				host.Tap("btnOk");
+				host.Type(friend.nickname);
+				host.Tap("btnOk");
 				host.Tap("btnOk");
 				Assert.True(host.Shows("From " + player.nickname + " to " + friend.nickname), host.Screen());
 				host.Tap("btnOk");
