@@ -643,10 +643,10 @@ namespace com.quaretra.project.app.scene
       else
       {
         Difficult selectedDifficult = GameControl.SelectedDifficult;
-        bool isMural = GameControl.UnlockMission.IsMision(musicData, selectedDifficult);
+        bool isUnlockMission = GameControl.UnlockMission.IsMision(musicData, selectedDifficult);
         bool isCleared = GameControl.IsCleared(musicData, selectedDifficult);
 
-        this.sceneView.BtnStart.Interactable = (isMural || isCleared);
+        this.sceneView.BtnStart.Interactable = (isUnlockMission || isCleared);
       }
     }
 
