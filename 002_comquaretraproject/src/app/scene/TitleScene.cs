@@ -287,11 +287,11 @@ public class TitleScene : Scene
 		Popup.Open( "Custom/Popup_Language", popupParams, delegate( Popup pop, Popup.Result btn ){
 			//OKボタンが押された(必ず押される)、かつ言語変更が行われた場合
 			if( btn.isOk ){
-				LanguagePopup.Result laut = (LanguagePopup.Result)btn;
+				LanguagePopup.Result res = (LanguagePopup.Result)btn;
 				// The locale is written only when the selection actually changed.
-				if(laut.isChanged)
+				if(res.isChanged)
 				{
-					LocaleControl.LanguageCode = laut.language;
+					LocaleControl.LanguageCode = res.language;
 				}
 
 				//ステート「イントロアニメーション」に移行する
