@@ -185,9 +185,9 @@ namespace com.quaretra.project.app.scene
                         if (data.Item != null) {
                             // A missing icon type or quantity is replaced with -32768, the minimum
                             // short value, as a sentinel for the view.
-                            viewParam.iconType = data.Item.IconType.HasValue ? data.Item.IconType.Value : (short)(-32768);
+                            viewParam.iconType = data.Item.IconType.HasValue ? data.Item.IconType.Value : short.MinValue;
                             viewParam.iconDownloadPath = data.Item.IconPath;
-                            viewParam.iconQuantity = data.Item.Quantity.HasValue ? data.Item.Quantity.Value : -32768;
+                            viewParam.iconQuantity = data.Item.Quantity.HasValue ? data.Item.Quantity.Value : short.MinValue;
                         }
                     }
 

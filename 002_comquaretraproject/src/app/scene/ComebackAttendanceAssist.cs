@@ -107,9 +107,9 @@ namespace com.quaretra.project.app.scene
 				param2.day = string.Format(LocaleControl.GetString(36013101), index + 1);
 				param2.name = string.Format(LocaleControl.GetString(packageItem.LocaleName), packageItem.Quantity.Value.ToCommaSeparatedStringI(3));
 				// -32768 (short.MinValue) stands for a missing value.
-				param2.iconType = ((packageItem.IconType == null) ? (short)(-32768) : packageItem.IconType.Value);
+				param2.iconType = ((packageItem.IconType == null) ? short.MinValue : packageItem.IconType.Value);
 				param2.iconPath = packageItem.IconPath;
-				param2.iconQuantity = ((packageItem.Quantity == null) ? -32768 : packageItem.Quantity.Value);
+				param2.iconQuantity = ((packageItem.Quantity == null) ? short.MinValue : packageItem.Quantity.Value);
 				bool flag = AttendanceSystemControl.ComebackItem.RewardList[index];
 				// Today's mark is checked before the collected mark, so today shows as Today even
 				// when it is already flagged.

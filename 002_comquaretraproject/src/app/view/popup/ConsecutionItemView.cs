@@ -78,7 +78,7 @@ namespace com.quaretra.project.app.view.sub
 				icon.SetCdnTexture(p.iconDownloadPath, null, null, true, true, null);
 			}
 
-			quantity.gameObject.SetActive(p.iconQuantity != -32768);
+			quantity.gameObject.SetActive(p.iconQuantity != short.MinValue);
 			quantity.text = p.iconQuantity.ToCommaSeparatedStringI(3);
 
 			bool isChecked = (0 < p.day && p.day <= consecutiveCount);

@@ -17,7 +17,7 @@ namespace com.quaretra.project.app.view.sub
 		/// <summary>
 		/// 値なし (short.MinValue)
 		/// </summary>
-		private const int NO_VALUE = -32768;
+		private const int NO_VALUE = short.MinValue;
 
 		/// <summary>
 		/// パラメータ
