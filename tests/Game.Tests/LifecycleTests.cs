@@ -72,8 +72,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A nickname change refused by the server (its maintenance state set directly on the stand-in)
-		/// reaches ApiExceptControl's popup, whose OK restarts the game through the title to the Lobby, its top bar filled.
+		/// Calls refused by the server (its maintenance state set directly on the stand-in): the special offer's check leaves
+		/// the Lobby shown without the offer; a nickname change reaches ApiExceptControl's popup, whose OK restarts the game
+		/// through the title to the Lobby, its top bar filled.
 		/// </summary>
 		[Fact]
 		public void RefusedCallShowsTheExceptionPopupAndRestarts()
@@ -82,7 +83,12 @@ namespace Game.Tests
 			var host = NewPlayer.ToLobby(out var player);
 			try
 			{
-				NewPlayer.PassLobbyPopups(host);
+				Assert.True(host.RunUntil(() => host.Shows("Daily attendance"), 30), host.Screen());
+				world.Maintenance = true;
+				host.Back();
+				Assert.True(host.RunUntil(() => host.Shows("btnReady")), host.Screen());
+				Assert.False(host.Shows("Recommended pack"), host.Screen());
+				world.Maintenance = false;
 				host.Tap("btnInfo");
 				host.Tap("btnEdit");
 				host.Tap("btnNickname");

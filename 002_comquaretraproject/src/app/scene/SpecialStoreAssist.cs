@@ -68,9 +68,8 @@ namespace com.quaretra.project.app.scene
 
 			StoreControl.IsAvailablePopupStore(dataList, (API_RESULT result) =>
 			{
-				// Any result other than Ok ends the flow silently, and completeCallback is never
-				// invoked in that case.
-				if (result != API_RESULT.Ok) { return; }
+				// Any result other than Ok ends the flow without an offer, and the caller goes on.
+				if (result != API_RESULT.Ok) { this.Complete(); return; }
 
 				// Cancellation is tied to the static Instance, so Close() or a later Open() that
 				// replaces it stops this task at its next frame.
