@@ -109,6 +109,7 @@ namespace Game.Tests
 			var folder = (SelectMusicControl.FoldableGroupData)SelectMusicControl.DisplayList[header].Data;
 			Assert.Equal(new[] { 1, 2, 3 }, new[] { folder.SubSlotCount, folder.StarCurrent, folder.StarMax });
 			Assert.Equal(header + 1, SelectMusicControl.FindMusicIndex(3));
+			Assert.Equal(header + 1, SelectMusicControl.SearchIndex(header, 2, SelectMusicControl.SEARCH_TYP_MUSIC));
 			var locked = (SelectMusicControl.FoldableData)SelectMusicControl.DisplayList[SelectMusicControl.FindHeaderIndex(SelectMusicControl.FOLDER_TAG_LOCKED)].Data;
 			Assert.Equal(2, locked.SubSlotCount);
 			Assert.True(GameControl.IsCanPlay(MusicControl.GetData(4), Difficult.EASY));

@@ -370,13 +370,12 @@ namespace com.quaretra.project.app.control.contents
 				if( ( ( searchFlags & SEARCH_TYP_HEADER) == 0) && ( slot.Type == TYPE.Header)){ continue;}
 				if( ( ( searchFlags & SEARCH_TYP_MUSIC) == 0) && ( slot.Type == TYPE.Music)){ continue;}
 
-				// This cast throws for a music slot, since MusicData does not derive from
-				// FoldableData, so searches that can reach a music slot must not include
-				// SEARCH_TYP_MUSIC.
-				FoldableData foldableData = ( FoldableData)slot.Data;
+				// A music slot holds MusicData, not FoldableData, so the opened and closed
+				// filters apply to headers alone.
+				FoldableData foldableData = slot.Data as FoldableData;
 
-				if( ( ( searchFlags & SEARCH_OPENED) == 0) && foldableData.IsOpened){ continue;}
-				if( ( ( searchFlags & SEARCH_CLOSED) == 0) && !foldableData.IsOpened){ continue;}
+				if( ( foldableData != null) && ( ( searchFlags & SEARCH_OPENED) == 0) && foldableData.IsOpened){ continue;}
+				if( ( foldableData != null) && ( ( searchFlags & SEARCH_CLOSED) == 0) && !foldableData.IsOpened){ continue;}
 				return i;
 			}
 			return -1;
