@@ -205,7 +205,7 @@ namespace com.quaretra.project.app.scene {
       FastArray<ResultControl.Note> noteList = ResultControl.NoteList;
       noteList[0].Count = results.SPerfectCount;
       noteList[1].Count = results.PerfectCount;
-      noteList[2].Count = results.GoodCount;
+      noteList[2].Count = goodCount;
       noteList[3].Count = results.MissCount;
       // The list is sorted by count, highest first. Each entry still refreshes the slot named by
       // its own Index, so the sort does not change which label shows which count.
