@@ -885,7 +885,7 @@ namespace com.quaretra.project.app.view.scene
 					// inside its original lane's rectangle.
 					if (it.IsAlreadyAutoAim && (it.Phase == TouchPhase.Moved || it.Phase == TouchPhase.Stationary))
 					{
-						if (it.OriginChannelId != -1 && TouchTrackRects[it.OriginChannelId].Contains(cTouch))
+						if (it.OriginChannelId != -1 && TouchTrackRects[it.OriginChannelId / TouchTrackStride].Contains(cTouch))
                         {
                             isIntoAutoAim = true;
                         }
