@@ -169,12 +169,11 @@ namespace com.quaretra.project.app.control.contents
 					priceText = priceInfo.LocalizedAmount;
 				}
 
-				// The price text is floored after the localized amount is built, so fractional
-				// prices show as whole units; for example an amount of 1,000 with a VAT.RATE of
-				// 0.1 formats as "1,100" and then goes through double.Parse and Floor, so the text
-				// must stay parseable in the current culture or Parse throws.
-				var valueOfPrice = System.Math.Floor(double.Parse(priceText));
-				priceText = valueOfPrice.ToString();
+				// The price text is read back as a number and written without grouping or trailing
+				// zero decimals, so "1,100" shows as "1100", "120.00" as "120", and "0.99" keeps its
+				// cents.
+				var valueOfPrice = double.Parse(priceText);
+				priceText = valueOfPrice.ToString("0.##");
 			} else {
 				symbolText = LocaleControl.GetString(STRING.GAMESTORE001);
 				priceText = System.String.Format("{0:#,##0}", price);
