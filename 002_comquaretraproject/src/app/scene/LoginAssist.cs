@@ -126,19 +126,19 @@ namespace com.quaretra.project.app.scene
         }
 
         /// <summary>
-        /// Invokes the stored callback once and then clears it, so a later popup close cannot
-        /// report the result again.
+        /// Clears the stored callback and then invokes it once, so a later popup close cannot
+        /// report the result again, and a login the callback opens keeps its own callback.
         /// </summary>
         private void Complete(bool isOk)
         {
             CompleteCallback swap = completeCallback;
 
+            completeCallback = null;
+
             if (null != swap)
             {
                 swap(isOk);
             }
-
-            completeCallback = null;
         }
 
         /// <summary>
