@@ -119,10 +119,16 @@ namespace com.quaretra.project.app.view.popup
 			yield break;
 		}
 
+		protected override Popup.Result AllocResultType()
+		{
+			return new Result();
+		}
+
 		void Complete()
 		{
 			Params p = paramBuffer as Params;
 
+			((Result)retBuffer).isComplete = true;
 			IconName = p.icon;
 			TitleString = p.title;
 			MessageString = p.message;
