@@ -420,10 +420,10 @@ namespace com.quaretra.project.app.control
 				param.fontColor = musicData.AlbumColorFont;
 				param.musicName = musicData.MusicName;
 				param.groupName = musicData.DisplayGroupName;
+				param.starCount = GameControl.GetMusicStarCount (musicData.Code, GameControl.SelectedDifficult);
+				param.difficult = (int)GameControl.SelectedDifficult;
+				param.isCleared = GameControl.IsCleared(musicData, GameControl.SelectedDifficult);
 			}
-			param.starCount = GameControl.GetMusicStarCount (musicData.Code, GameControl.SelectedDifficult);
-			param.difficult = (int)GameControl.SelectedDifficult;
-			param.isCleared = GameControl.IsCleared(musicData, GameControl.SelectedDifficult);
 			return param;
 		}
 
